@@ -1,3 +1,5 @@
+using Torrino.Shared.Player;
+
 namespace DownloadPlayerWindows
 {
     partial class DownloadPlayerService

@@ -25,6 +25,7 @@ namespace Torrino.Shared.Player.App
     using Shared.Utilities;
     using Shared.Video;
     using Shared.Web;
+    using ProfileType = Shared.Database.ProfileType;
     using DateTime = System.DateTime;
     using TimeUtils = Shared.Utilities.TimeUtils;
 

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using Torrino.Shared.Configuration;
+using Torrino.Shared.Database;
+using Torrino.Shared.Device;
+using Torrino.Shared.Downloader;
+using Torrino.Shared.EventArg;
+using Torrino.Shared.Logging;
+using Torrino.Shared.Player;
+using Torrino.Shared.Player.Command;
+using Torrino.Shared.Server;
+using Torrino.Shared.Utilities;
+using Torrino.Shared.Video;
+using Torrino.Shared.Models.Common;
+using Torrino.Shared.Models.Ui;
+using Torrino.Shared.Web;
+using Torrino.Shared.Web.Api;
+using Torrino.Shared.Discover;
+
+namespace Torrino.Shared.Player.App
+{
+    public static class DiskUsageMonitor
+    {
+        public static DiskUsageStatus Status { get; set; }
+
+        public static void GetDiskUsage(string path, int warning, int threshold)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using Torrino.Shared.Configuration;
+using Torrino.Shared.Database;
+using Torrino.Shared.Device;
+using Torrino.Shared.Downloader;
+using Torrino.Shared.EventArg;
+using Torrino.Shared.Logging;
+using Torrino.Shared.Player.App;
+using Torrino.Shared.Player.Command;
+using Torrino.Shared.Server;
+using Torrino.Shared.Utilities;
+using Torrino.Shared.Video;
+using Torrino.Shared.Models.Common;
+using Torrino.Shared.Models.Ui;
+using Torrino.Shared.Web;
+using Torrino.Shared.Web.Api;
+using Torrino.Shared.Discover;
+
+namespace Torrino.Shared.Player
+{
+    public class PlayerInterrupts
+    {
+        public PlayerInterrupts(int channelIndex, string rootDirectory)
+        {
+        }
+
+        public int Count { get; set; }
+
+        public bool ReadInterrupt { get; set; }
+
+        public bool InterruptPlaying { get; set; }
+
+        public PlayItem PlayingInterrupt { get; set; }
+
+        public void Load(IDataSource database)
+        {
+            throw new NotImplementedException();
+        }
+
+        public InterruptItem FindAsset(string fileName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public InterruptItem Find(string key)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
