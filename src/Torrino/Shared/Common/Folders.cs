@@ -1,33 +1,18 @@
-using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
+using System.IO;
 
 namespace Torrino.Shared.Common
 {
+    /// <summary>
+    /// Names of the folders the player keeps under its application folder and finds on an update device.
+    /// </summary>
     public static class Folders
     {
-        public const string DirSeperator = "";
+        public static readonly string DirSeperator = Path.DirectorySeparatorChar.ToString();
 
-        public const string DirMedia = "";
+        public const string DirMedia = "media";
 
-        public const string DirImages = "";
+        public const string DirImages = "images";
 
-        public const string DirUpdateOffline = "";
+        public const string DirUpdateOffline = "update";
     }
 }

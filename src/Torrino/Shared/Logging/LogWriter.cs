@@ -1,36 +1,49 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
+using System.IO;
 
 namespace Torrino.Shared.Logging
 {
+    /// <summary>
+    /// Writes each line at or below the set level to the log file and raises LogChangedEvent for it.
+    /// </summary>
     public static class LogWriter
     {
+        private static readonly object FileLock = new object();
+
         public static event EventHandler<LogEventArgs> LogChangedEvent;
+
+        /// <summary>
+        /// The most detailed level that is written; lower levels are more severe.
+        /// </summary>
+        public static LogMode Level { get; set; } = LogMode.Information;
+
+        public static string LogFile { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DownloadPlayer.log");
 
         public static void WriteLine(int channelIndex, string message, LogMode mode, SourceThread thread)
         {
-            throw new NotImplementedException();
+            Write("[Zone " + channelIndex + "] " + message, message, mode, thread);
         }
 
         public static void WriteLine(string message, LogMode mode, SourceThread thread)
         {
-            throw new NotImplementedException();
+            Write(message, message, mode, thread);
+        }
+
+        private static void Write(string line, string message, LogMode mode, SourceThread thread)
+        {
+            if (mode > Level) return;
+            try
+            {
+                lock (FileLock)
+                {
+                    File.AppendAllText(LogFile, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + mode + " " + thread + " " + line + Environment.NewLine);
+                }
+            }
+            catch (IOException)
+            {
+                // A log file that can't be written must not stop the player.
+            }
+            LogChangedEvent?.Invoke(null, new LogEventArgs(thread, message));
         }
     }
 }
