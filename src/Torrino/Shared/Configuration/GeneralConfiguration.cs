@@ -44,5 +44,9 @@ namespace Torrino.Shared.Configuration
         public bool CheckInStatusPerTrack { get; set; }
 
         public LicenceStatus LicenceStatus { get; set; }
+
+        public string ServiceUrl { get; set; }
+
+        public LogMode LogLevel { get; set; }
     }
 }
