@@ -1,25 +1,18 @@
-using System;
 using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Web
 {
+    /// <summary>
+    /// A command the central service queues for the player, handed out at check-in: a player-wide
+    /// command (ReloadSettings, Restart, MasterVolume, NetworkInformation) or, for a zone index of 1
+    /// or more, the name of one of the zone's PlayerCommands, with its values.
+    /// </summary>
     public class PlayerCommand
     {
+        public int ZoneIndex { get; set; }
+
+        public string Command { get; set; }
+
+        public List<string> Values { get; set; }
     }
 }
