@@ -1,44 +1,69 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Utilities
 {
+    /// <summary>
+    /// Runs the system's mount, umount and shell for the offline update.
+    /// </summary>
     public static class Exec
     {
         public static bool IsMounted(string device)
         {
-            throw new NotImplementedException();
+            return File.Exists("/proc/mounts") &&
+                   File.ReadAllLines("/proc/mounts").Any(line => line.Split(' ')[0] == device);
         }
 
         public static bool Umount(string device)
         {
-            throw new NotImplementedException();
+            return Run("umount", "\"" + device + "\"", 30000);
         }
 
         public static bool Mount(string device, string mountPoint, string fileSystemType)
         {
-            throw new NotImplementedException();
+            Directory.CreateDirectory(mountPoint);
+            return Run("mount", "-t " + fileSystemType + " \"" + device + "\" \"" + mountPoint + "\"", 30000);
         }
 
+        /// <summary>
+        /// Copies the script to the temp folder and runs it there with the shell; a missing script is
+        /// skipped. The script is stopped once the time limit has passed.
+        /// </summary>
         public static void RunInTmpAsRoot(string script, int timeoutInMilliseconds)
         {
-            throw new NotImplementedException();
+            if (!File.Exists(script)) return;
+            var tmpScript = Path.Combine(Path.GetTempPath(), Path.GetFileName(script));
+            File.Copy(script, tmpScript, true);
+            Run("/bin/sh", "\"" + tmpScript + "\"", timeoutInMilliseconds);
+        }
+
+        private static bool Run(string fileName, string arguments, int timeoutInMilliseconds)
+        {
+            try
+            {
+                using (var process = Process.Start(new ProcessStartInfo(fileName, arguments)
+                       {
+                           UseShellExecute = false,
+                           WorkingDirectory = Path.GetTempPath()
+                       }))
+                {
+                    if (!process.WaitForExit(timeoutInMilliseconds))
+                    {
+                        process.Kill();
+                        LogWriter.WriteLine(fileName + " " + arguments + " timed out.", LogMode.Error, SourceThread.System);
+                        return false;
+                    }
+                    return process.ExitCode == 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogWriter.WriteLine(fileName + " " + arguments + " " + ex.Message, LogMode.Error, SourceThread.System);
+                return false;
+            }
         }
     }
 }

@@ -1,30 +1,24 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
+using System.IO;
 
 namespace Torrino.Shared.Common.Security
 {
+    /// <summary>
+    /// Writes the certificate an offline update leaves: which licence and machine it was applied to,
+    /// when, and until when the player may stay offline. It grants nothing by itself.
+    /// </summary>
     public static class Certificate
     {
+        public const string CertificateFileName = "certificate.txt";
+
         public static void Create(string licenceKey, string machineKey, string applicationPath, int daysOfflineAllowed)
         {
-            throw new NotImplementedException();
+            var issued = DateTime.Now;
+            System.IO.File.WriteAllText(Path.Combine(applicationPath, CertificateFileName),
+                "Licence=" + licenceKey + Environment.NewLine +
+                "Machine=" + machineKey + Environment.NewLine +
+                "Issued=" + issued.ToString("yyyy-MM-dd HH:mm:ss") + Environment.NewLine +
+                "OfflineUntil=" + issued.AddDays(daysOfflineAllowed).ToString("yyyy-MM-dd HH:mm:ss") + Environment.NewLine);
         }
     }
 }

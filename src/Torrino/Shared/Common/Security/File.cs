@@ -1,30 +1,20 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
+using System.IO;
 
 namespace Torrino.Shared.Common.Security
 {
+    /// <summary>
+    /// The security file in the application folder, which holds the token the central service
+    /// encrypts its update instructions with.
+    /// </summary>
     public static class File
     {
+        public const string TokenFileName = "security.token";
+
         public static string Token()
         {
-            throw new NotImplementedException();
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, TokenFileName);
+            return System.IO.File.Exists(path) ? System.IO.File.ReadAllText(path).Trim() : string.Empty;
         }
     }
 }
