@@ -1,21 +1,5 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.EventArg
 {
@@ -23,15 +7,29 @@ namespace Torrino.Shared.EventArg
     {
         public PlayItemEventArgs(PlayItem item)
         {
+            Item = item;
         }
 
         public PlayItemEventArgs(PlayItem item, PlaylistSource playlistSource)
         {
+            Item = item;
+            PlaylistSource = playlistSource;
         }
 
         public PlayItemEventArgs(PlayItem item, string playlistName, int playlistCount)
         {
+            Item = item;
+            PlaylistName = playlistName;
+            PlaylistCount = playlistCount;
         }
+
+        public PlayItem Item { get; }
+
+        public PlaylistSource PlaylistSource { get; }
+
+        public string PlaylistName { get; }
+
+        public int PlaylistCount { get; }
 
         public int Index { get; set; }
     }

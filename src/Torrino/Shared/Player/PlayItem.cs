@@ -1,60 +1,51 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
+using System.IO;
 using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
 
 namespace Torrino.Shared.Player
 {
+    /// <summary>
+    /// One entry of a playlist: a track, advert, visual or other item the player can show or play.
+    /// </summary>
     public class PlayItem : PlayItemBase
     {
+        /// <summary>Extension a media file carries on disk while encryption is on.</summary>
+        public const string EncryptedExtension = ".enc";
+
         public PlayItem()
         {
         }
 
         public PlayItem(string trackId, string fileName, string title)
         {
+            TrackId = trackId;
+            FileName = fileName;
+            Title = title;
         }
 
         public PlayItem(string fileName, string extraData, PlayItemType mediaType)
         {
+            FileName = fileName;
+            ExtraData = extraData;
+            MediaType = mediaType;
         }
 
         public PlayItem(PlayItemType mediaType)
         {
+            MediaType = mediaType;
         }
-
-        public string TrackId { get; set; }
 
         public int Index { get; set; }
 
-        public string FileName { get; set; }
+        public string ServerPath { get; set; } = string.Empty;
 
-        public string ServerPath { get; set; }
-
-        public string Artist { get; set; }
-
-        public string Title { get; set; }
-
-        public string Genre1 { get; set; }
+        public string Genre1 { get; set; } = string.Empty;
 
         public int ArtistId { get; set; }
 
         public int Bpm { get; set; }
 
-        public bool Enabled { get; set; }
+        public bool Enabled { get; set; } = true;
 
         public bool Favorite { get; set; }
 
@@ -74,17 +65,17 @@ namespace Torrino.Shared.Player
 
         public bool IsAdvert { get; set; }
 
-        public bool FileExits { get; set; }
+        /// <summary>False for items with no local file (e.g. a web page), which skip the disk check.</summary>
+        public bool FileExits { get; set; } = true;
 
         public bool ForcePlayLogging { get; set; }
 
-        public PlayItemType MediaType { get; set; }
+        public PlayItemType MediaType { get; set; } = PlayItemType.Unknown;
 
         public int BaseMediaType { get; set; }
 
-        public string ExtraData { get; set; }
-
-        public string Duration { get; set; }
+        /// <summary>Text carried with the item: the URL of a stream or web page, the message of a ticker.</summary>
+        public string ExtraData { get; set; } = string.Empty;
 
         public int DurationInSeconds { get; set; }
 
@@ -98,9 +89,9 @@ namespace Torrino.Shared.Player
 
         public DateTime DateTimePlayed { get; set; }
 
-        public string PlayTime24Hrs { get; set; }
+        public string PlayTime24Hrs { get; set; } = string.Empty;
 
-        public string EndTime24Hrs { get; set; }
+        public string EndTime24Hrs { get; set; } = string.Empty;
 
         public int Seek { get; set; }
 
@@ -130,29 +121,117 @@ namespace Torrino.Shared.Player
 
         public Torrino.Shared.Discover.TrackRequestStatus TrackRequestStatusId { get; set; }
 
+        /// <summary>
+        /// Full path of the item's file: media folder, ServerPath, FileName, plus EncryptedExtension when
+        /// encryption is on. Streams and web pages are plain text files and never carry it.
+        /// </summary>
         public string LongFileName(string mediaPath, bool encryption)
         {
-            throw new NotImplementedException();
+            var fileName = FileName;
+            if (encryption && MediaType != PlayItemType.Streaming && MediaType != PlayItemType.Web)
+            {
+                fileName += EncryptedExtension;
+            }
+
+            return Path.Combine(mediaPath, ServerPath ?? string.Empty, fileName);
         }
 
+        /// <summary>
+        /// The zone's RAM-disk copy (ramDiskMediaPath/zone index/...) when a RAM disk is set, else the
+        /// file in the media folder.
+        /// </summary>
         public string LongFileName(string mediaPath, string ramDiskMediaPath, int channelIndex, bool encryption)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(ramDiskMediaPath))
+            {
+                return LongFileName(mediaPath, encryption);
+            }
+
+            return LongFileName(Path.Combine(ramDiskMediaPath, channelIndex.ToString()), encryption);
         }
 
         public string ToPlayBackLog(ProfileType profileType)
         {
-            throw new NotImplementedException();
+            return profileType + " " + TrackId + " " + Artist + " - " + Title + " [" + FileName + "] " + Duration;
         }
 
+        /// <summary>
+        /// The type of a media file from its extension (an EncryptedExtension is looked through);
+        /// Unknown for anything else.
+        /// </summary>
         public PlayItemType ParseMediaType(string path, string fileName)
         {
-            throw new NotImplementedException();
+            var name = Path.Combine(path ?? string.Empty, fileName ?? string.Empty);
+            if (name.EndsWith(EncryptedExtension, StringComparison.OrdinalIgnoreCase))
+            {
+                name = name.Substring(0, name.Length - EncryptedExtension.Length);
+            }
+
+            switch (Path.GetExtension(name).ToLowerInvariant())
+            {
+                case ".mp3":
+                case ".wav":
+                case ".wma":
+                case ".ogg":
+                case ".m4a":
+                case ".aac":
+                case ".flac":
+                    return PlayItemType.Audio;
+                case ".mp4":
+                case ".m4v":
+                case ".avi":
+                case ".wmv":
+                case ".mpg":
+                case ".mpeg":
+                case ".mov":
+                case ".mkv":
+                    return PlayItemType.Video;
+                case ".jpg":
+                case ".jpeg":
+                case ".png":
+                case ".bmp":
+                case ".gif":
+                    return PlayItemType.Image;
+                case ".url":
+                case ".htm":
+                case ".html":
+                    return PlayItemType.Web;
+                case ".isl":
+                    return PlayItemType.Streaming;
+                default:
+                    return PlayItemType.Unknown;
+            }
         }
 
+        /// <summary>
+        /// Readies a play request whose file sits in the folder path: takes the media type from the
+        /// file (an unknown extension keeps the item's own), reads the address of a stream or web
+        /// file into ExtraData with {LicenceKey}, {ZoneId} and {StoreId} filled in, and gives an item
+        /// with no length of its own the parent's length.
+        /// </summary>
         public void ParseMediaType(string path, string licenceKey, string zoneId, string storeId, int parentDurationInSeconds)
         {
-            throw new NotImplementedException();
+            var mediaType = ParseMediaType(path, FileName);
+            if (mediaType != PlayItemType.Unknown)
+            {
+                MediaType = mediaType;
+            }
+
+            if (MediaType == PlayItemType.Streaming || MediaType == PlayItemType.Web)
+            {
+                var file = Path.Combine(path, FileName);
+                if (File.Exists(file))
+                {
+                    ExtraData = File.ReadAllText(file).Trim();
+                }
+
+                ExtraData = (ExtraData ?? string.Empty).Replace("{LicenceKey}", licenceKey).Replace("{ZoneId}", zoneId).Replace("{StoreId}", storeId);
+            }
+
+            if (DurationInSeconds <= 0)
+            {
+                DurationInSeconds = parentDurationInSeconds;
+            }
         }
     }
 }

@@ -1,25 +1,19 @@
-using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
-
 namespace Torrino.Shared.Player
 {
+    /// <summary>
+    /// The part of a play item that is shown outside the player (status, remote playlists).
+    /// </summary>
     public class PlayItemBase
     {
+        public string TrackId { get; set; } = "0";
+
+        public string FileName { get; set; } = string.Empty;
+
+        public string Artist { get; set; } = string.Empty;
+
+        public string Title { get; set; } = string.Empty;
+
+        /// <summary>Length as "HH:mm:ss".</summary>
+        public string Duration { get; set; } = string.Empty;
     }
 }

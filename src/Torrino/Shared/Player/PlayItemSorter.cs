@@ -1,33 +1,28 @@
 using System;
 using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Player
 {
+    /// <summary>
+    /// Orders play items by the chosen PlaylistSortType.
+    /// </summary>
     public class PlayItemSorter : IComparer<PlayItem>
     {
+        private readonly PlaylistSortType _sortBy;
+
         public PlayItemSorter(PlaylistSortType sortBy)
         {
+            _sortBy = sortBy;
         }
 
         public int Compare(PlayItem x, PlayItem y)
         {
-            throw new NotImplementedException();
+            switch (_sortBy)
+            {
+                case PlaylistSortType.Artist:
+                default:
+                    return string.Compare(x?.Artist, y?.Artist, StringComparison.CurrentCulture);
+            }
         }
     }
 }

@@ -1,29 +1,15 @@
-using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
-
 namespace Torrino.Shared.Utilities
 {
     public static class Bpm
     {
+        /// <summary>
+        /// Reads a BPM range written "start-end" (or one value for both); 0 for a part that is not a number.
+        /// </summary>
         public static void ConvertStringToBpm(string value, out int start, out int end)
         {
-            throw new NotImplementedException();
+            var parts = (value ?? string.Empty).Split('-');
+            int.TryParse(parts[0].Trim(), out start);
+            int.TryParse(parts[parts.Length - 1].Trim(), out end);
         }
     }
 }

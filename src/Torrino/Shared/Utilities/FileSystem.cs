@@ -1,39 +1,41 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
+using System.IO;
 using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Utilities
 {
     public static class FileSystem
     {
+        /// <summary>Writes contents to the file, creating or replacing it.</summary>
         public static void Touch(string fileName, string contents)
         {
-            throw new NotImplementedException();
+            File.WriteAllText(fileName, contents);
         }
 
+        /// <summary>Copies source over destination; false (logged) when it fails.</summary>
         public static bool Copy(string source, string destination)
         {
-            throw new NotImplementedException();
+            try
+            {
+                File.Copy(source, destination, true);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogWriter.WriteLine("Copy() " + source + " to " + destination + " " + ex.Message, LogMode.Error, SourceThread.System);
+                return false;
+            }
         }
 
-        public static void CreateDirectory(string path, bool flag)
+        /// <summary>Makes sure the directory exists; with clean, an existing one is emptied first.</summary>
+        public static void CreateDirectory(string path, bool clean)
         {
-            throw new NotImplementedException();
+            if (clean && Directory.Exists(path))
+            {
+                Directory.Delete(path, true);
+            }
+
+            Directory.CreateDirectory(path);
         }
     }
 }

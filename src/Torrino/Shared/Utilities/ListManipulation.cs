@@ -1,29 +1,32 @@
 using System;
 using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Utilities
 {
     public static class ListManipulation
     {
+        private static readonly Random RandomNumber = new Random();
+
+        /// <summary>
+        /// A new list with the items in random order. A depth above 0 keeps only the first depth of
+        /// them (e.g. at most that many tracks of one artist); 0 keeps all.
+        /// </summary>
         public static List<T> Randomise<T>(List<T> list, int depth)
         {
-            throw new NotImplementedException();
+            var remaining = new List<T>(list);
+            var result = new List<T>();
+
+            lock (RandomNumber)
+            {
+                while (remaining.Count > 0 && (depth <= 0 || result.Count < depth))
+                {
+                    var index = RandomNumber.Next(remaining.Count);
+                    result.Add(remaining[index]);
+                    remaining.RemoveAt(index);
+                }
+            }
+
+            return result;
         }
     }
 }

@@ -1,39 +1,52 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Utilities
 {
     public static class TimeUtils
     {
+        /// <summary>
+        /// Seconds in a time written "HH:mm:ss" or "mm:ss"; 0 for an empty one.
+        /// </summary>
         public static int FormatToSeconds(string time)
         {
-            throw new NotImplementedException();
+            var seconds = 0;
+            if (string.IsNullOrEmpty(time))
+            {
+                return seconds;
+            }
+
+            foreach (var part in time.Split(':'))
+            {
+                seconds = seconds * 60 + int.Parse(part.Trim());
+            }
+
+            return seconds;
         }
 
-        public static string FormatToHourMinutesSeconds(int seconds, bool flag = false)
+        /// <summary>
+        /// Seconds written "HH:mm:ss". A time of day wraps at midnight; with totalHours the hours run
+        /// on past 24 (for lengths).
+        /// </summary>
+        public static string FormatToHourMinutesSeconds(int seconds, bool totalHours = false)
         {
-            throw new NotImplementedException();
+            var span = TimeSpan.FromSeconds(seconds);
+            var hours = totalHours ? (int)span.TotalHours : span.Hours;
+            return hours.ToString("00") + ":" + span.Minutes.ToString("00") + ":" + span.Seconds.ToString("00");
         }
 
+        /// <summary>Whether today is one of the days flagged.</summary>
         public static bool ValidToday(bool monday, bool tuesday, bool wednesday, bool thursday, bool friday, bool saturday, bool sunday)
         {
-            throw new NotImplementedException();
+            switch (DateTime.Now.DayOfWeek)
+            {
+                case DayOfWeek.Monday: return monday;
+                case DayOfWeek.Tuesday: return tuesday;
+                case DayOfWeek.Wednesday: return wednesday;
+                case DayOfWeek.Thursday: return thursday;
+                case DayOfWeek.Friday: return friday;
+                case DayOfWeek.Saturday: return saturday;
+                default: return sunday;
+            }
         }
     }
 }

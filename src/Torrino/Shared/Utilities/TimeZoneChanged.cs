@@ -1,29 +1,31 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Utilities
 {
+    /// <summary>
+    /// Notices a change of the machine's time zone.
+    /// </summary>
     public class TimeZoneChanged
     {
+        private string _zone = Current();
+
+        /// <summary>True once after the local time zone has changed since the last look.</summary>
         public bool Changed()
         {
-            throw new NotImplementedException();
+            TimeZoneInfo.ClearCachedData();
+            var zone = Current();
+            if (zone == _zone)
+            {
+                return false;
+            }
+
+            _zone = zone;
+            return true;
+        }
+
+        private static string Current()
+        {
+            return TimeZoneInfo.Local.Id + " " + TimeZoneInfo.Local.BaseUtcOffset;
         }
     }
 }

@@ -1,49 +1,67 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
+using System.Linq;
 
 namespace Torrino.Shared.Player.Command
 {
+    /// <summary>
+    /// A command waiting for a zone's player thread, with its parameters.
+    /// </summary>
     public class ChannelCommand
     {
         public ChannelCommand(PlayerCommands command, params object[] parameters)
         {
+            Command = command;
+            Params = parameters ?? new object[0];
         }
 
-        public PlayerCommands Command { get; set; }
+        public PlayerCommands Command { get; private set; }
 
-        public object[] Params { get; set; }
+        public object[] Params { get; }
 
-        public object CommandLock { get; set; }
+        /// <summary>Held while the command is replaced, run or completed.</summary>
+        public object CommandLock { get; } = new object();
 
+        /// <summary>Marks the command done, so it is not run again.</summary>
         public void Complete()
         {
-            throw new NotImplementedException();
+            Command = PlayerCommands.None;
         }
 
         public string PrintParameters()
         {
-            throw new NotImplementedException();
+            return string.Join(", ", Params.Select(p => p == null ? "null" : p.ToString()));
         }
 
+        /// <summary>
+        /// The parameter at index as a T (converted when it is stored as another type, e.g. text);
+        /// defaultValue when it is missing, null or cannot be converted.
+        /// </summary>
         public T GetParameter<T>(int index, T defaultValue)
         {
-            throw new NotImplementedException();
+            if (index < 0 || index >= Params.Length || Params[index] == null)
+            {
+                return defaultValue;
+            }
+
+            var value = Params[index];
+            if (value is T typed)
+            {
+                return typed;
+            }
+
+            try
+            {
+                if (typeof(T).IsEnum)
+                {
+                    return (T)Enum.Parse(typeof(T), value.ToString(), true);
+                }
+
+                return (T)Convert.ChangeType(value, typeof(T));
+            }
+            catch (Exception)
+            {
+                return defaultValue;
+            }
         }
     }
 }
