@@ -41,5 +41,12 @@ namespace Torrino.Shared.Configuration
         public string DeviceMountPoint { get; set; }
 
         public string DeviceFileSystem { get; set; }
+
+        /// <summary>
+        /// When the downloader may fetch (DownloadHelper.DownloadTimeReady); empty allows all.
+        /// </summary>
+        public string AllowedDownloadDays { get; set; }
+
+        public string AllowedDownloadHours { get; set; }
     }
 }

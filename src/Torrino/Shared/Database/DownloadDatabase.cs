@@ -33,9 +33,36 @@ namespace Torrino.Shared.Database
 
         public ZoneCore Zone { get; set; }
 
+        /// <summary>
+        /// Asks the service for the zone (kept in Zone); when it is newer than the zone's settings
+        /// (or forced, or the zone has no database) downloads the zone's data.db into place. True
+        /// when one was.
+        /// </summary>
         public bool CheckforUpdate(bool force, string applicationPath, PlayerSettings channelSettings, DownloadConfiguration downloaderSettings, GeneralSettings generalSettings)
         {
-            throw new NotImplementedException();
+            var index = channelSettings.Index;
+            try
+            {
+                var connection = new WebApiClientConnectionSettings { BaseUrl = generalSettings.ServiceUrl };
+                Zone = new PlayerApi(connection).GetPlayerZone(generalSettings.LicenceKey, index);
+                if (Zone == null)
+                {
+                    LogWriter.WriteLine(index, "Zone not found on the service", LogMode.Warning, SourceThread.Downloader);
+                    return false;
+                }
+
+                var databaseFile = DatabasePathFile(applicationPath, index);
+                if (!force && System.IO.File.Exists(databaseFile) && Zone.LastUpdated.ToUniversalTime() <= channelSettings.LastUpdated)
+                    return false;
+
+                LogWriter.WriteLine(index, "Downloading data.db of " + Zone.LastUpdated.ToUniversalTime().ToString("u"), LogMode.Information, SourceThread.Downloader);
+                return new WebApiClient(connection).DownloadFile(index + "/data.db", System.IO.Path.GetDirectoryName(databaseFile), 0).Success;
+            }
+            catch (Exception exception)
+            {
+                LogWriter.WriteLine(index, "CheckforUpdate " + exception.Message, LogMode.Error, SourceThread.Downloader);
+                return false;
+            }
         }
     }
 }

@@ -1,25 +1,23 @@
-using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
-
 namespace Torrino.Shared.Downloader
 {
+    /// <summary>
+    /// How a zone's downloads stand, as reported to the central service after a download pass.
+    /// </summary>
     public class DistributionProject
     {
+        public int ZoneIndex { get; set; }
+
+        public DistributionStatus Status { get; set; }
+
+        public int FilesTotal { get; set; }
+
+        public int FilesComplete { get; set; }
+
+        /// <summary>
+        /// Fetched in this pass (the rest were in place already).
+        /// </summary>
+        public int FilesDownloaded { get; set; }
+
+        public string Message { get; set; }
     }
 }

@@ -1,30 +1,43 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
+using System.IO;
+using System.Security.Cryptography;
 
 namespace Torrino.Shared.Encryption
 {
     public static class Md5Sum
     {
+        /// <summary>
+        /// The file's md5 as 32 lower-case hex digits.
+        /// </summary>
+        public static string GetMd5(string fileName)
+        {
+            using (var md5 = MD5.Create())
+            using (var stream = File.OpenRead(fileName))
+            {
+                return BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", "").ToLowerInvariant();
+            }
+        }
+
+        /// <summary>
+        /// True when the file's md5 is the expected one (hex, any case).
+        /// </summary>
+        public static bool VerifyMd5(string fileName, string expectedMd5)
+        {
+            return File.Exists(fileName) && string.Equals(GetMd5(fileName), expectedMd5?.Trim(), StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Checks a file against the md5 written beside it in fileName + ".md5" (the md5sum tool's
+        /// format: the hex digest first, then anything). False when either file is missing.
+        /// </summary>
         public static bool VerifyMd5File(string fileName)
         {
-            throw new NotImplementedException();
+            var md5File = fileName + ".md5";
+            if (!File.Exists(md5File))
+                return false;
+            var text = File.ReadAllText(md5File).Trim();
+            var end = text.IndexOfAny(new[] { ' ', '\t', '\r', '\n' });
+            return VerifyMd5(fileName, end < 0 ? text : text.Substring(0, end));
         }
     }
 }

@@ -1,29 +1,81 @@
 using System;
-using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
 using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
 using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Server
 {
     public static class ServerSettings
     {
+        /// <summary>
+        /// Reads the player's settings from the central service: zone 0's go into the download
+        /// settings given (or, for names those lack, the general settings), a zone's into that
+        /// zone's settings, which are then saved. Names are the settings' property names.
+        /// </summary>
         public static void Download(DownloadConfiguration downloaderSettings)
         {
-            throw new NotImplementedException();
+            Update(downloaderSettings);
+        }
+
+        /// <summary>
+        /// As Download; true when a zone-0 value changed (the caller saves those).
+        /// </summary>
+        internal static bool Update(DownloadConfiguration downloaderSettings)
+        {
+            var general = DownloadPlayer.GeneralSettings;
+            var api = new PlayerApi(new WebApiClientConnectionSettings { BaseUrl = general.ServiceUrl });
+            var settings = api.GetPlayerSettings(general.LicenceKey);
+            if (settings == null)
+                return false;
+
+            var changed = false;
+            foreach (var setting in settings)
+            {
+                try
+                {
+                    if (setting.ZoneIndex == 0)
+                    {
+                        changed |= Set(downloaderSettings, setting) || Set(general, setting);
+                        continue;
+                    }
+
+                    var channels = DownloadPlayer.Channels;
+                    if (channels == null || setting.ZoneIndex >= channels.Count || channels[setting.ZoneIndex] == null)
+                        continue;
+                    if (Set(channels[setting.ZoneIndex].Settings, setting))
+                        DownloadPlayer.SaveSettings(setting.ZoneIndex);
+                }
+                catch (Exception exception)
+                {
+                    LogWriter.WriteLine("Setting " + setting.Name + ": " + exception.Message, LogMode.Error, SourceThread.Server);
+                }
+            }
+
+            return changed;
+        }
+
+        /// <summary>
+        /// Sets the property of that name (any case) when the target has it and the value differs.
+        /// </summary>
+        private static bool Set(object target, PlayerSettingCore setting)
+        {
+            var property = target?.GetType().GetProperty(setting.Name ?? string.Empty, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+            if (property == null || !property.CanWrite)
+                return false;
+
+            var type = property.PropertyType;
+            var value = type.IsEnum
+                ? Enum.Parse(type, setting.Value, true)
+                : Convert.ChangeType(setting.Value, type, CultureInfo.InvariantCulture);
+            if (Equals(property.GetValue(target, null), value))
+                return false;
+
+            property.SetValue(target, value, null);
+            LogWriter.WriteLine("Setting " + property.Name + " = " + setting.Value + " (zone " + setting.ZoneIndex + ")", LogMode.Information, SourceThread.Server);
+            return true;
         }
     }
 }

@@ -1,25 +1,15 @@
-using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
-
 namespace Torrino.Shared.Web
 {
+    /// <summary>
+    /// One setting the service holds for the player: zone 0 for the player-wide (general and
+    /// download) settings, 1 or more for a zone's; Name is the settings property's name.
+    /// </summary>
     public class PlayerSettingCore
     {
+        public int ZoneIndex { get; set; }
+
+        public string Name { get; set; }
+
+        public string Value { get; set; }
     }
 }

@@ -1,26 +1,14 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Web
 {
+    /// <summary>
+    /// A zone as the central service knows it. LastUpdated is when its data.db last changed there.
+    /// </summary>
     public class ZoneCore
     {
+        public int ZoneIndex { get; set; }
+
         public DateTime LastUpdated { get; set; }
 
         public int ChannelGroupId { get; set; }

@@ -1,73 +1,267 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Net.NetworkInformation;
+using System.Threading;
 using Torrino.Shared.Configuration;
 using Torrino.Shared.Database;
 using Torrino.Shared.Device;
 using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
+using Torrino.Shared.Encryption;
 using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.Command;
 using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
 using Torrino.Shared.Web;
 using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Player.App
 {
+    /// <summary>
+    /// The download thread. Each pass asks the central service for the licence status and the
+    /// player's settings, then fetches into the media folder every file the zones' databases list
+    /// that is missing or of the wrong size, within the allowed download days and hours and while
+    /// the disk is not full. A pass runs on Start, when a zone asks for one, and every few minutes.
+    /// </summary>
     public class SharedDownloader
     {
+        private const int PassIntervalSeconds = 300;
+
+        private Thread _downloadThread;
+        private volatile bool _restartRequested;
+        private DateTime _delayUntil = DateTime.MinValue;
+
         public SharedDownloader(DownloadConfiguration settings)
         {
+            Settings = settings;
+            DaemonStatus = DownloadDaemonStatus.Waiting;
         }
 
-        public DownloadConfiguration Settings { get; set; }
+        public DownloadConfiguration Settings { get; }
 
+        /// <summary>
+        /// Raised when a pass changed player-wide settings from the service.
+        /// </summary>
         public event EventHandler DownloaderSettingsChangedEvent;
 
+        /// <summary>
+        /// Raised before a pass fetches and after each file it fetched.
+        /// </summary>
         public event EventHandler DownloaderChangedEvent;
 
-        public DownloadDaemonStatus DaemonStatus { get; set; }
+        public DownloadDaemonStatus DaemonStatus { get; private set; }
 
-        public int TotalDownloaded { get; set; }
+        /// <summary>
+        /// The files of all zones that were in place (whole) at the end of the last pass.
+        /// </summary>
+        public int TotalDownloaded { get; private set; }
 
         public virtual void Start()
         {
-            throw new NotImplementedException();
+            _restartRequested = true;
+            _downloadThread = new Thread(DownloadProcess) { Name = "Downloader", IsBackground = true, Priority = ThreadPriority.BelowNormal };
+            _downloadThread.Start();
+            Thread.Sleep(0);
         }
 
         public virtual void Stop()
         {
-            throw new NotImplementedException();
+            if (_downloadThread != null)
+            {
+                _downloadThread.Abort();
+                _downloadThread = null;
+            }
         }
 
         public void Restart()
         {
-            throw new NotImplementedException();
+            _restartRequested = true;
         }
 
         public void RequestRestart(int channelIndex)
         {
-            throw new NotImplementedException();
+            LogMessage("Download pass requested by zone " + channelIndex, LogMode.Verbose, SourceThread.Downloader);
+            _restartRequested = true;
         }
 
         public void LogMessage(string message, LogMode mode, SourceThread thread)
         {
-            throw new NotImplementedException();
+            LogWriter.WriteLine(message, mode, thread);
         }
 
         public void UpdateUi(string message)
         {
-            throw new NotImplementedException();
+            LogWriter.WriteLine(message, LogMode.Verbose, SourceThread.Ui);
         }
 
+        /// <summary>
+        /// No pass starts for the given seconds.
+        /// </summary>
         public void DelayDownloads(int seconds)
         {
-            throw new NotImplementedException();
+            _delayUntil = DateTime.Now.AddSeconds(seconds);
+        }
+
+        private void DownloadProcess()
+        {
+            var nextPass = DateTime.MinValue;
+            while (!DownloadPlayer.ModeShutdownApp)
+            {
+                try
+                {
+                    if (DateTime.Now < _delayUntil)
+                    {
+                        DaemonStatus = DownloadDaemonStatus.Pause;
+                    }
+                    else if (_restartRequested || DateTime.Now >= nextPass)
+                    {
+                        _restartRequested = false;
+                        DownloadPass();
+                        nextPass = DateTime.Now.AddSeconds(PassIntervalSeconds);
+                    }
+
+                    Thread.Sleep(1000);
+                }
+                catch (ThreadAbortException)
+                {
+                    return;
+                }
+                catch (Exception exception)
+                {
+                    DaemonStatus = DownloadDaemonStatus.Waiting;
+                    LogMessage("DownloadProcess " + exception.Message, LogMode.Error, SourceThread.Downloader);
+                    Thread.Sleep(1000);
+                }
+            }
+        }
+
+        private void DownloadPass()
+        {
+            var general = DownloadPlayer.GeneralSettings;
+            var connection = new WebApiClientConnectionSettings { BaseUrl = general.ServiceUrl };
+            var api = new PlayerApi(connection);
+            var macAddress = MacAddress();
+
+            general.LicenceStatus = api.GetLicenceStatus(general.LicenceKey, macAddress);
+            LogMessage("Licence status " + general.LicenceStatus, LogMode.Verbose, SourceThread.Downloader);
+
+            if (ServerSettings.Update(Settings))
+                DownloaderSettingsChangedEvent?.Invoke(this, EventArgs.Empty);
+
+            if (!DownloadHelper.DownloadTimeReady(Settings.AllowedDownloadDays, Settings.AllowedDownloadHours))
+                LogMessage(DistributionProjectStatusErrorMessage.WarningDownloadsStoppedBySettings, LogMode.Information, SourceThread.Downloader);
+
+            DaemonStatus = DownloadDaemonStatus.Downloading;
+            DownloaderChangedEvent?.Invoke(this, EventArgs.Empty);
+
+            var total = 0;
+            for (var i = 1; i < DownloadPlayer.TotalChannels; i++)
+            {
+                total += DownloadZone(i, api, new WebApiClient(connection), macAddress);
+            }
+
+            TotalDownloaded = total;
+            DaemonStatus = DownloadDaemonStatus.Complete;
+        }
+
+        /// <summary>
+        /// Fetches the zone's missing files and reports how it stands to the service. Returns the
+        /// number of its files in place.
+        /// </summary>
+        private int DownloadZone(int channelIndex, PlayerApi api, WebApiClient client, string macAddress)
+        {
+            var general = DownloadPlayer.GeneralSettings;
+            if (DownloadDatabase.Check0KDatabase(general.ApplicationPath, channelIndex))
+                return 0;
+
+            List<TrackInfo> tracks;
+            var database = new SqliteDatabase(channelIndex, DownloadDatabase.DatabasePathFile(general.ApplicationPath, channelIndex));
+            try
+            {
+                tracks = database.LoadDownloads();
+                if (Settings.DynamicDownloads)
+                    tracks.AddRange(database.LoadEventTracks());
+            }
+            finally
+            {
+                database.Dispose();
+            }
+
+            var project = new DistributionProject { ZoneIndex = channelIndex };
+            var failed = 0;
+            var seen = new HashSet<string>();
+            foreach (var track in tracks)
+            {
+                // The file lies in media/<ServerPath>/<FileName>, here and on the service.
+                var relative = string.IsNullOrEmpty(track.ServerPath) ? track.FileName : track.ServerPath.Trim('/', '\\') + "/" + track.FileName;
+                if (!seen.Add(relative))
+                    continue;
+                project.FilesTotal++;
+                var file = Path.Combine(general.MediaPath, relative);
+                if (File.Exists(file) && new FileInfo(file).Length == track.FileSize)
+                {
+                    project.FilesComplete++;
+                    continue;
+                }
+
+                if (!DownloadHelper.DownloadTimeReady(Settings.AllowedDownloadDays, Settings.AllowedDownloadHours))
+                {
+                    project.Message = DistributionProjectStatusErrorMessage.WarningDownloadsStoppedBySettings;
+                    continue;
+                }
+
+                if (DiskUsageMonitor.Status == DiskUsageStatus.Stop)
+                {
+                    project.Message = DistributionProjectStatusErrorMessage.ErrorDiskFull;
+                    continue;
+                }
+
+                UpdateUi("Downloading " + relative);
+                var result = client.DownloadFile("media/" + string.Join("/", Array.ConvertAll(relative.Split('/'), Uri.EscapeDataString)), Path.GetDirectoryName(file), track.FileSize);
+                if (result.Success && !string.IsNullOrEmpty(track.Md5) && !Md5Sum.VerifyMd5(file, track.Md5))
+                {
+                    File.Delete(file);
+                    result.Success = false;
+                    result.Message = "md5 differs";
+                }
+
+                if (!result.Success)
+                {
+                    failed++;
+                    project.Message = relative + ": " + result.Message;
+                    LogWriter.WriteLine(channelIndex, "Download failed " + project.Message, LogMode.Error, SourceThread.Downloader);
+                    continue;
+                }
+
+                project.FilesComplete++;
+                project.FilesDownloaded++;
+                DownloaderChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+
+            project.Status = project.FilesComplete == project.FilesTotal ? DistributionStatus.Completed
+                : failed > 0 ? DistributionStatus.Failed : DistributionStatus.Warning;
+            LogWriter.WriteLine(channelIndex, string.Format("Downloads {0}: {1} of {2} in place, {3} fetched", project.Status, project.FilesComplete, project.FilesTotal, project.FilesDownloaded), LogMode.Information, SourceThread.Downloader);
+            api.SubmitDistributionProjectStatus(general.LicenceKey, macAddress, project, LastDistributionProjectId(channelIndex));
+            return project.FilesComplete;
+        }
+
+        private static long LastDistributionProjectId(int channelIndex)
+        {
+            var channels = DownloadPlayer.Channels;
+            return channels != null && channelIndex < channels.Count && channels[channelIndex] != null ? channels[channelIndex].Settings.LastDistributionProjectId : 0;
+        }
+
+        /// <summary>
+        /// The first network card's MAC address, which the service pairs with the licence key.
+        /// </summary>
+        private static string MacAddress()
+        {
+            foreach (var networkInterface in NetworkInterface.GetAllNetworkInterfaces())
+            {
+                var address = networkInterface.GetPhysicalAddress().ToString();
+                if (networkInterface.NetworkInterfaceType != NetworkInterfaceType.Loopback && address.Length > 0)
+                    return address;
+            }
+
+            return string.Empty;
         }
     }
 }

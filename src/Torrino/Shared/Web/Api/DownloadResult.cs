@@ -1,25 +1,20 @@
-using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Discover;
+using System.Net;
 
 namespace Torrino.Shared.Web.Api
 {
+    /// <summary>
+    /// The outcome of one file download: where the file landed and how many bytes it has.
+    /// </summary>
     public class DownloadResult
     {
+        public bool Success { get; set; }
+
+        public string FileName { get; set; }
+
+        public long Bytes { get; set; }
+
+        public HttpStatusCode StatusCode { get; set; }
+
+        public string Message { get; set; }
     }
 }
