@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Torrino.Shared.Configuration;
 using Torrino.Shared.Device;
 using Torrino.Shared.Downloader;
@@ -21,14 +22,21 @@ namespace Torrino.Shared.Database
 {
     public class DownloadDatabase
     {
+        /// <summary>
+        /// The zone's database: the data folder, then the zone index, then data.db.
+        /// </summary>
         public static string DatabasePathFile(string rootDirectory, int channelIndex)
         {
-            throw new NotImplementedException();
+            return Path.Combine(rootDirectory, "data", channelIndex.ToString(), "data.db");
         }
 
+        /// <summary>
+        /// True when the zone's data.db is missing or empty (0 KB), i.e. its download is not complete.
+        /// </summary>
         public static bool Check0KDatabase(string applicationPath, int channelIndex)
         {
-            throw new NotImplementedException();
+            var file = new FileInfo(DatabasePathFile(applicationPath, channelIndex));
+            return !file.Exists || file.Length == 0;
         }
 
         public ZoneCore Zone { get; set; }

@@ -1,160 +1,361 @@
 using System;
 using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Device;
+using Mono.Data.Sqlite;
 using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Database
 {
+    /// <summary>
+    /// Reads a zone's data.db (tables as in schema.sql). A connection is opened for each query, so
+    /// a data.db replaced by the downloader is read afresh; query errors go to the caller.
+    /// </summary>
     public class SqliteDatabase : IDataSource
     {
+        private const string TrackColumns = "t.track_id, t.file_name, t.server_path, t.media_type, t.artist, t.artist_id, t.title, t.genre, t.bpm, t.duration";
+
+        private readonly int _channelIndex;
+
         public SqliteDatabase(int channelIndex, string dataSource)
         {
+            _channelIndex = channelIndex;
+            DataSource = dataSource;
         }
 
+        /// <summary>Path of the data.db file.</summary>
         public string DataSource { get; set; }
 
         public int PlaylistId(string dateRequired)
         {
-            throw new NotImplementedException();
+            return Convert.ToInt32(Scalar("SELECT playlist_id FROM daily_playlists WHERE date = @p0", dateRequired) ?? 0);
         }
 
         public int ProfileCount(string id)
         {
-            throw new NotImplementedException();
+            return Convert.ToInt32(Scalar("SELECT COUNT(*) FROM profile_tracks WHERE profile_id = @p0", Convert.ToInt32(id)));
         }
 
         public List<string> ProfileRefs(string id)
         {
-            throw new NotImplementedException();
+            return Query("SELECT track_id FROM profile_tracks WHERE profile_id = @p0 ORDER BY position",
+                r => Convert.ToString(r["track_id"]), Convert.ToInt32(id));
         }
 
         public int PlaylistCount(string id)
         {
-            throw new NotImplementedException();
+            return Convert.ToInt32(Scalar("SELECT COUNT(*) FROM daily_playlist_tracks WHERE playlist_id = @p0", Convert.ToInt32(id)));
         }
 
+        /// <summary>
+        /// The profiles of a type that start on the date's day, by start time. Every Events profile is
+        /// listed, with or without a timetable row.
+        /// </summary>
         public List<ProfileItem> LoadTimeTable(ProfileType id, DateTime date)
         {
-            throw new NotImplementedException();
+            return Query("SELECT p.profile_id, p.profile_type, p.name, p.shuffle, p.play_order, p.bpm_order, t.start_time " +
+                         "FROM profiles p LEFT JOIN timetable t ON t.profile_id = p.profile_id AND (t.day IS NULL OR t.day = @p1) " +
+                         "WHERE p.profile_type = @p0 AND (t.profile_id IS NOT NULL OR @p0 = 'Events') ORDER BY t.start_time",
+                r => new ProfileItem
+                {
+                    ProfileId = Convert.ToInt32(r["profile_id"]),
+                    ProfileTypeId = ParseEnum(Convert.ToString(r["profile_type"]), ProfileType.Unknown),
+                    PlaylistName = Convert.ToString(r["name"]),
+                    Shuffle = Convert.ToInt32(r["shuffle"]) != 0,
+                    PlayOrder = Convert.ToString(r["play_order"]),
+                    BpmOrder = Convert.ToInt32(r["bpm_order"]),
+                    StartDate = date.Date,
+                    StartTime = date.Date + (r["start_time"] is string start ? TimeSpan.Parse(start) : TimeSpan.Zero)
+                },
+                id.ToString(), (int)date.DayOfWeek);
         }
 
         public List<TrackInfo> LoadDownloads()
         {
-            throw new NotImplementedException();
+            return Query("SELECT track_id, file_name, server_path, file_size, md5 FROM tracks ORDER BY track_id", ReadTrackInfo);
         }
 
+        /// <summary>The files of the Events profiles.</summary>
         public List<TrackInfo> LoadEventTracks()
         {
-            throw new NotImplementedException();
+            return Query("SELECT DISTINCT t.track_id, t.file_name, t.server_path, t.file_size, t.md5 FROM tracks t " +
+                         "JOIN profile_tracks pt ON pt.track_id = t.track_id JOIN profiles p ON p.profile_id = pt.profile_id " +
+                         "WHERE p.profile_type = 'Events' ORDER BY t.track_id", ReadTrackInfo);
         }
 
         public List<InterruptItem> LoadInterrupts()
         {
-            throw new NotImplementedException();
+            return Query("SELECT key, file_name, command, args FROM interrupts", r =>
+            {
+                var command = Convert.ToString(r["command"]);
+                var commandId = ParseEnum(command, PlayerCommands.None);
+                if (commandId == PlayerCommands.None)
+                {
+                    LogWriter.WriteLine(_channelIndex, "LoadInterrupts() unknown command " + command, LogMode.Warning, SourceThread.Player);
+                }
+
+                return new InterruptItem
+                {
+                    Key = Convert.ToString(r["key"]),
+                    FileName = Convert.ToString(r["file_name"]),
+                    CommandId = commandId,
+                    Arguments = Convert.ToString(r["args"])
+                };
+            });
         }
 
+        /// <summary>A daily playlist: its tracks at their times of day.</summary>
         public List<PlayItem> LoadPlaylist(int playlistId)
         {
-            throw new NotImplementedException();
+            return Query("SELECT " + TrackColumns + ", d.play_time FROM daily_playlist_tracks d JOIN tracks t ON t.track_id = d.track_id " +
+                         "WHERE d.playlist_id = @p0 ORDER BY d.play_time", r =>
+            {
+                var item = ReadPlayItem(r);
+                item.PlayTime24Hrs = Convert.ToString(r["play_time"]);
+                item.PlayTimeInSeconds = (long)TimeSpan.Parse(item.PlayTime24Hrs).TotalSeconds;
+                return item;
+            }, playlistId);
         }
 
         public List<PlayItem> LoadSkins()
         {
-            throw new NotImplementedException();
+            return Query("SELECT " + TrackColumns + " FROM skins s JOIN tracks t ON t.track_id = s.track_id ORDER BY t.track_id", ReadPlayItem);
         }
 
+        /// <summary>
+        /// A profile's tracks in the profile's order; distinct keeps the first of a repeated track.
+        /// </summary>
         public List<PlayItem> LoadPlaylist(int profileId, ProfileType profileTypeId, bool distinct, int playOrderId)
         {
-            throw new NotImplementedException();
+            return Query(ProfileTracksSql(distinct, TrackColumns), ReadPlayItem, profileId);
         }
 
         public List<string> LoadReferencePlaylist(int profileId, ProfileType profileTypeId, bool distinct, int playOrderId)
         {
-            throw new NotImplementedException();
+            return Query(ProfileTracksSql(distinct, "t.track_id"), r => Convert.ToString(r["track_id"]), profileId);
         }
 
+        /// <summary>Adverts played at the next track change, by time of day.</summary>
         public List<PlayItem> LoadAdverts()
         {
-            throw new NotImplementedException();
+            return LoadAdvertRows(false);
         }
 
+        /// <summary>Adverts that interrupt the music at their time of day.</summary>
         public List<PlayItem> LoadTimedAdverts()
         {
-            throw new NotImplementedException();
+            return LoadAdvertRows(true);
         }
 
         public List<PlayItem> LoadVisuals(ProfileType visualType, int profileId)
         {
-            throw new NotImplementedException();
+            return Query("SELECT " + TrackColumns + " FROM profile_tracks pt JOIN tracks t ON t.track_id = pt.track_id " +
+                         "JOIN profiles p ON p.profile_id = pt.profile_id WHERE pt.profile_id = @p0 AND p.profile_type = @p1 ORDER BY pt.position",
+                r =>
+                {
+                    var item = ReadPlayItem(r);
+                    item.IsVisual = true;
+                    return item;
+                }, profileId, visualType.ToString());
         }
 
+        /// <summary>Each advert file once, whatever its times.</summary>
         public List<PlayItem> LoadDistinctAdverts()
         {
-            throw new NotImplementedException();
+            return Query("SELECT " + TrackColumns + " FROM tracks t WHERE t.track_id IN (SELECT track_id FROM adverts) ORDER BY t.track_id", r =>
+            {
+                var item = ReadPlayItem(r);
+                item.IsAdvert = true;
+                return item;
+            });
         }
 
+        /// <summary>Every file of the zone.</summary>
         public List<PlayItem> LoadLibrary()
         {
-            throw new NotImplementedException();
+            return Query("SELECT " + TrackColumns + " FROM tracks t ORDER BY t.artist, t.title", ReadPlayItem);
         }
 
         public List<PlayItem> LoadEra(string era)
         {
-            throw new NotImplementedException();
+            return Query("SELECT " + TrackColumns + " FROM tracks t WHERE t.era = @p0 ORDER BY t.artist, t.title", ReadPlayItem, era);
         }
 
         public List<PlayItem> LoadGenre(string genre)
         {
-            throw new NotImplementedException();
+            return Query("SELECT " + TrackColumns + " FROM tracks t WHERE t.genre = @p0 ORDER BY t.artist, t.title", ReadPlayItem, genre);
         }
 
+        /// <summary>Tracks whose title contains the text.</summary>
         public List<PlayItem> LoadTitle(string title)
         {
-            throw new NotImplementedException();
+            return Query("SELECT " + TrackColumns + " FROM tracks t WHERE t.title LIKE @p0 ORDER BY t.title", ReadPlayItem, "%" + title + "%");
         }
 
+        /// <summary>Tracks whose artist contains the text.</summary>
         public List<PlayItem> LoadArtist(string artist)
         {
-            throw new NotImplementedException();
+            return Query("SELECT " + TrackColumns + " FROM tracks t WHERE t.artist LIKE @p0 ORDER BY t.artist, t.title", ReadPlayItem, "%" + artist + "%");
         }
 
+        /// <summary>
+        /// The track a reference names: its track id or its file name. Null when there is none.
+        /// </summary>
         public PlayItem LoadReference(string reference)
         {
-            throw new NotImplementedException();
+            var items = Query("SELECT " + TrackColumns + " FROM tracks t WHERE CAST(t.track_id AS TEXT) = @p0 OR t.file_name = @p0 LIMIT 1", ReadPlayItem, reference);
+            return items.Count > 0 ? items[0] : null;
         }
 
+        /// <summary>The genres, none selected.</summary>
         public List<QueryRecord> GetStyles()
         {
-            throw new NotImplementedException();
+            return Query("SELECT DISTINCT genre AS name FROM tracks WHERE genre <> '' ORDER BY genre", r => new QueryRecord { Name = Convert.ToString(r["name"]), Selected = false });
         }
 
+        /// <summary>The eras, all selected.</summary>
         public List<QueryRecord> GetEras()
         {
-            throw new NotImplementedException();
+            return Query("SELECT DISTINCT era AS name FROM tracks WHERE era <> '' ORDER BY era", r => new QueryRecord { Name = Convert.ToString(r["name"]), Selected = true });
         }
 
+        /// <summary>The BPMs, all selected.</summary>
         public List<QueryRecord> GetBpms()
         {
-            throw new NotImplementedException();
+            return Query("SELECT DISTINCT bpm AS name FROM tracks WHERE bpm > 0 ORDER BY bpm", r => new QueryRecord { Name = Convert.ToString(r["name"]), Selected = true });
         }
 
+        /// <summary>
+        /// Nothing is held open between queries, so there is nothing to release.
+        /// </summary>
         public void Dispose()
         {
-            throw new NotImplementedException();
+        }
+
+        private List<PlayItem> LoadAdvertRows(bool timed)
+        {
+            return Query("SELECT " + TrackColumns + ", a.play_time, a.timed, a.monday, a.tuesday, a.wednesday, a.thursday, a.friday, a.saturday, a.sunday " +
+                         "FROM adverts a JOIN tracks t ON t.track_id = a.track_id WHERE a.timed = @p0 ORDER BY a.play_time", r =>
+            {
+                var item = ReadPlayItem(r);
+                item.IsAdvert = true;
+                item.Timed = Convert.ToInt32(r["timed"]) != 0;
+                item.PlayTime24Hrs = Convert.ToString(r["play_time"]);
+                item.PlayTimeInSeconds = (long)TimeSpan.Parse(item.PlayTime24Hrs).TotalSeconds;
+                item.ValidMonday = Convert.ToInt32(r["monday"]) != 0;
+                item.ValidTuesday = Convert.ToInt32(r["tuesday"]) != 0;
+                item.ValidWednesday = Convert.ToInt32(r["wednesday"]) != 0;
+                item.ValidThursday = Convert.ToInt32(r["thursday"]) != 0;
+                item.ValidFriday = Convert.ToInt32(r["friday"]) != 0;
+                item.ValidSaturday = Convert.ToInt32(r["saturday"]) != 0;
+                item.ValidSunday = Convert.ToInt32(r["sunday"]) != 0;
+                return item;
+            }, timed ? 1 : 0);
+        }
+
+        private static string ProfileTracksSql(bool distinct, string columns)
+        {
+            if (distinct)
+            {
+                return "SELECT " + columns + ", MIN(pt.position) AS first_position FROM profile_tracks pt JOIN tracks t ON t.track_id = pt.track_id " +
+                       "WHERE pt.profile_id = @p0 GROUP BY t.track_id ORDER BY first_position";
+            }
+
+            return "SELECT " + columns + " FROM profile_tracks pt JOIN tracks t ON t.track_id = pt.track_id WHERE pt.profile_id = @p0 ORDER BY pt.position";
+        }
+
+        /// <summary>
+        /// A track row as a play item the player can play from the media folder.
+        /// </summary>
+        private static PlayItem ReadPlayItem(SqliteDataReader r)
+        {
+            var mediaType = ParseEnum(Convert.ToString(r["media_type"]), PlayItemType.Music);
+            var duration = Convert.ToInt32(r["duration"]);
+
+            return new PlayItem
+            {
+                TrackId = Convert.ToString(r["track_id"]),
+                FileName = Convert.ToString(r["file_name"]),
+                ServerPath = Convert.ToString(r["server_path"]),
+                Artist = Convert.ToString(r["artist"]),
+                ArtistId = Convert.ToInt32(r["artist_id"]),
+                Title = Convert.ToString(r["title"]),
+                Genre1 = Convert.ToString(r["genre"]),
+                Bpm = Convert.ToInt32(r["bpm"]),
+                DurationInSeconds = duration,
+                DurationInMs = duration * 1000,
+                Duration = TimeSpan.FromSeconds(duration).ToString(@"hh\:mm\:ss"),
+                MediaType = mediaType,
+                BaseMediaType = (int)mediaType,
+                IsAdvert = mediaType == PlayItemType.Advert,
+                HasAudio = mediaType == PlayItemType.Music || mediaType == PlayItemType.Advert || mediaType == PlayItemType.Audio || mediaType == PlayItemType.Video,
+                HasVideo = mediaType == PlayItemType.Video,
+                IsParent = true,
+                Enabled = true,
+                FileExits = true
+            };
+        }
+
+        private static TrackInfo ReadTrackInfo(SqliteDataReader r)
+        {
+            return new TrackInfo
+            {
+                TrackId = Convert.ToString(r["track_id"]),
+                FileName = Convert.ToString(r["file_name"]),
+                ServerPath = Convert.ToString(r["server_path"]),
+                FileSize = Convert.ToInt64(r["file_size"]),
+                Md5 = Convert.ToString(r["md5"])
+            };
+        }
+
+        private static T ParseEnum<T>(string value, T defaultValue) where T : struct
+        {
+            return Enum.TryParse(value, true, out T result) ? result : defaultValue;
+        }
+
+        private SqliteConnection Open()
+        {
+            // FailIfMissing: a missing data.db is an error, not a new empty file.
+            var connection = new SqliteConnection("Data Source=" + DataSource + ";Version=3;FailIfMissing=True;");
+            connection.Open();
+            return connection;
+        }
+
+        private static SqliteCommand Command(SqliteConnection connection, string sql, object[] values)
+        {
+            var command = new SqliteCommand(sql, connection);
+            for (var i = 0; i < values.Length; i++)
+            {
+                command.Parameters.AddWithValue("@p" + i, values[i]);
+            }
+
+            return command;
+        }
+
+        private List<T> Query<T>(string sql, Func<SqliteDataReader, T> read, params object[] values)
+        {
+            var results = new List<T>();
+            using (var connection = Open())
+            using (var command = Command(connection, sql, values))
+            using (var reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    results.Add(read(reader));
+                }
+            }
+
+            return results;
+        }
+
+        private object Scalar(string sql, params object[] values)
+        {
+            using (var connection = Open())
+            using (var command = Command(connection, sql, values))
+            {
+                var result = command.ExecuteScalar();
+                return result == DBNull.Value ? null : result;
+            }
         }
     }
 }

@@ -1,25 +1,21 @@
-using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
-
 namespace Torrino.Shared.Downloader
 {
+    /// <summary>
+    /// A media file a zone's database lists: where it goes in the media folder and how to check it.
+    /// </summary>
     public class TrackInfo
     {
+        public string TrackId { get; set; }
+
+        public string FileName { get; set; }
+
+        /// <summary>Sub-folder of the media folder the file lies in ("" for the media folder itself).</summary>
+        public string ServerPath { get; set; }
+
+        /// <summary>Expected size in bytes.</summary>
+        public long FileSize { get; set; }
+
+        /// <summary>Expected md5 of the file, lower-case hex.</summary>
+        public string Md5 { get; set; }
     }
 }

@@ -1,36 +1,40 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player.App;
 using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Player
 {
+    /// <summary>
+    /// A command the zone runs when a touch or key (Key) comes in or a file (FileName) plays.
+    /// </summary>
     public class InterruptItem
     {
+        public string Key { get; set; }
+
+        public string FileName { get; set; }
+
         public PlayerCommands CommandId { get; set; }
+
+        /// <summary>The command's arguments as stored, separated by '|'.</summary>
+        public string Arguments { get; set; }
 
         public object[] Args()
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(Arguments))
+            {
+                return new object[0];
+            }
+
+            return Arguments.Split(new[] { '|' }, StringSplitOptions.None);
         }
 
         public ChannelCommand Command()
         {
-            throw new NotImplementedException();
+            return new ChannelCommand(CommandId, Args());
+        }
+
+        public override string ToString()
+        {
+            return CommandId + " " + Arguments;
         }
     }
 }

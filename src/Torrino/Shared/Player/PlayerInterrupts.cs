@@ -1,33 +1,24 @@
 using System;
 using System.Collections.Generic;
-using Torrino.Shared.Configuration;
 using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Player
 {
+    /// <summary>
+    /// The zone's interrupts, from its database.
+    /// </summary>
     public class PlayerInterrupts
     {
+        private List<InterruptItem> _items = new List<InterruptItem>();
+
         public PlayerInterrupts(int channelIndex, string rootDirectory)
         {
         }
 
-        public int Count { get; set; }
+        public int Count => _items.Count;
 
-        public bool ReadInterrupt { get; set; }
+        /// <summary>True while interrupt content is playing, so the zone reports it as now playing.</summary>
+        public bool ReadInterrupt => InterruptPlaying && PlayingInterrupt != null;
 
         public bool InterruptPlaying { get; set; }
 
@@ -35,17 +26,30 @@ namespace Torrino.Shared.Player
 
         public void Load(IDataSource database)
         {
-            throw new NotImplementedException();
+            _items = database.LoadInterrupts();
         }
 
+        /// <summary>The interrupt run when the file plays, or null.</summary>
         public InterruptItem FindAsset(string fileName)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(fileName))
+            {
+                return null;
+            }
+
+            return _items.Find(i => string.Equals(i.FileName, fileName, StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>The interrupt for a touch, key or file name, or null.</summary>
         public InterruptItem Find(string key)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(key))
+            {
+                return null;
+            }
+
+            return _items.Find(i => string.Equals(i.Key, key, StringComparison.OrdinalIgnoreCase))
+                   ?? FindAsset(key);
         }
     }
 }

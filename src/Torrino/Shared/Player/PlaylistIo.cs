@@ -1,98 +1,220 @@
 using System;
 using System.Collections.Generic;
-using Torrino.Shared.Configuration;
+using System.IO;
+using System.Linq;
 using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
 using Torrino.Shared.Logging;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Player
 {
+    /// <summary>
+    /// A zone's own lists, kept as text files of one track reference (file name or track id) a line
+    /// in data/zone under the application folder: the exception lists (exceptions.txt = disabled,
+    /// favorites.txt, skipped.txt) and the user playlists (playlists/name.txt). Event playlists come
+    /// from the database.
+    /// </summary>
     public class PlaylistIo
     {
+        private const string UserPlaylistFolder = "playlists";
+        private const string ListExtension = ".txt";
+
+        private readonly int _channelIndex;
+        private readonly string _rootDirectory;
+
         public PlaylistIo(int channelIndex, string rootDirectory)
         {
+            _channelIndex = channelIndex;
+            _rootDirectory = rootDirectory;
+
+            UserPlaylists = new List<ProfileItem>();
+            PlayerEvents = new Profile(channelIndex, rootDirectory);
+            PlayerFavorites = new List<PlayItem>();
+            PlayerDisabled = new List<PlayItem>();
+            PlayerSkipped = new List<PlayItem>();
         }
 
-        public List<ProfileItem> UserPlaylists { get; set; }
+        /// <summary>The user playlists; a deleted one stays, marked Deleted, until the next synchronisation.</summary>
+        public List<ProfileItem> UserPlaylists { get; private set; }
 
-        public Profile PlayerEvents { get; set; }
+        public Profile PlayerEvents { get; private set; }
 
-        public List<PlayItem> PlayerFavorites { get; set; }
+        public List<PlayItem> PlayerFavorites { get; private set; }
 
-        public List<PlayItem> PlayerDisabled { get; set; }
+        public List<PlayItem> PlayerDisabled { get; private set; }
 
-        public List<PlayItem> PlayerSkipped { get; set; }
+        public List<PlayItem> PlayerSkipped { get; private set; }
 
+        /// <summary>The references of an exception list; empty when there is none.</summary>
         public string[] ReadChannelExceptions(int channelIndex, MusicExceptionType type)
         {
-            throw new NotImplementedException();
+            return ReadList(ExceptionFile(channelIndex, type));
         }
 
         public void AppendChannelExceptions(int channelIndex, string fileName, MusicExceptionType type)
         {
-            throw new NotImplementedException();
+            var file = ExceptionFile(channelIndex, type);
+            if (ReadList(file).Contains(fileName))
+            {
+                return;
+            }
+
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.AppendAllLines(file, new[] { fileName });
         }
 
         public void RemoveChannelExceptions(int channelIndex, string fileName, MusicExceptionType type)
         {
-            throw new NotImplementedException();
+            var file = ExceptionFile(channelIndex, type);
+            var lines = ReadList(file);
+            if (lines.Contains(fileName))
+            {
+                File.WriteAllLines(file, lines.Where(l => l != fileName));
+            }
         }
 
+        /// <summary>Loads the favourite, disabled and skipped tracks from their lists.</summary>
         public void LoadExceptionList(int channelIndex, IDataSource database)
         {
-            throw new NotImplementedException();
+            var playlist = new Playlist(_rootDirectory);
+            PlayerFavorites = playlist.LoadPlaylistFromReferenceFile(channelIndex, ExceptionFile(channelIndex, MusicExceptionType.Favorites), database, MusicExceptionType.Favorites);
+            PlayerDisabled = playlist.LoadPlaylistFromReferenceFile(channelIndex, ExceptionFile(channelIndex, MusicExceptionType.Exceptions), database, MusicExceptionType.Exceptions);
+            PlayerSkipped = playlist.LoadPlaylistFromReferenceFile(channelIndex, ExceptionFile(channelIndex, MusicExceptionType.Skipped), database, MusicExceptionType.Skipped);
         }
 
+        /// <summary>Loads the event playlists, the user playlists and the exception lists.</summary>
         public void LoadPlaylists(IDataSource database)
         {
-            throw new NotImplementedException();
+            PlayerEvents.Load(_channelIndex, database, ProfileType.Events, DateTime.Now);
+            LoadUserPlaylists();
+            LoadExceptionList(_channelIndex, database);
+
+            LogWriter.WriteLine(_channelIndex, "LoadPlaylists() user " + UserPlaylists.Count + " events " + PlayerEvents.Items.Count, LogMode.Debug, SourceThread.Player);
         }
 
+        /// <summary>True when the item is on the disabled (exceptions) list.</summary>
         public bool IsDisabled(int channelIndex, PlayItem item)
         {
-            throw new NotImplementedException();
+            var disabled = ReadChannelExceptions(channelIndex, MusicExceptionType.Exceptions);
+            return disabled.Contains(item.FileName) || disabled.Contains(item.TrackId);
         }
 
+        /// <summary>The user playlist of that name, or null.</summary>
         public ProfileItem SelectUserPlaylistByName(string name)
         {
-            throw new NotImplementedException();
+            return UserPlaylists.Find(p => !p.Deleted && string.Equals(p.PlaylistName, name, StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>The user playlists with their tracks, deleted ones included, for the central service.</summary>
         public List<ZonePlaylist> GetPlaylistsForSync(int channelIndex)
         {
-            throw new NotImplementedException();
+            return UserPlaylists.Select(p => new ZonePlaylist
+            {
+                Name = p.PlaylistName,
+                Deleted = p.Deleted,
+                Tracks = p.Deleted ? new List<string>() : ReadList(p.PlaylistFileName).ToList()
+            }).ToList();
         }
 
+        /// <summary>Writes (or deletes) the playlists the central service sends, then reloads.</summary>
         public void SynchronisePlaylists(int channelIndex, IDataSource database, List<ZonePlaylist> playlists)
         {
-            throw new NotImplementedException();
+            foreach (var playlist in playlists)
+            {
+                var file = UserPlaylistFile(playlist.Name);
+                if (playlist.Deleted)
+                {
+                    File.Delete(file);
+                }
+                else
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(file));
+                    File.WriteAllLines(file, playlist.Tracks ?? new List<string>());
+                }
+            }
+
+            UserPlaylists.RemoveAll(p => p.Deleted);
+            LoadPlaylists(database);
         }
 
+        /// <summary>Deletes the playlist's file; the playlist stays listed as Deleted for the next synchronisation.</summary>
         public void RemoveUserPlaylist(string name)
         {
-            throw new NotImplementedException();
+            var playlist = SelectUserPlaylistByName(name);
+            if (playlist == null)
+            {
+                return;
+            }
+
+            File.Delete(playlist.PlaylistFileName);
+            playlist.Deleted = true;
         }
 
+        /// <summary>Adds the tracks not already in the playlist, making the playlist when it is new.</summary>
         public void SavePlaylist(string name, string[] tracks)
         {
-            throw new NotImplementedException();
+            var file = UserPlaylistFile(name);
+            var existing = ReadList(file);
+
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.AppendAllLines(file, tracks.Where(t => !string.IsNullOrEmpty(t) && !existing.Contains(t)).Distinct());
+            LoadUserPlaylists();
         }
 
+        /// <summary>Saves the tracks (a preview) as the playlist, replacing what it held.</summary>
         public void SavePlaylist(string name, List<PlayItem> tracks, List<QueryRecord> styles, List<QueryRecord> eras, List<QueryRecord> bpms)
         {
-            throw new NotImplementedException();
+            var file = UserPlaylistFile(name);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllLines(file, (tracks ?? new List<PlayItem>()).Select(t => t.FileName));
+            LoadUserPlaylists();
+        }
+
+        private void LoadUserPlaylists()
+        {
+            var deleted = UserPlaylists.Where(p => p.Deleted && !File.Exists(p.PlaylistFileName)).ToList();
+            var folder = Path.GetDirectoryName(UserPlaylistFile("x"));
+
+            var playlists = new List<ProfileItem>();
+            if (Directory.Exists(folder))
+            {
+                foreach (var file in Directory.GetFiles(folder, "*" + ListExtension).OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
+                {
+                    playlists.Add(new ProfileItem
+                    {
+                        ProfileTypeId = ProfileType.User,
+                        PlaylistName = Path.GetFileNameWithoutExtension(file),
+                        PlaylistFileName = file
+                    });
+                }
+            }
+
+            playlists.AddRange(deleted.Where(d => playlists.All(p => !string.Equals(p.PlaylistName, d.PlaylistName, StringComparison.OrdinalIgnoreCase))));
+            UserPlaylists = playlists;
+        }
+
+        private string ZoneFolder(int channelIndex)
+        {
+            return Path.Combine(_rootDirectory, "data", channelIndex.ToString());
+        }
+
+        private string ExceptionFile(int channelIndex, MusicExceptionType type)
+        {
+            return Path.Combine(ZoneFolder(channelIndex), type.ToString().ToLowerInvariant() + ListExtension);
+        }
+
+        private string UserPlaylistFile(string name)
+        {
+            return Path.Combine(ZoneFolder(_channelIndex), UserPlaylistFolder, name + ListExtension);
+        }
+
+        private static string[] ReadList(string file)
+        {
+            if (!File.Exists(file))
+            {
+                return new string[0];
+            }
+
+            return File.ReadAllLines(file).Where(l => !string.IsNullOrEmpty(l)).ToArray();
         }
     }
 }

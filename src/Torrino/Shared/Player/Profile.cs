@@ -1,54 +1,118 @@
 using System;
 using System.Collections.Generic;
-using Torrino.Shared.Configuration;
+using System.Linq;
 using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
 using Torrino.Shared.Logging;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
 
 namespace Torrino.Shared.Player
 {
+    /// <summary>
+    /// A day's timetable of one profile type: its slots by start time. A slot runs until the next
+    /// one starts; before the first slot of the day the day's last slot is still running.
+    /// </summary>
     public class Profile
     {
+        private readonly int _channelIndex;
+
         public Profile(int channelIndex, string applicationPath)
         {
+            _channelIndex = channelIndex;
+            Items = new List<ProfileItem>();
         }
 
         public List<ProfileItem> Items { get; set; }
 
         public void Load(int channelIndex, IDataSource database, ProfileType profileType, DateTime date)
         {
-            throw new NotImplementedException();
+            try
+            {
+                Items = database.LoadTimeTable(profileType, date);
+                SortByStartTime();
+            }
+            catch (Exception ex)
+            {
+                LogWriter.WriteLine(channelIndex, "Profile Load() " + ex.Message, LogMode.Error, SourceThread.Player);
+            }
         }
 
-        public ProfileItem CurrentProfile(bool flag)
+        /// <summary>
+        /// The slot playing now, or with next set the slot after it. An empty item (ProfileId 0)
+        /// when the timetable is empty.
+        /// </summary>
+        public ProfileItem CurrentProfile(bool next)
         {
-            throw new NotImplementedException();
+            var index = CurrentIndex(DateTime.Now.TimeOfDay);
+            if (index < 0)
+            {
+                return new ProfileItem();
+            }
+
+            if (next)
+            {
+                index = (index + 1) % Items.Count;
+            }
+
+            return Items[index];
         }
 
-        public int PlaylistDuration(int profileId, bool flag)
+        /// <summary>
+        /// Seconds the profile's slot lasts: from its start (or with fromNow, from now) until the next
+        /// slot starts or midnight. 0 when the profile has no slot in this timetable.
+        /// </summary>
+        public int PlaylistDuration(int profileId, bool fromNow)
         {
-            throw new NotImplementedException();
+            var now = DateTime.Now.TimeOfDay;
+            var current = CurrentIndex(now);
+
+            // The running slot when it is this profile's, else the profile's first slot.
+            var index = current >= 0 && Items[current].ProfileId == profileId ? current : Items.FindIndex(i => i.ProfileId == profileId);
+            if (index < 0)
+            {
+                return 0;
+            }
+
+            var end = index + 1 < Items.Count ? Items[index + 1].StartTime.TimeOfDay : TimeSpan.FromDays(1);
+            var start = fromNow ? now : Items[index].StartTime.TimeOfDay;
+
+            return Math.Max(0, (int)(end - start).TotalSeconds);
         }
 
+        /// <summary>The first slot of that playlist name, or null.</summary>
         public ProfileItem SelectProfileByName(string name)
         {
-            throw new NotImplementedException();
+            return Items.Find(i => string.Equals(i.PlaylistName, name, StringComparison.OrdinalIgnoreCase));
         }
 
         public void Add(ProfileItem item)
         {
-            throw new NotImplementedException();
+            Items.Add(item);
+            SortByStartTime();
+        }
+
+        private void SortByStartTime()
+        {
+            // OrderBy is stable, so slots at the same time keep their order.
+            Items = Items.OrderBy(i => i.StartTime.TimeOfDay).ToList();
+        }
+
+        /// <summary>Index of the last slot started at or before the time of day; the last slot before the first start.</summary>
+        private int CurrentIndex(TimeSpan timeOfDay)
+        {
+            if (Items == null || Items.Count == 0)
+            {
+                return -1;
+            }
+
+            var index = Items.Count - 1;
+            for (var i = 0; i < Items.Count; i++)
+            {
+                if (Items[i].StartTime.TimeOfDay <= timeOfDay)
+                {
+                    index = i;
+                }
+            }
+
+            return index;
         }
     }
 }

@@ -1,25 +1,18 @@
-using System;
 using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Player
 {
+    /// <summary>
+    /// A user playlist as exchanged with the central service.
+    /// </summary>
     public class ZonePlaylist
     {
+        public string Name { get; set; }
+
+        /// <summary>Track references (file names or track ids), one per track.</summary>
+        public List<string> Tracks { get; set; } = new List<string>();
+
+        /// <summary>Deleted on the player; the service is to delete it too.</summary>
+        public bool Deleted { get; set; }
     }
 }
