@@ -39,7 +39,7 @@ namespace Torrino.Shared.Player
         /// <summary>
         /// Today's daily playlist when there is one; otherwise the profile's tracks, ordered by BPM
         /// (playOrder "Bpm"), by featured artist, shuffled against collisions or as listed, with
-        /// tracks that collide with the recent play history moved to the end (shuffled lists only),
+        /// a shuffled list starting at a track that does not collide with the recent play history,
         /// then cut to what fits in playlistDuration seconds (0: no limit).
         /// </summary>
         public List<PlayItem> Generate(int channelIndex, IDataSource database, int profileId, bool shuffle, ProfileType profileTypeId, bool distinct, int artistCollisionDepth, int trackCollisionDepth, bool evenChristmas, string playOrder, int bpmDirection, PlayHistory playback, bool featuredArtist, int featuredArtistMax, int insertRatioAudio, string mediaPath, int playlistDuration, bool encryption)
@@ -145,7 +145,8 @@ namespace Torrino.Shared.Player
         }
 
         /// <summary>
-        /// Tracks that would collide with the end of the play history go to the end of the list.
+        /// Starts the list at its first track that does not collide with the end of the play
+        /// history; the tracks before it go to the end, in their order.
         /// </summary>
         private static List<PlayItem> AfterHistory(int channelIndex, List<PlayItem> items, PlayHistory playback, int artistCollisionDepth, int trackCollisionDepth)
         {
@@ -154,22 +155,13 @@ namespace Torrino.Shared.Player
                 return items;
             }
 
-            var clear = new List<PlayItem>();
-            var colliding = new List<PlayItem>();
-            foreach (var item in items)
+            var start = items.FindIndex(item => Playlist.CheckCollision(channelIndex, playback.Items, item, artistCollisionDepth, trackCollisionDepth));
+            if (start <= 0)
             {
-                if (Playlist.CheckCollision(channelIndex, playback.Items, item, artistCollisionDepth, trackCollisionDepth))
-                {
-                    clear.Add(item);
-                }
-                else
-                {
-                    colliding.Add(item);
-                }
+                return items;
             }
 
-            clear.AddRange(colliding);
-            return clear;
+            return items.Skip(start).Concat(items.Take(start)).ToList();
         }
 
         /// <summary>The first tracks that fit in the seconds given (at least one); all when 0.</summary>
