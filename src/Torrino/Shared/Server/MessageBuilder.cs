@@ -1,31 +1,18 @@
-using System;
 using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
 using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Server
 {
+    /// <summary>
+    /// Collects the check-in status entries; the kind of each entry is the PlayerMessages name.
+    /// </summary>
     public class MessageBuilder
     {
-        public List<PlayerMessage> Messages { get; set; }
+        public List<PlayerMessage> Messages { get; } = new List<PlayerMessage>();
 
         public void Add(int channelIndex, PlayerMessages type, string value)
         {
-            throw new NotImplementedException();
+            Messages.Add(new PlayerMessage { ChannelIndex = channelIndex, MessageType = type.ToString(), Value = value });
         }
     }
 }
