@@ -52,7 +52,11 @@ namespace DownloadPlayerTests
                 LicenceKey = "TESTKEY",
                 ApplicationPath = _folder
             };
-            _zone = new SharedPlayerChannel(new PlayerSettings { Index = 1, ZoneName = "Shop floor", MasterVolume = 80 });
+            _zone = new SharedPlayerChannel(new PlayerSettings
+            {
+                Index = 1, ZoneName = "Shop floor", MasterVolume = 80,
+                AudioRenderer = "Bass", BassDeviceId = 2, BassChannelId = 1, CrossFade = new CrossFade { Duration = 3 }
+            });
             DownloadPlayer.Channels = new List<SharedPlayerChannel> { null, _zone };
         }
 
@@ -76,7 +80,8 @@ namespace DownloadPlayerTests
             var checkIn = File.ReadAllText(Path.Combine(_service.Folder, "checkin.log"));
             Assert.Contains("TESTKEY", checkIn);
             Assert.Contains("\"MessageType\":\"PlatformVersion\"", checkIn);
-            Assert.Contains("\"ChannelIndex\":1,\"MessageType\":\"AudioConnection\"", checkIn);
+            // The format NativeServer's comment gives: renderer "Bass", device 2, channel 1 and crossfade 3.
+            Assert.Contains("\"ChannelIndex\":1,\"MessageType\":\"AudioConnection\",\"Value\":\"Bass (2)|1|3\"", checkIn);
         }
 
         [Fact]
