@@ -1,28 +1,50 @@
-using System;
-using System.Collections.Generic;
 using System.Drawing;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace DownloadPlayerWindows
 {
+    /// <summary>
+    /// The zone's display. A renderer is not rebuilt: this stand-in writes each visual item,
+    /// scene, OSD and ticker text it is given to the log.
+    /// </summary>
     public class PlayControl
     {
+        private readonly int _channelIndex;
+
+        public PlayControl(int channelIndex)
+        {
+            _channelIndex = channelIndex;
+        }
+
+        /// <summary>
+        /// No window is opened, so the size stays empty.
+        /// </summary>
         public Size VideoWindowSize { get; set; }
+
+        public void Show(PlayItem item, string layer)
+        {
+            string text;
+            switch (item.MediaType)
+            {
+                case PlayItemType.Rss:
+                    text = "Ticker " + item.ExtraData;
+                    break;
+                case PlayItemType.Osd:
+                case PlayItemType.TrackInfo:
+                    text = item.MediaType + (item.IsVisible ? " " + item.Artist + " - " + item.Title : " hidden");
+                    break;
+                default:
+                    text = item.MediaType + " " + item.FileName + " " + item.ExtraData;
+                    break;
+            }
+
+            LogWriter.WriteLine(_channelIndex, "Display " + layer + " " + text.TrimEnd(), LogMode.Information, SourceThread.Video);
+        }
+
+        public void ToggleVideoWindow()
+        {
+            LogWriter.WriteLine(_channelIndex, "Display video window toggled", LogMode.Information, SourceThread.Video);
+        }
     }
 }

@@ -1,29 +1,28 @@
 using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
+using System.IO;
 using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Logging
 {
     public class PlayLog
     {
+        public const string FileName = "PlayLog.log";
+
+        private static readonly object FileLock = new object();
+
+        /// <summary>
+        /// Appends one tab-separated line to PlayLog.log in the application folder: date, zone id,
+        /// playlist source, track id, seconds of the day, source triggers and file name.
+        /// </summary>
         public static void ToFile(string applicationPath, int zoneId, PlaylistSource playlistSource, string trackId, string secondsOfDay, string playlistSourceTriggers, string fileName)
         {
-            throw new NotImplementedException();
+            var line = string.Join("\t", DateTime.Now.ToString("yyyy-MM-dd"), zoneId.ToString(), playlistSource.ToString(),
+                trackId, secondsOfDay, playlistSourceTriggers, fileName);
+
+            lock (FileLock)
+            {
+                File.AppendAllText(Path.Combine(applicationPath, FileName), line + Environment.NewLine);
+            }
         }
     }
 }

@@ -1,28 +1,24 @@
-using System;
-using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
 using Un4seen.Bass;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Video
 {
     public class BassHelper
     {
+        /// <summary>
+        /// Maps a zone's BASS channel id to the speakers its stream is sent to: 1 the front left
+        /// speaker, 2 the front right one; any other id plays in stereo on both.
+        /// </summary>
         public BASSFlag GetBassFlagFromBalance(int bassChannelId)
         {
-            throw new NotImplementedException();
+            switch (bassChannelId)
+            {
+                case 1:
+                    return BASSFlag.BASS_SPEAKER_FRONTLEFT;
+                case 2:
+                    return BASSFlag.BASS_SPEAKER_FRONTRIGHT;
+                default:
+                    return BASSFlag.BASS_DEFAULT;
+            }
         }
     }
 }

@@ -1,23 +1,40 @@
 using System;
-using System.Collections.Generic;
+using System.Drawing;
+using DirectShowLib;
 using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Video
 {
+    /// <summary>
+    /// One media player for one item, as the zone's NativePlayer drives it.
+    /// </summary>
     public interface IVideoMediaPlayer
     {
+        long Position { get; }
+
+        long Duration { get; }
+
+        int Init(PlayerOutputMode mode, MediaType mType, IntPtr displayFormHandle, Size displayFormSize,
+            ChannelConfiguration channelSettings, PlayItem mediaItem, DsDevice[] dsSoundCardDevices);
+
+        int Play(PlayerOutputMode playbackMode, MediaType mediaFileType, IntPtr displayHandle, Size displaySize,
+            ChannelConfiguration channelSettings, PlayItem mediaItem, DsDevice[] dsSoundCardDevices);
+
+        bool IsPlayerFinished(int channelIndex, QueryPlaybackMethod queryMethod, ref PlayItem media);
+
+        int Pause();
+
+        int Play(int channelIndex);
+
+        void Seek(int channelIndex, float positionPercent);
+
+        int SetVolume(int percentage);
+
+        void Fade(CrossfadeType requestFade, CrossfadeDirection crossfadeDirection);
+
+        int Stop(int channelIndex);
+
+        void Dispose();
     }
 }

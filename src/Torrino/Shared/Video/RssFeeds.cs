@@ -1,30 +1,66 @@
 using System;
 using System.Collections.Generic;
 using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
 using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Video
 {
+    /// <summary>
+    /// The zone's live ticker messages, fetched once from the central service when the zone's
+    /// visuals are loaded.
+    /// </summary>
     public class RssFeeds
     {
+        private int _next;
+
         public RssFeeds(int channelIndex, int zoneId, DownloadConfiguration downloaderSettings, string licenceKey)
         {
+            Feeds = new List<string>();
+
+            try
+            {
+                var api = new PlayerApi(new WebApiClientConnectionSettings
+                {
+                    BaseUrl = DownloadPlayer.GeneralSettings.ServiceUrl,
+                    TimeoutInMilliseconds = 10000
+                });
+
+                var tickers = api.GetLiveTickers(licenceKey, zoneId, DateTime.Now);
+                if (tickers != null)
+                {
+                    foreach (var ticker in tickers)
+                    {
+                        if (!string.IsNullOrEmpty(ticker?.Message))
+                            Feeds.Add(ticker.Message);
+                    }
+                }
+
+                LogWriter.WriteLine(channelIndex, "RssFeeds loaded " + Feeds.Count, LogMode.Information, SourceThread.Player);
+            }
+            catch (Exception exception)
+            {
+                LogWriter.WriteLine(channelIndex, "RssFeeds " + exception.Message, LogMode.Error, SourceThread.Player);
+            }
         }
 
-        public List<string> Feeds { get; set; }
+        public List<string> Feeds { get; }
 
-        public string Next { get; set; }
+        /// <summary>
+        /// The next ticker message, going round the feeds; null when there are none.
+        /// </summary>
+        public string Next
+        {
+            get
+            {
+                if (Feeds.Count == 0)
+                    return null;
+
+                var message = Feeds[_next % Feeds.Count];
+                _next = (_next + 1) % Feeds.Count;
+                return message;
+            }
+        }
     }
 }

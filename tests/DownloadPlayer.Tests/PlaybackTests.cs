@@ -1,0 +1,252 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using DownloadPlayerWindows;
+using Mono.Data.Sqlite;
+using Torrino.Shared.Configuration;
+using Torrino.Shared.Device;
+using Torrino.Shared.Encryption;
+using Torrino.Shared.Player;
+using Torrino.Shared.Player.App;
+using Xunit;
+using SecurityFile = Torrino.Shared.Common.Security.File;
+
+namespace DownloadPlayerTests
+{
+    [Collection("Player")]
+    public class PlaybackTests : IDisposable
+    {
+        private readonly string _root;
+        private readonly string _media;
+
+        public PlaybackTests()
+        {
+            _root = Path.Combine(Path.GetTempPath(), "playback-" + Guid.NewGuid().ToString("N"));
+            _media = Path.Combine(_root, "media");
+            Directory.CreateDirectory(_media);
+            DownloadPlayer.GeneralSettings = new GeneralSettings { ApplicationPath = _root, MediaPath = _media, LicenceKey = "TEST-KEY" };
+            DownloadPlayer.DownloaderSettings = new DownloadConfiguration();
+            DownloadPlayer.ModeShutdownApp = false;
+        }
+
+        public void Dispose()
+        {
+            DownloadPlayer.ModeShutdownApp = true;
+            try { Directory.Delete(_root, true); } catch (IOException) { }
+        }
+
+        /// <summary>
+        /// A PCM WAV file of silence: 8 kHz, mono, 8 bit, so 8000 bytes a second.
+        /// </summary>
+        private static void WriteWav(string path, int seconds)
+        {
+            const int rate = 8000;
+            var data = rate * seconds;
+            using (var w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + data); w.Write(Encoding.ASCII.GetBytes("WAVE"));
+                w.Write(Encoding.ASCII.GetBytes("fmt ")); w.Write(16); w.Write((short) 1); w.Write((short) 1);
+                w.Write(rate); w.Write(rate); w.Write((short) 1); w.Write((short) 8);
+                w.Write(Encoding.ASCII.GetBytes("data")); w.Write(data); w.Write(Enumerable.Repeat((byte) 128, data).ToArray());
+            }
+        }
+
+        private NativePlayer Zone(int crossFade)
+        {
+            return new NativePlayer(new PlayerSettings
+            {
+                Index = 1, ZoneId = 1, ZoneName = "Zone 1", CrossFade = new CrossFade { Duration = crossFade },
+                MasterVolume = 100, CheckForUpdatesInSeconds = 100000
+            });
+        }
+
+        private static PlayItem Track(string fileName, int seconds, int crossFade)
+        {
+            var now = DateTime.Now.Ticks / 10000000;
+            return new PlayItem("1", fileName, fileName)
+            {
+                MediaType = PlayItemType.Audio, IsParent = true, HasAudio = true, CrossFade = crossFade,
+                DurationInSeconds = seconds, StartTimeInSeconds = now, EndTimeInSeconds = now + seconds
+            };
+        }
+
+        private static void WaitUntil(Func<bool> condition, int seconds)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition() && clock.Elapsed.TotalSeconds < seconds)
+                Thread.Sleep(100);
+        }
+
+        [Fact]
+        public void Zone_PlaysTwoTracksInTurn()
+        {
+            WriteWav(Path.Combine(_media, "t1.wav"), 3);
+            WriteWav(Path.Combine(_media, "t2.wav"), 3);
+
+            var db = Path.Combine(_root, "data", "1", "data.db");
+            Directory.CreateDirectory(Path.GetDirectoryName(db));
+            using (var connection = new SqliteConnection("Data Source=" + db))
+            {
+                connection.Open();
+                var sql = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql")) +
+                          "INSERT INTO tracks (track_id, file_name, media_type, artist, title, duration) VALUES (1, 't1.wav', 'Music', 'A', 'One', 3), (2, 't2.wav', 'Music', 'B', 'Two', 3);" +
+                          "INSERT INTO profiles (profile_id, profile_type, name, shuffle) VALUES (1, 'Music', 'Day', 0);" +
+                          "INSERT INTO profile_tracks VALUES (1, 1, 1), (1, 2, 2);" +
+                          "INSERT INTO timetable VALUES (1, NULL, '00:00:00');";
+                using (var command = new SqliteCommand(sql, connection))
+                    command.ExecuteNonQuery();
+            }
+
+            var downloader = new SharedDownloader(DownloadPlayer.DownloaderSettings);
+            typeof(SharedDownloader).GetProperty("TotalDownloaded").SetValue(downloader, 1);
+            DownloadPlayer.Downloader = downloader;
+
+            var zone = Zone(0);
+            var started = new List<Tuple<string, DateTime>>();
+            zone.PlayTrackEvent += (s, e) => { lock (started) started.Add(Tuple.Create(e.Item.FileName, DateTime.Now)); };
+            try
+            {
+                zone.Start();
+                WaitUntil(() => { lock (started) return started.Count >= 3; }, 30);
+            }
+            finally
+            {
+                zone.Dispose();
+                DownloadPlayer.Downloader = null;
+            }
+
+            lock (started)
+            {
+                Assert.True(started.Count >= 3, "tracks started: " + started.Count);
+                Assert.Equal(new[] { "t1.wav", "t2.wav" }, started.Take(2).Select(t => t.Item1).ToArray());
+                // The next track starts when BassPlayer reports the 3 s file finished by its position.
+                var gap = (started[1].Item2 - started[0].Item2).TotalSeconds;
+                Assert.InRange(gap, 2.5, 5);
+            }
+        }
+
+        [Fact]
+        public void StillPlaying_IsAnsweredByPositionForAudio_AndByClockForOtherItems()
+        {
+            WriteWav(Path.Combine(_media, "t1.wav"), 3);
+            var zone = Zone(0);
+            try
+            {
+                // Audio with a 1 s crossfade reports its end 1 s early: at position 2 of 3.
+                var track = Track("t1.wav", 3, 1);
+                zone.OnPlayTrack(track, PlaylistSource.Music);
+                Assert.True(zone.OnIsPlayerPlaying(track));
+                Assert.False(zone.OnIsPlayerPlaying(new PlayItem()));
+                Thread.Sleep(1300);
+                Assert.True(zone.OnIsPlayerPlaying(track));
+                Assert.Equal(1, track.PositionInSeconds);
+                WaitUntil(() => !zone.OnIsPlayerPlaying(track), 3);
+                Assert.False(zone.OnIsPlayerPlaying(track));
+                Assert.Equal(2, track.PositionInSeconds);
+
+                // A video parent has no stream: its scheduled end (less its crossfade) decides.
+                var video = new PlayItem("2", "clip.mp4", "Clip") { MediaType = PlayItemType.Video, IsParent = true };
+                video.EndTimeInSeconds = DateTime.Now.Ticks / 10000000 + 60;
+                zone.OnPlayTrack(video, PlaylistSource.Music);
+                Assert.True(zone.OnIsPlayerPlaying(video));
+                video.CrossFade = 60;
+                Assert.False(zone.OnIsPlayerPlaying(video));
+                video.CrossFade = 0;
+                video.EndTimeInSeconds = -1;
+                Assert.True(zone.OnIsPlayerPlaying(video));
+            }
+            finally
+            {
+                zone.Dispose();
+            }
+        }
+
+        [Fact]
+        public void PauseSeekAndStop_ReachThePlayingTrack()
+        {
+            WriteWav(Path.Combine(_media, "t1.wav"), 10);
+            var zone = Zone(0);
+            try
+            {
+                var track = Track("t1.wav", 10, 0);
+                zone.OnPlayTrack(track, PlaylistSource.Music);
+
+                zone.OnChangePlayState(PlayerState.Paused);
+                Thread.Sleep(1200);
+                Assert.True(zone.OnIsPlayerPlaying(track));
+                Assert.Equal(0, track.PositionInSeconds);
+
+                zone.OnChangePlayState(PlayerState.Playing);
+                zone.OnUserSeekChanged(50f);
+                Thread.Sleep(1100);
+                Assert.True(zone.OnIsPlayerPlaying(track));
+                Assert.Equal(6, track.PositionInSeconds);
+                Assert.Equal(60, track.Progress);
+
+                zone.OnChangePlayState(PlayerState.Dispose);
+                Assert.False(zone.OnIsPlayerPlaying(track));
+            }
+            finally
+            {
+                zone.Dispose();
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RamDisk_CachesTheItemsAboutToPlay_DecryptedWhenEncryptionIsOn(bool encryption)
+        {
+            var tokenFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, SecurityFile.TokenFileName);
+            var ownToken = !File.Exists(tokenFile);
+            if (ownToken)
+                File.WriteAllText(tokenFile, "test-token");
+            try
+            {
+                var ramDisk = Path.Combine(_root, "ram");
+                var plain = Path.Combine(_root, "t1.wav");
+                WriteWav(plain, 1);
+                WriteWav(Path.Combine(_media, "t2.wav"), 1);
+                var one = new PlayItem("1", "t1.wav", "One") { MediaType = PlayItemType.Audio };
+                var two = new PlayItem("2", "t2.wav", "Two") { MediaType = PlayItemType.Audio };
+                if (encryption)
+                {
+                    new FileEncryption(SecurityFile.Token()).EncryptFile(plain, one.LongFileName(_media, true));
+                    Assert.NotEqual(File.ReadAllBytes(plain), File.ReadAllBytes(one.LongFileName(_media, true)));
+                }
+                else
+                {
+                    File.Copy(plain, one.LongFileName(_media, false));
+                }
+
+                var cache = new RamDiskFileSystem(1, _media, ramDisk, encryption);
+                cache.CacheFiles(new List<PlayItem> { one, new PlayItem() });
+
+                // The copy lies where BassPlayer opens the item, in plain form.
+                var cached = one.LongFileName(_media, ramDisk, 1, encryption);
+                Assert.StartsWith(Path.Combine(ramDisk, "1"), cached);
+                Assert.Equal(File.ReadAllBytes(plain), File.ReadAllBytes(cached));
+
+                // Items no longer about to play leave the cache; Dispose clears the zone's folder.
+                if (!encryption)
+                {
+                    cache.CacheFiles(new List<PlayItem> { two });
+                    Assert.False(File.Exists(cached));
+                    Assert.True(File.Exists(two.LongFileName(_media, ramDisk, 1, false)));
+                }
+
+                cache.Dispose();
+                Assert.False(Directory.Exists(Path.Combine(ramDisk, "1")));
+            }
+            finally
+            {
+                if (ownToken)
+                    File.Delete(tokenFile);
+            }
+        }
+    }
+}
