@@ -262,7 +262,9 @@ namespace DownloadPlayerWindows
                             break;
 
                         case PlayerState.Dispose:
-                            _player?.Dispose();
+                            // A player followed by the clock has no stream to stop.
+                            if (_playerQuery == QueryPlaybackMethod.GetPosition)
+                                _player?.Dispose();
                             _player = null;
                             _playerItem = null;
                             foreach (var overlay in _overlayPlayers)

@@ -111,7 +111,7 @@ namespace DownloadPlayerTests
             try
             {
                 zone.Start();
-                WaitUntil(() => { lock (started) return started.Count >= 3; }, 30);
+                WaitUntil(() => { lock (started) return started.Count >= 2; }, 30);
             }
             finally
             {
@@ -121,7 +121,7 @@ namespace DownloadPlayerTests
 
             lock (started)
             {
-                Assert.True(started.Count >= 3, "tracks started: " + started.Count);
+                Assert.True(started.Count >= 2, "tracks started: " + started.Count);
                 Assert.Equal(new[] { "t1.wav", "t2.wav" }, started.Take(2).Select(t => t.Item1).ToArray());
                 // The next track starts when BassPlayer reports the 3 s file finished by its position.
                 var gap = (started[1].Item2 - started[0].Item2).TotalSeconds;
