@@ -1,8 +1,9 @@
 // Stand-in for the central player service: a server that commands other machines is not rebuilt.
 // It serves one folder a user fills (zones.json, settings.json, <zone index>/data.db, media/...),
 // records what a player sends in that folder (distribution.log, checkin.log, playlog.log, ...),
-// hands out the commands queued in commands.json (emptied once handed out), and its licence
-// answer always refuses.
+// hands out the commands queued in commands.json and the jukebox requests queued in
+// discover/<zone id>/requests.json (both emptied once handed out), and its licence answer always
+// refuses.
 using System;
 using System.IO;
 using System.Linq;
@@ -105,12 +106,27 @@ namespace PlayerService
         }
 
         /// <summary>
-        /// zones/N is the entry of zones.json whose ZoneIndex is N; anything else is the file of
-        /// that path in the folder, or that path plus .json.
+        /// zones/N is the entry of zones.json whose ZoneIndex is N; discover/Z/requests hands out
+        /// discover/Z/requests.json (a zone request) and empties its RequestedTracks; anything else
+        /// is the file of that path in the folder, or that path plus .json.
         /// </summary>
         private void Get(string path, HttpListenerResponse response)
         {
             var parts = path.Split('/');
+            if (parts.Length == 3 && parts[0] == "discover" && parts[2] == "requests")
+            {
+                var requestsFile = Path.Combine(Folder, "discover", parts[1], "requests.json");
+                var zoneRequest = File.Exists(requestsFile) ? JObject.Parse(File.ReadAllText(requestsFile)) : new JObject();
+                Write(response, zoneRequest.ToString());
+                if (File.Exists(requestsFile))
+                {
+                    zoneRequest["RequestedTracks"] = new JArray();
+                    File.WriteAllText(requestsFile, zoneRequest.ToString());
+                }
+
+                return;
+            }
+
             if (parts.Length == 2 && parts[0] == "zones")
             {
                 var zones = JArray.Parse(File.ReadAllText(Path.Combine(Folder, "zones.json")));
@@ -140,7 +156,8 @@ namespace PlayerService
 
         /// <summary>
         /// The licence answer always refuses. Anything else sent is recorded as a line of
-        /// &lt;first path part&gt;.log; a check-in is answered with the queued commands.
+        /// &lt;first path part&gt;.log; a check-in is answered with the queued commands; a jukebox
+        /// snapshot (discover/Z/snapshot) is also kept, the latest, as discover/Z/snapshot.json.
         /// </summary>
         private string Post(string path, string body)
         {
@@ -149,6 +166,13 @@ namespace PlayerService
 
             var name = path.Split('/')[0];
             File.AppendAllText(Path.Combine(Folder, name + ".log"), DateTime.Now.ToString("s") + "\t" + path + "\t" + body.Replace("\n", " ") + "\n");
+            var parts = path.Split('/');
+            if (parts.Length == 3 && parts[0] == "discover" && parts[2] == "snapshot")
+            {
+                Directory.CreateDirectory(Path.Combine(Folder, "discover", parts[1]));
+                File.WriteAllText(Path.Combine(Folder, "discover", parts[1], "snapshot.json"), JToken.Parse(body).ToString());
+            }
+
             if (name != "checkin")
                 return "0";
 

@@ -1,28 +1,18 @@
-using System;
 using System.Collections.Generic;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
 
 namespace Torrino.Shared.Discover
 {
+    /// <summary>
+    /// A zone's new requests, as the Discover service hands them out.
+    /// </summary>
     public class ZoneRequest
     {
         public List<TrackRequest> RequestedTracks { get; set; }
 
+        /// <summary>
+        /// How many of the tracks played before are checked for collisions, and sent as previous
+        /// tracks in snapshots.
+        /// </summary>
         public int MaxNumberOfPreviousTracks { get; set; }
     }
 }
