@@ -25,12 +25,18 @@ namespace Torrino.Shared.Discover
         private const int DefaultPreviousTracks = 10;
 
         private readonly int _zoneId;
+        private readonly WebApiClient _client;
         private readonly Timer _requestTimer;
         private int _maxPreviousTracks = DefaultPreviousTracks;
 
         public ZoneJukebox(string rootDirectory, int zoneId, DownloadConfiguration downloaderSettings)
         {
             _zoneId = zoneId;
+            _client = new WebApiClient(new WebApiClientConnectionSettings
+            {
+                BaseUrl = DownloadPlayer.GeneralSettings.ServiceUrl,
+                TimeoutInMilliseconds = TimeoutInMilliseconds
+            });
             Requests = new Playlist(rootDirectory);
             Rejects = new List<TrackRequest>();
             Enabled = true;
@@ -60,7 +66,8 @@ namespace Torrino.Shared.Discover
         public int PushSnapshotInSeconds { get; set; }
 
         /// <summary>
-        /// Takes the first queued request off the queue; null when there is none.
+        /// Takes the first queued request off the queue (a Discover request is then successful);
+        /// null when there is none.
         /// </summary>
         public PlayItem NextPlay()
         {
@@ -71,7 +78,11 @@ namespace Torrino.Shared.Discover
 
             var item = Requests.Items[0];
             Requests.Remove(0);
-            item.TrackRequestStatusId = TrackRequestStatus.RequestSuccessful;
+            if (item.TrackRequestStatusId == TrackRequestStatus.RequestRetrieved)
+            {
+                item.TrackRequestStatusId = TrackRequestStatus.RequestSuccessful;
+            }
+
             return item;
         }
 
@@ -176,7 +187,7 @@ namespace Torrino.Shared.Discover
                 try
                 {
                     var json = JsonConvert.SerializeObject(zoneSnapshot, new StringEnumConverter());
-                    if (CreateClient().Request("POST", "discover/" + _zoneId + "/snapshot", json, 0) == null)
+                    if (_client.Request("POST", "discover/" + _zoneId + "/snapshot", json, 0) == null)
                     {
                         return;
                     }
@@ -237,9 +248,9 @@ namespace Torrino.Shared.Discover
         {
             try
             {
-                if (Enabled && MusicZoneRequestEvent != null)
+                if (Enabled && MusicZoneRequestEvent != null && _client.Initialized())
                 {
-                    var json = CreateClient().Request("GET", "discover/" + _zoneId + "/requests", null, 0);
+                    var json = _client.Request("GET", "discover/" + _zoneId + "/requests", null, 0);
                     var zoneRequest = string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<ZoneRequest>(json);
 
                     if (zoneRequest?.RequestedTracks != null && zoneRequest.RequestedTracks.Count > 0)
@@ -267,15 +278,6 @@ namespace Torrino.Shared.Discover
             {
                 _requestTimer?.Change(TimeSpan.FromSeconds(RequestIntervalInSeconds), TimeSpan.FromMilliseconds(-1));
             }
-        }
-
-        private static WebApiClient CreateClient()
-        {
-            return new WebApiClient(new WebApiClientConnectionSettings
-            {
-                BaseUrl = DownloadPlayer.GeneralSettings.ServiceUrl,
-                TimeoutInMilliseconds = TimeoutInMilliseconds
-            });
         }
 
         private static SnapshotTrack ToTrack(PlayItem item, TrackPlaybackStatus status)
