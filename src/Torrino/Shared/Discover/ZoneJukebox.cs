@@ -107,7 +107,7 @@ namespace Torrino.Shared.Discover
 
             try
             {
-                if (playingNow != null)
+                if (!string.IsNullOrEmpty(playingNow?.FileName))
                 {
                     snapshot.Tracks.Add(ToTrack(playingNow, TrackPlaybackStatus.Now));
                 }
