@@ -34,7 +34,8 @@ namespace Torrino.Shared.Player.Command
 
         /// <summary>
         /// The parameter at index as a T (converted when it is stored as another type, e.g. text);
-        /// defaultValue when it is missing, null or cannot be converted.
+        /// defaultValue when it is missing or null. A value that cannot be converted throws, so a
+        /// caller can fall back to another form of the parameter.
         /// </summary>
         public T GetParameter<T>(int index, T defaultValue)
         {
@@ -49,19 +50,12 @@ namespace Torrino.Shared.Player.Command
                 return typed;
             }
 
-            try
+            if (typeof(T).IsEnum)
             {
-                if (typeof(T).IsEnum)
-                {
-                    return (T)Enum.Parse(typeof(T), value.ToString(), true);
-                }
+                return (T)Enum.Parse(typeof(T), value.ToString(), true);
+            }
 
-                return (T)Convert.ChangeType(value, typeof(T));
-            }
-            catch (Exception)
-            {
-                return defaultValue;
-            }
+            return (T)Convert.ChangeType(value, typeof(T));
         }
     }
 }
