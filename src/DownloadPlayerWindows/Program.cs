@@ -1,40 +1,196 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.ServiceProcess;
+using System.Threading;
+using System.Windows.Forms;
 using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
 using Torrino.Shared.Logging;
+using Torrino.Shared.Models.Ui;
 using Torrino.Shared.Player;
 using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
 using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace DownloadPlayerWindows
 {
     public static class Program
     {
+        private static SharedDiskUpdate _diskUpdate;
+
+        /// <summary>
+        /// Started by the service host it runs as the service; otherwise the splash shows while the
+        /// player starts, then the embedded web window (zone 1 in WebUIEmbedded mode) or the tray
+        /// icon. Leaving the window or the tray stops the player.
+        /// </summary>
         [STAThread]
         public static void Main(string[] args)
         {
+            var applicationPath = Path.GetDirectoryName(typeof(Program).Assembly.Location);
+            WindowsRegistry.UpdatePath(applicationPath);
+            DownloadPlayer.GeneralSettings = new GeneralSettings();
+            DownloadPlayer.GeneralSettings.Read(applicationPath);
+            DownloadPlayer.DownloaderSettings = new DownloadConfiguration();
+            DownloadPlayer.DownloaderSettings.Read();
+
+            if (StartedByServiceHost())
+            {
+                ServiceBase.Run(new DownloadPlayerService());
+                return;
+            }
+
+            DownloadPlayer.Skin = new Skin();
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            var splash = new FrmSplash();
+            // Started once the splash shows, so it shows the start's log lines.
+            splash.Shown += (sender, e) => StartService();
+            Application.Run(splash);
+
+            if (DownloadPlayer.Channels?.Count > 1 && DownloadPlayer.Channels[1].Settings.UserInterfaceMode == UserInterfaceType.WebUIEmbedded)
+                Application.Run(new PlayerWindow());
+            else
+                Application.Run(new SystemTrayApp());
+            StopService();
         }
 
+        /// <summary>
+        /// Creates the server, the downloader, the offline update and a player per zone, starts each
+        /// on its own thread and returns at once. Channels[0], the platform-wide entry, holds no
+        /// player (null).
+        /// </summary>
         public static void StartService()
         {
-            throw new NotImplementedException();
+            var settings = DownloadPlayer.GeneralSettings;
+            LogWriter.Level = settings.LogLevel;
+            LogWriter.LogFile = Path.Combine(settings.ApplicationPath, "DownloadPlayer.log");
+            LogWriter.WriteLine("Starting " + DownloadPlayer.ApplicationName, LogMode.Information, SourceThread.System);
+            DownloadPlayer.ModeShutdownApp = false;
+
+            DownloadPlayer.Channels = new List<SharedPlayerChannel> { null };
+            for (var i = 1; i <= settings.Channels; i++)
+            {
+                var zone = new PlayerSettings { Index = i };
+                zone.Read();
+                DownloadPlayer.Channels.Add(new NativePlayer(zone));
+            }
+            DownloadPlayer.TotalChannels = DownloadPlayer.Channels.Count;
+
+            try
+            {
+                DownloadPlayer.Server = new NativeServer(settings);
+            }
+            catch (Exception exception)
+            {
+                LogWriter.WriteLine("StartService Server " + exception.Message, LogMode.Error, SourceThread.System);
+            }
+            try
+            {
+                DownloadPlayer.Downloader = new NativeDownloader(DownloadPlayer.DownloaderSettings);
+            }
+            catch (Exception exception)
+            {
+                LogWriter.WriteLine("StartService Downloader " + exception.Message, LogMode.Error, SourceThread.System);
+            }
+            try
+            {
+                _diskUpdate = new SharedDiskUpdate(DownloadPlayer.DownloaderSettings);
+            }
+            catch (Exception exception)
+            {
+                LogWriter.WriteLine("StartService DiskUpdate " + exception.Message, LogMode.Error, SourceThread.System);
+            }
+
+            var connection = new WebApiClientConnectionSettings { BaseUrl = settings.ServiceUrl, TimeoutInMilliseconds = 30000 };
+            StartPart("Server", () => DownloadPlayer.Server.Start(connection));
+            StartPart("Downloader", () => DownloadPlayer.Downloader.Start());
+            StartPart("DiskUpdate", () => _diskUpdate.Start());
+            for (var i = 1; i < DownloadPlayer.Channels.Count; i++)
+                StartPart("Zone " + i, DownloadPlayer.Channels[i].Start);
+
+            DownloadPlayer.IsRunning = true;
         }
 
+        /// <summary>
+        /// Sets ModeShutdownApp, then stops the zones, the offline update, the downloader and the
+        /// server, each on its own so that one failing does not keep the others running.
+        /// </summary>
         public static void StopService()
         {
-            throw new NotImplementedException();
+            DownloadPlayer.ModeShutdownApp = true;
+            LogWriter.WriteLine("Stopping " + DownloadPlayer.ApplicationName, LogMode.Information, SourceThread.System);
+            if (DownloadPlayer.Channels != null)
+            {
+                for (var i = 1; i < DownloadPlayer.Channels.Count; i++)
+                {
+                    var channel = DownloadPlayer.Channels[i];
+                    StopPart("Zone " + i, () => channel.Stop());
+                }
+            }
+            StopPart("DiskUpdate", () => _diskUpdate?.Stop());
+            StopPart("Downloader", () => DownloadPlayer.Downloader?.Stop());
+            StopPart("Server", () => DownloadPlayer.Server?.Stop());
+            DownloadPlayer.IsRunning = false;
+        }
+
+        /// <summary>
+        /// Runs a part's Start on a thread of its own, so a part that fails or takes long does not
+        /// hold the others.
+        /// </summary>
+        private static void StartPart(string name, Action start)
+        {
+            new Thread(() =>
+            {
+                try
+                {
+                    start();
+                }
+                catch (Exception exception)
+                {
+                    LogWriter.WriteLine("StartService " + name + " " + exception.Message, LogMode.Error, SourceThread.System);
+                }
+            }) { Name = "Start " + name, IsBackground = true }.Start();
+        }
+
+        private static void StopPart(string name, Action stop)
+        {
+            try
+            {
+                stop();
+            }
+            catch (Exception exception)
+            {
+                LogWriter.WriteLine("StopService " + name + " " + exception.Message, LogMode.Error, SourceThread.System);
+            }
+        }
+
+        /// <summary>
+        /// Mono's Application.Exit raises FormClosing again for every open form, so the window's
+        /// FormClosing, which calls Application.Exit, would recurse until the stack overflows: here
+        /// the window's closing runs once.
+        /// </summary>
+        private class PlayerWindow : FrmPlayerWebBrowser
+        {
+            private bool _closing;
+
+            protected override void OnFormClosing(FormClosingEventArgs e)
+            {
+                if (_closing) return;
+                _closing = true;
+                base.OnFormClosing(e);
+            }
+        }
+
+        /// <summary>
+        /// Under Mono the service host is mono-service, which runs this program inside its own
+        /// process, so the process's first argument is mono-service.exe (no argument of ours is
+        /// needed, and a desktop start can't be mistaken for it). On Windows the service control
+        /// manager starts the program itself, outside an interactive session.
+        /// </summary>
+        private static bool StartedByServiceHost()
+        {
+            var host = Path.GetFileName(Environment.GetCommandLineArgs()[0]);
+            if (host.StartsWith("mono-service", StringComparison.OrdinalIgnoreCase)) return true;
+            return Type.GetType("Mono.Runtime") == null && !Environment.UserInteractive;
         }
     }
 }

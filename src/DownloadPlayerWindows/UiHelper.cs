@@ -1,37 +1,25 @@
-using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using Torrino.Shared.Configuration;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
-using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace DownloadPlayerWindows
 {
     public static class UiHelper
     {
+        /// <summary>
+        /// Gives the control the skin's colour and, when one is set, its font.
+        /// </summary>
         public static void SkinControl(Control control, Color foreColor, Font font)
         {
-            throw new NotImplementedException();
+            control.ForeColor = foreColor;
+            if (font != null) control.Font = font;
         }
 
+        /// <summary>
+        /// A skin colour is written in HTML notation ("#RRGGBB" or a colour name).
+        /// </summary>
         public static Color UiFromSkinColor(string skinColor)
         {
-            throw new NotImplementedException();
+            return ColorTranslator.FromHtml(skinColor);
         }
     }
 }

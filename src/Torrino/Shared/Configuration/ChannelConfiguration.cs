@@ -1,26 +1,15 @@
-using System;
-using System.Collections.Generic;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Configuration
 {
+    /// <summary>
+    /// A zone's playlist and playback settings; read and written through PlayerSettings.
+    /// </summary>
     public class ChannelConfiguration
     {
+        /// <summary>
+        /// The zone's index in DownloadPlayer.Channels (1..N); it names the zone's file, so it is not stored.
+        /// </summary>
         public int Index { get; set; }
 
         public int ZoneId { get; set; }
@@ -39,9 +28,9 @@ namespace Torrino.Shared.Configuration
 
         public int InsertRatioAudio { get; set; }
 
-        public CrossFade CrossFade { get; set; }
+        public CrossFade CrossFade { get; set; } = new CrossFade();
 
-        public string RamDiskMediaPath { get; set; }
+        public string RamDiskMediaPath { get; set; } = "";
 
         public int BassChannelId { get; set; }
     }

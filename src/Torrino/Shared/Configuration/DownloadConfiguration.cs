@@ -1,45 +1,63 @@
-using System;
 using System.Collections.Generic;
-using Torrino.Shared.Database;
-using Torrino.Shared.Device;
-using Torrino.Shared.Downloader;
-using Torrino.Shared.EventArg;
-using Torrino.Shared.Logging;
+using System.IO;
 using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
-using Torrino.Shared.Player.Command;
-using Torrino.Shared.Server;
-using Torrino.Shared.Utilities;
-using Torrino.Shared.Video;
-using Torrino.Shared.Models.Common;
-using Torrino.Shared.Models.Ui;
-using Torrino.Shared.Web;
-using Torrino.Shared.Web.Api;
-using Torrino.Shared.Discover;
 
 namespace Torrino.Shared.Configuration
 {
+    /// <summary>
+    /// The downloader's settings, kept in downloader.cfg in the application folder
+    /// (DownloadPlayer.GeneralSettings.ApplicationPath).
+    /// </summary>
     public class DownloadConfiguration
     {
+        public const string FileName = "downloader.cfg";
+
+        private static readonly Dictionary<ConfigurationAttribute, string> Keys = new Dictionary<ConfigurationAttribute, string>
+        {
+            { ConfigurationAttribute.Dynamicdownloads, nameof(DynamicDownloads) },
+            { ConfigurationAttribute.Diskspacemanagement, nameof(DiskSpaceManagement) },
+            { ConfigurationAttribute.Diskspacewarning, nameof(DiskSpaceWarning) },
+            { ConfigurationAttribute.Diskspacethreshold, nameof(DiskSpaceThreshold) },
+            { ConfigurationAttribute.Updatemountedbyos, nameof(DeviceMountedbyOs) },
+            { ConfigurationAttribute.Updatedevice, nameof(DeviceUpdate) },
+            { ConfigurationAttribute.Updatepath, nameof(DeviceMountPoint) },
+            { ConfigurationAttribute.Updatefs, nameof(DeviceFileSystem) }
+        };
+
         public DownloadConfiguration Clone()
         {
-            throw new NotImplementedException();
+            return (DownloadConfiguration) MemberwiseClone();
         }
 
         public bool DynamicDownloads { get; set; }
 
-        public string DiskSpaceManagement { get; set; }
+        public string DiskSpaceManagement { get; set; } = "";
 
-        public int DiskSpaceWarning { get; set; }
+        public int DiskSpaceWarning { get; set; } = 90;
 
-        public int DiskSpaceThreshold { get; set; }
+        public int DiskSpaceThreshold { get; set; } = 95;
 
         public bool DeviceMountedbyOs { get; set; }
 
-        public string DeviceUpdate { get; set; }
+        public string DeviceUpdate { get; set; } = "";
 
-        public string DeviceMountPoint { get; set; }
+        public string DeviceMountPoint { get; set; } = "";
 
-        public string DeviceFileSystem { get; set; }
+        public string DeviceFileSystem { get; set; } = "";
+
+        public void Read()
+        {
+            KeyValueConfiguration.Load(this, FilePath(), Keys);
+        }
+
+        public void Write()
+        {
+            KeyValueConfiguration.Save(this, FilePath(), Keys);
+        }
+
+        private static string FilePath()
+        {
+            return Path.Combine(DownloadPlayer.GeneralSettings.ApplicationPath, FileName);
+        }
     }
 }
