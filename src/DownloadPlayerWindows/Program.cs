@@ -26,6 +26,8 @@ namespace DownloadPlayerWindows
         public static void Main(string[] args)
         {
             var applicationPath = Path.GetDirectoryName(typeof(Program).Assembly.Location);
+            // The restart command starts DownloadPatch.exe by name from the program's folder.
+            Environment.CurrentDirectory = applicationPath;
             WindowsRegistry.UpdatePath(applicationPath);
             DownloadPlayer.GeneralSettings = new GeneralSettings();
             DownloadPlayer.GeneralSettings.Read(applicationPath);
