@@ -69,8 +69,12 @@ namespace DownloadPlayerWindows
 
         private void TmrLoadingCaption_Tick(object sender, EventArgs e)
         {
-            if(DownloadPlayer.IsRunning)
+            if (DownloadPlayer.IsRunning)
+            {
+                // Log lines from other threads must not reach the closed splash.
+                LogWriter.LogChangedEvent -= LogWriter_LogChangedEvent;
                 Close();
+            }
         }
     }
 }

@@ -28,7 +28,8 @@ namespace DownloadPlayerTests
             _root = Path.Combine(Path.GetTempPath(), "playback-" + Guid.NewGuid().ToString("N"));
             _media = Path.Combine(_root, "media");
             Directory.CreateDirectory(_media);
-            DownloadPlayer.GeneralSettings = new GeneralSettings { ApplicationPath = _root, MediaPath = _media, LicenceKey = "TEST-KEY" };
+            // No service: the zone must not fetch a database from whatever listens on the default port.
+            DownloadPlayer.GeneralSettings = new GeneralSettings { ApplicationPath = _root, MediaPath = _media, LicenceKey = "TEST-KEY", ServiceUrl = "http://127.0.0.1:1/" };
             DownloadPlayer.DownloaderSettings = new DownloadConfiguration();
             DownloadPlayer.ModeShutdownApp = false;
         }

@@ -12,11 +12,12 @@ namespace Torrino.Shared.Utilities
             File.WriteAllText(fileName, contents);
         }
 
-        /// <summary>Copies source over destination; false (logged) when it fails.</summary>
+        /// <summary>Copies source over destination, making its folder if needed; false (logged) when it fails.</summary>
         public static bool Copy(string source, string destination)
         {
             try
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(destination));
                 File.Copy(source, destination, true);
                 return true;
             }

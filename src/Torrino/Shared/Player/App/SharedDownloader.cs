@@ -26,7 +26,8 @@ namespace Torrino.Shared.Player.App
         private const int PassIntervalSeconds = 300;
 
         private Thread _downloadThread;
-        private volatile bool _restartRequested;
+        // Shared, so a pass the offline update (SharedDiskUpdate) requests reaches the running download thread.
+        private static volatile bool _restartRequested;
         private DateTime _delayUntil = DateTime.MinValue;
 
         public SharedDownloader(DownloadConfiguration settings)
@@ -93,11 +94,13 @@ namespace Torrino.Shared.Player.App
         }
 
         /// <summary>
-        /// No pass starts for the given seconds.
+        /// No pass starts for the given seconds, and the caller waits them out (the offline update
+        /// gives outstanding downloads and the zones that time).
         /// </summary>
         public void DelayDownloads(int seconds)
         {
             _delayUntil = DateTime.Now.AddSeconds(seconds);
+            Thread.Sleep(seconds * 1000);
         }
 
         private void DownloadProcess()
