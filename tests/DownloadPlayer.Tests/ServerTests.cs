@@ -129,6 +129,11 @@ namespace DownloadPlayerTests
             Assert.Equal(HttpStatusCode.OK, status);
             Assert.Contains("\"Accepted\":true", answer);
             Assert.Equal(PlayerCommands.Next, Pending(_zone).Command);
+
+            // A list of values, such as a user playlist's tracks, reaches the zone as a string[].
+            Request("POST", "/api/zones/1/command", "{\"Command\":\"SaveAppendPlaylist\",\"Values\":[\"Mine\",[\"a.wav\",\"b.wav\"]]}", out status);
+            Assert.Equal(HttpStatusCode.OK, status);
+            Assert.Equal(new[] { "a.wav", "b.wav" }, (string[])Pending(_zone).Params[1]);
         }
 
         [Theory]

@@ -196,7 +196,7 @@ namespace Torrino.Shared.Server
         /// Hands a PlayerCommands name with its values to zone zoneIndex; refuses an unknown
         /// command or a zone that does not exist. Used by the check-in and the web endpoint.
         /// </summary>
-        internal static bool RunZoneCommand(int zoneIndex, string commandName, IList<string> values)
+        internal static bool RunZoneCommand(int zoneIndex, string commandName, IEnumerable<object> values)
         {
             if (!Enum.TryParse(commandName, out PlayerCommands playerCommand))
             {
@@ -211,7 +211,7 @@ namespace Torrino.Shared.Server
                 return false;
             }
 
-            channels[zoneIndex].RequestCommand(playerCommand, (values ?? new List<string>()).Cast<object>().ToArray());
+            channels[zoneIndex].RequestCommand(playerCommand, (values ?? new object[0]).ToArray());
             return true;
         }
 

@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Linq;
 using Torrino.Shared.Common;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
@@ -139,7 +140,9 @@ namespace Torrino.Shared.Server
                     body = reader.ReadToEnd();
                 }
                 var command = JsonConvert.DeserializeObject<ZoneCommand>(body) ?? new ZoneCommand();
-                var accepted = SharedServer.RunZoneCommand(zoneIndex, command.Command, command.Values);
+                // A list of values (e.g. a user playlist's tracks) reaches the zone as a string[].
+                var values = command.Values?.Select(v => v is JArray list ? (object)list.ToObject<string[]>() : v.ToString());
+                var accepted = SharedServer.RunZoneCommand(zoneIndex, command.Command, values);
                 Write(response, accepted ? 200 : 400, "application/json",
                     Json(accepted ? (object)new { Accepted = true } : new { Accepted = false, Error = "Command refused: " + command.Command + " for zone " + zoneIndex }));
                 return;
@@ -258,7 +261,7 @@ namespace Torrino.Shared.Server
         {
             public string Command { get; set; }
 
-            public List<string> Values { get; set; }
+            public List<JToken> Values { get; set; }
         }
     }
 }
