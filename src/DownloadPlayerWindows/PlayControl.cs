@@ -1,3 +1,4 @@
+// Stand-in for the zone's renderer: a renderer is not rebuilt, so what the zone shows is logged.
 using System.Drawing;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
