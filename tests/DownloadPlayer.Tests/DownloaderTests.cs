@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using DownloadPlayerWindows;
 using Mono.Data.Sqlite;
@@ -17,6 +16,8 @@ using Torrino.Shared.Encryption;
 using Torrino.Shared.Player;
 using Torrino.Shared.Player.App;
 using Xunit;
+
+using static DownloadPlayerTests.TestSupport;
 
 namespace DownloadPlayerTests
 {
@@ -268,15 +269,6 @@ namespace DownloadPlayerTests
                     }
                 }
             }
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -2,9 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using Mono.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using PlayerService;
 using Torrino.Shared.Configuration;
@@ -14,6 +11,8 @@ using Torrino.Shared.Player;
 using Torrino.Shared.Player.App;
 using Torrino.Shared.Player.Command;
 using Xunit;
+
+using static DownloadPlayerTests.TestSupport;
 
 namespace DownloadPlayerTests
 {
@@ -68,16 +67,7 @@ namespace DownloadPlayerTests
             DownloadPlayer.DownloaderSettings = new DownloadConfiguration();
 
             var database = DownloadDatabase.DatabasePathFile(_app, Zone);
-            Directory.CreateDirectory(Path.GetDirectoryName(database));
-            var schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql"));
-            using (var connection = new SqliteConnection("Data Source=" + database + ";Version=3;"))
-            {
-                connection.Open();
-                using (var command = new SqliteCommand(schema + Tracks, connection))
-                {
-                    command.ExecuteNonQuery();
-                }
-            }
+            CreateDatabase(database, Tracks);
         }
 
         public void Dispose()
@@ -90,16 +80,6 @@ namespace DownloadPlayerTests
 
             _service.Stop();
             Directory.Delete(_root, true);
-        }
-
-        private class TestZone : SharedPlayerChannel
-        {
-            public TestZone(PlayerSettings settings) : base(settings)
-            {
-            }
-
-            /// <summary>What the zone's player thread runs once the database is there.</summary>
-            public void RunInit() => Init(DownloadPlayer.GeneralSettings.ApplicationPath, false, true);
         }
 
         private TestZone StartZone()
@@ -115,16 +95,6 @@ namespace DownloadPlayerTests
         {
             var tracks = trackIds.Select((id, i) => new JObject { ["TrackId"] = id, ["ChannelTrackRequestId"] = 100 + id });
             File.WriteAllText(Path.Combine(_discover, "requests.json"), new JObject { ["MaxNumberOfPreviousTracks"] = 5, ["RequestedTracks"] = new JArray(tracks) }.ToString());
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            var until = DateTime.Now.AddSeconds(20);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < until, "timed out");
-                Thread.Sleep(100);
-            }
         }
 
         /// <summary>The latest snapshot the stand-in recorded, once it satisfies the condition.</summary>
@@ -202,13 +172,6 @@ namespace DownloadPlayerTests
             WaitFor(() => zone.Jukebox.Rejects.Count == 0);
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
+        private static void WaitFor(Func<bool> condition) => Assert.True(WaitUntil(condition, 20), "timed out");
     }
 }

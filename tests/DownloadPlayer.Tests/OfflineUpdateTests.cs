@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using DownloadPlayerWindows;
-using Mono.Data.Sqlite;
 using Torrino.Shared.Common.Security;
 using Torrino.Shared.Configuration;
 using Torrino.Shared.Encryption;
@@ -17,6 +14,8 @@ using Torrino.Shared.Player.App;
 using Xunit;
 using File = System.IO.File;
 using SecurityFile = Torrino.Shared.Common.Security.File;
+
+using static DownloadPlayerTests.TestSupport;
 
 namespace DownloadPlayerTests
 {
@@ -86,32 +85,15 @@ namespace DownloadPlayerTests
             }
         }
 
-        /// <summary>A PCM WAV file of silence: 8 kHz, mono, 8 bit.</summary>
-        private static void WriteWav(string path, int seconds)
-        {
-            var data = 8000 * seconds;
-            using (var w = new BinaryWriter(File.Create(path)))
-            {
-                w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + data); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-                w.Write(16); w.Write((short) 1); w.Write((short) 1); w.Write(8000); w.Write(8000); w.Write((short) 1); w.Write((short) 8);
-                w.Write(Encoding.ASCII.GetBytes("data")); w.Write(data); w.Write(Enumerable.Repeat((byte) 128, data).ToArray());
-            }
-        }
-
         /// <summary>A zone database from the shipped schema playing the given files all day.</summary>
         private static void MakeDatabase(string path, params string[] files)
         {
-            var sql = new StringBuilder(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql")));
+            var sql = new StringBuilder();
             sql.Append("INSERT INTO profiles (profile_id, profile_type, name, shuffle) VALUES (1, 'Music', 'Day', 0);");
             sql.Append("INSERT INTO timetable VALUES (1, NULL, '00:00:00');");
             for (var i = 0; i < files.Length; i++)
                 sql.AppendFormat("INSERT INTO tracks (track_id, file_name, title, duration) VALUES ({0}, '{1}', '{1}', 3); INSERT INTO profile_tracks VALUES (1, {0}, {0});", i + 1, files[i]);
-            using (var connection = new SqliteConnection("Data Source=" + path))
-            {
-                connection.Open();
-                using (var command = new SqliteCommand(sql.ToString(), connection))
-                    command.ExecuteNonQuery();
-            }
+            CreateDatabase(path, sql.ToString());
         }
 
         /// <summary>
@@ -126,13 +108,6 @@ namespace DownloadPlayerTests
             var plain = Path.Combine(_root, "update.plain");
             File.WriteAllText(plain, "LicenceKey\tZone\tChannelGroup\n" + instruction + "\n");
             new FileEncryption(SecurityFile.Token()).EncryptFile(plain, Path.Combine(folder, SharedDiskUpdate.FileUpdateInstruction));
-        }
-
-        private static void WaitUntil(Func<bool> condition, int seconds)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!condition() && clock.Elapsed.TotalSeconds < seconds)
-                Thread.Sleep(200);
         }
 
         [Fact]

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using DownloadPlayerWindows;
-using Mono.Data.Sqlite;
 using Torrino.Shared.Configuration;
 using Torrino.Shared.Device;
 using Torrino.Shared.Encryption;
@@ -14,6 +11,8 @@ using Torrino.Shared.Player;
 using Torrino.Shared.Player.App;
 using Xunit;
 using SecurityFile = Torrino.Shared.Common.Security.File;
+
+using static DownloadPlayerTests.TestSupport;
 
 namespace DownloadPlayerTests
 {
@@ -39,22 +38,6 @@ namespace DownloadPlayerTests
             try { Directory.Delete(_root, true); } catch (IOException) { }
         }
 
-        /// <summary>
-        /// A PCM WAV file of silence: 8 kHz, mono, 8 bit, so 8000 bytes a second.
-        /// </summary>
-        private static void WriteWav(string path, int seconds)
-        {
-            const int rate = 8000;
-            var data = rate * seconds;
-            using (var w = new BinaryWriter(File.Create(path)))
-            {
-                w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + data); w.Write(Encoding.ASCII.GetBytes("WAVE"));
-                w.Write(Encoding.ASCII.GetBytes("fmt ")); w.Write(16); w.Write((short) 1); w.Write((short) 1);
-                w.Write(rate); w.Write(rate); w.Write((short) 1); w.Write((short) 8);
-                w.Write(Encoding.ASCII.GetBytes("data")); w.Write(data); w.Write(Enumerable.Repeat((byte) 128, data).ToArray());
-            }
-        }
-
         private NativePlayer Zone(int crossFade)
         {
             return new NativePlayer(new PlayerSettings
@@ -74,13 +57,6 @@ namespace DownloadPlayerTests
             };
         }
 
-        private static void WaitUntil(Func<bool> condition, int seconds)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!condition() && clock.Elapsed.TotalSeconds < seconds)
-                Thread.Sleep(100);
-        }
-
         [Fact]
         public void Zone_PlaysTwoTracksInTurn()
         {
@@ -88,18 +64,11 @@ namespace DownloadPlayerTests
             WriteWav(Path.Combine(_media, "t2.wav"), 3);
 
             var db = Path.Combine(_root, "data", "1", "data.db");
-            Directory.CreateDirectory(Path.GetDirectoryName(db));
-            using (var connection = new SqliteConnection("Data Source=" + db))
-            {
-                connection.Open();
-                var sql = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql")) +
-                          "INSERT INTO tracks (track_id, file_name, media_type, artist, title, duration) VALUES (1, 't1.wav', 'Music', 'A', 'One', 3), (2, 't2.wav', 'Music', 'B', 'Two', 3);" +
-                          "INSERT INTO profiles (profile_id, profile_type, name, shuffle) VALUES (1, 'Music', 'Day', 0);" +
-                          "INSERT INTO profile_tracks VALUES (1, 1, 1), (1, 2, 2);" +
-                          "INSERT INTO timetable VALUES (1, NULL, '00:00:00');";
-                using (var command = new SqliteCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
+            CreateDatabase(db,
+                "INSERT INTO tracks (track_id, file_name, media_type, artist, title, duration) VALUES (1, 't1.wav', 'Music', 'A', 'One', 3), (2, 't2.wav', 'Music', 'B', 'Two', 3);" +
+                "INSERT INTO profiles (profile_id, profile_type, name, shuffle) VALUES (1, 'Music', 'Day', 0);" +
+                "INSERT INTO profile_tracks VALUES (1, 1, 1), (1, 2, 2);" +
+                "INSERT INTO timetable VALUES (1, NULL, '00:00:00');");
 
             var downloader = new SharedDownloader(DownloadPlayer.DownloaderSettings);
             typeof(SharedDownloader).GetProperty("TotalDownloaded").SetValue(downloader, 1);

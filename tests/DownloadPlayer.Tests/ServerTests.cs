@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using DownloadPlayerWindows;
 using Torrino.Shared.Configuration;
 using Torrino.Shared.EventArg;
@@ -18,6 +16,8 @@ using Torrino.Shared.Player.Command;
 using Torrino.Shared.Server;
 using Torrino.Shared.Web;
 using Xunit;
+
+using static DownloadPlayerTests.TestSupport;
 
 namespace DownloadPlayerTests
 {
@@ -224,29 +224,11 @@ namespace DownloadPlayerTests
             return (ChannelCommand)typeof(SharedPlayerChannel).GetField("_channelCommand", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(zone);
         }
 
-        private static bool WaitFor(Func<bool> condition)
-        {
-            var until = DateTime.Now.AddSeconds(15);
-            while (DateTime.Now < until)
-            {
-                if (condition()) return true;
-                Thread.Sleep(100);
-            }
-            return condition();
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private void LogWriter_LogChangedEvent(object sender, LogEventArgs e)
         {
             _log.Enqueue(e.Message);
         }
+
+        private static bool WaitFor(Func<bool> condition) => WaitUntil(condition, 15);
     }
 }

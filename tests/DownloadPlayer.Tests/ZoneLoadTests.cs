@@ -11,6 +11,8 @@ using Torrino.Shared.Player.App;
 using Torrino.Shared.Player.Command;
 using Xunit;
 
+using static DownloadPlayerTests.TestSupport;
+
 namespace DownloadPlayerTests
 {
     /// <summary>
@@ -33,21 +35,10 @@ namespace DownloadPlayerTests
             Directory.Delete(_root, true);
         }
 
-        /// <summary>Makes data/1/data.db from schema.sql (as a user would with sqlite3) and runs the rows given.</summary>
         private IDataSource MakeDatabase(string rows)
         {
             var file = DownloadDatabase.DatabasePathFile(_root, Zone);
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            var schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql"));
-            using (var connection = new SqliteConnection("Data Source=" + file + ";Version=3;"))
-            {
-                connection.Open();
-                using (var command = new SqliteCommand(schema + rows, connection))
-                {
-                    command.ExecuteNonQuery();
-                }
-            }
-
+            CreateDatabase(file, rows);
             return new SqliteDatabase(Zone, file);
         }
 
@@ -57,16 +48,6 @@ namespace DownloadPlayerTests
             "(3, 't3.mp3', 'Ann', 'Three', 'Pop', 180), (4, 't4.mp3', 'Bob', 'Four', 'Rock', 180);" +
             "INSERT INTO profiles (profile_id, name, shuffle) VALUES (1, 'Morning', 1);" +
             "INSERT INTO profile_tracks (profile_id, track_id, position) VALUES (1, 1, 1), (1, 2, 2), (1, 3, 3), (1, 4, 4);";
-
-        private class TestZone : SharedPlayerChannel
-        {
-            public TestZone(PlayerSettings settings) : base(settings)
-            {
-            }
-
-            /// <summary>What the zone's player thread runs once the database is there.</summary>
-            public void RunInit() => Init(DownloadPlayer.GeneralSettings.ApplicationPath, false, true);
-        }
 
         private TestZone StartZone(List<string> log)
         {
