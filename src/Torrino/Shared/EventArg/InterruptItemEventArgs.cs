@@ -7,9 +7,6 @@ namespace Torrino.Shared.EventArg
     {
         public InterruptItemEventArgs(InterruptItem item)
         {
-            Item = item;
         }
-
-        public InterruptItem Item { get; }
     }
 }

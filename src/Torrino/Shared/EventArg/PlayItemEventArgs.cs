@@ -19,17 +19,11 @@ namespace Torrino.Shared.EventArg
         public PlayItemEventArgs(PlayItem item, string playlistName, int playlistCount)
         {
             Item = item;
-            PlaylistName = playlistName;
-            PlaylistCount = playlistCount;
         }
 
         public PlayItem Item { get; }
 
         public PlaylistSource PlaylistSource { get; }
-
-        public string PlaylistName { get; }
-
-        public int PlaylistCount { get; }
 
         public int Index { get; set; }
     }

@@ -6,12 +6,6 @@ namespace Torrino.Shared.EventArg
     {
         public PlaylistEventArgs(string playlistName, int count)
         {
-            PlaylistName = playlistName;
-            Count = count;
         }
-
-        public string PlaylistName { get; }
-
-        public int Count { get; }
     }
 }

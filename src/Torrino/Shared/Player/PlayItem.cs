@@ -35,9 +35,17 @@ namespace Torrino.Shared.Player
             MediaType = mediaType;
         }
 
+        public string TrackId { get; set; } = "0";
+
         public int Index { get; set; }
 
+        public string FileName { get; set; } = string.Empty;
+
         public string ServerPath { get; set; } = string.Empty;
+
+        public string Artist { get; set; } = string.Empty;
+
+        public string Title { get; set; } = string.Empty;
 
         public string Genre1 { get; set; } = string.Empty;
 
@@ -76,6 +84,9 @@ namespace Torrino.Shared.Player
 
         /// <summary>Text carried with the item: the URL of a stream or web page, the message of a ticker.</summary>
         public string ExtraData { get; set; } = string.Empty;
+
+        /// <summary>Length as "HH:mm:ss".</summary>
+        public string Duration { get; set; } = string.Empty;
 
         public int DurationInSeconds { get; set; }
 
@@ -133,7 +144,7 @@ namespace Torrino.Shared.Player
                 fileName += EncryptedExtension;
             }
 
-            return Path.Combine(mediaPath, ServerPath ?? string.Empty, fileName);
+            return Path.Combine(mediaPath, ServerPath, fileName);
         }
 
         /// <summary>
@@ -161,7 +172,7 @@ namespace Torrino.Shared.Player
         /// </summary>
         public PlayItemType ParseMediaType(string path, string fileName)
         {
-            var name = Path.Combine(path ?? string.Empty, fileName ?? string.Empty);
+            var name = Path.Combine(path, fileName);
             if (name.EndsWith(EncryptedExtension, StringComparison.OrdinalIgnoreCase))
             {
                 name = name.Substring(0, name.Length - EncryptedExtension.Length);
@@ -225,7 +236,7 @@ namespace Torrino.Shared.Player
                     ExtraData = File.ReadAllText(file).Trim();
                 }
 
-                ExtraData = (ExtraData ?? string.Empty).Replace("{LicenceKey}", licenceKey).Replace("{ZoneId}", zoneId).Replace("{StoreId}", storeId);
+                ExtraData = ExtraData.Replace("{LicenceKey}", licenceKey).Replace("{ZoneId}", zoneId).Replace("{StoreId}", storeId);
             }
 
             if (DurationInSeconds <= 0)

@@ -7,7 +7,7 @@ namespace Torrino.Shared.Utilities
         /// </summary>
         public static void ConvertStringToBpm(string value, out int start, out int end)
         {
-            var parts = (value ?? string.Empty).Split('-');
+            var parts = value.Split('-');
             int.TryParse(parts[0].Trim(), out start);
             int.TryParse(parts[parts.Length - 1].Trim(), out end);
         }

@@ -28,14 +28,9 @@ namespace Torrino.Shared.Utilities
             }
         }
 
-        /// <summary>Makes sure the directory exists; with clean, an existing one is emptied first.</summary>
-        public static void CreateDirectory(string path, bool clean)
+        /// <summary>Makes sure the directory exists. Every caller passes false for flag.</summary>
+        public static void CreateDirectory(string path, bool flag)
         {
-            if (clean && Directory.Exists(path))
-            {
-                Directory.Delete(path, true);
-            }
-
             Directory.CreateDirectory(path);
         }
     }

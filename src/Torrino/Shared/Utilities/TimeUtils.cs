@@ -17,21 +17,18 @@ namespace Torrino.Shared.Utilities
 
             foreach (var part in time.Split(':'))
             {
-                seconds = seconds * 60 + int.Parse(part.Trim());
+                seconds = seconds * 60 + int.Parse(part);
             }
 
             return seconds;
         }
 
         /// <summary>
-        /// Seconds written "HH:mm:ss". A time of day wraps at midnight; with totalHours the hours run
-        /// on past 24 (for lengths).
+        /// Seconds written "HH:mm:ss", wrapping at midnight. Every caller passes false (or nothing) for flag.
         /// </summary>
-        public static string FormatToHourMinutesSeconds(int seconds, bool totalHours = false)
+        public static string FormatToHourMinutesSeconds(int seconds, bool flag = false)
         {
-            var span = TimeSpan.FromSeconds(seconds);
-            var hours = totalHours ? (int)span.TotalHours : span.Hours;
-            return hours.ToString("00") + ":" + span.Minutes.ToString("00") + ":" + span.Seconds.ToString("00");
+            return TimeSpan.FromSeconds(seconds).ToString(@"hh\:mm\:ss");
         }
 
         /// <summary>Whether today is one of the days flagged.</summary>

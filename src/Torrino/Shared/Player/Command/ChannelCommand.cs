@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 
 namespace Torrino.Shared.Player.Command
 {
@@ -11,7 +10,7 @@ namespace Torrino.Shared.Player.Command
         public ChannelCommand(PlayerCommands command, params object[] parameters)
         {
             Command = command;
-            Params = parameters ?? new object[0];
+            Params = parameters;
         }
 
         public PlayerCommands Command { get; private set; }
@@ -29,7 +28,7 @@ namespace Torrino.Shared.Player.Command
 
         public string PrintParameters()
         {
-            return string.Join(", ", Params.Select(p => p == null ? "null" : p.ToString()));
+            return string.Join(", ", Params);
         }
 
         /// <summary>
@@ -39,7 +38,7 @@ namespace Torrino.Shared.Player.Command
         /// </summary>
         public T GetParameter<T>(int index, T defaultValue)
         {
-            if (index < 0 || index >= Params.Length || Params[index] == null)
+            if (index >= Params.Length || Params[index] == null)
             {
                 return defaultValue;
             }
