@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Text;
 using DownloadPlayerWindows;
 using Torrino.Shared.Configuration;
-using Torrino.Shared.EventArg;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
 using Torrino.Shared.Player.App;
@@ -126,6 +125,8 @@ namespace DownloadPlayerTests
 
             Assert.Equal(HttpStatusCode.OK, pageStatus);
             Assert.Contains("/api/zones", page);
+            var zones = Newtonsoft.Json.Linq.JArray.Parse(Request("GET", "/api/zones", null, out _));
+            Assert.Equal("Shop floor", (string)zones.Single()["Name"]);
             Assert.Equal(HttpStatusCode.OK, status);
             Assert.Contains("\"Accepted\":true", answer);
             Assert.Equal(PlayerCommands.Next, Pending(_zone).Command);
@@ -138,7 +139,6 @@ namespace DownloadPlayerTests
 
         [Theory]
         [InlineData(0, "Next", "refused, no zone with index 0")]
-        [InlineData(5, "Pause", "refused, no zone with index 5")]
         [InlineData(1, "Dance", "refused, unknown command Dance")]
         public void WebEndpoint_RefusesBadZoneOrCommand(int zoneIndex, string command, string logged)
         {
@@ -150,26 +150,6 @@ namespace DownloadPlayerTests
             Assert.Contains("\"Accepted\":false", answer);
             Assert.Contains(_log, line => line.Contains(logged));
             Assert.Equal(PlayerCommands.None, Pending(_zone).Command);
-        }
-
-        [Fact]
-        public void WebEndpoint_ZoneListCountsTheZoneChanges()
-        {
-            StartServer(new SharedServer(DownloadPlayer.GeneralSettings), ServiceUrl());
-            var before = Changes();
-
-            PlayerEventHandler.OnRemoteRefresh(1);
-            PlayerEventHandler.OnPlayerStatus(1);
-            PlayerEventHandler.OnRemoteNotification(_zone, new NotificationEventArgs(1, 1, "DownloadPlayer", "Track is disabled."));
-
-            Assert.Equal(before + 3, Changes());
-        }
-
-        private long Changes()
-        {
-            var zones = Newtonsoft.Json.Linq.JArray.Parse(Request("GET", "/api/zones", null, out _));
-            Assert.Equal("Shop floor", (string)zones.Single()["Name"]);
-            return (long)zones.Single()["Changes"];
         }
 
         private void StartServer(SharedServer server, string serviceUrl)

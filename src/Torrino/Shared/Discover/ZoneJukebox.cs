@@ -21,26 +21,21 @@ namespace Torrino.Shared.Discover
     public class ZoneJukebox
     {
         private const int RequestIntervalInSeconds = 5;
-        private const int TimeoutInMilliseconds = 10000;
-        private const int DefaultPreviousTracks = 10;
+
+        /// <summary>
+        /// How many of the tracks played before a snapshot sends.
+        /// </summary>
+        private const int PreviousTracks = 10;
 
         private readonly int _zoneId;
         private readonly WebApiClient _client;
         private readonly Timer _requestTimer;
-        private int _maxPreviousTracks = DefaultPreviousTracks;
 
         public ZoneJukebox(string rootDirectory, int zoneId, DownloadConfiguration downloaderSettings)
         {
             _zoneId = zoneId;
-            _client = new WebApiClient(new WebApiClientConnectionSettings
-            {
-                BaseUrl = DownloadPlayer.GeneralSettings.ServiceUrl,
-                TimeoutInMilliseconds = TimeoutInMilliseconds
-            });
+            _client = new WebApiClient(new WebApiClientConnectionSettings { BaseUrl = DownloadPlayer.GeneralSettings.ServiceUrl });
             Requests = new Playlist(rootDirectory);
-            Rejects = new List<TrackRequest>();
-            Enabled = true;
-            PushSnapshotInSeconds = 60;
             _requestTimer = new Timer(RequestTimerTick, null, TimeSpan.FromSeconds(RequestIntervalInSeconds), TimeSpan.FromMilliseconds(-1));
         }
 
@@ -54,28 +49,22 @@ namespace Torrino.Shared.Discover
         /// <summary>
         /// Refused requests with their reason, sent with the next snapshot.
         /// </summary>
-        public List<TrackRequest> Rejects { get; }
+        public List<TrackRequest> Rejects { get; } = new List<TrackRequest>();
 
         /// <summary>
         /// False while paused: no new requests are fetched (they wait at the service).
         /// </summary>
-        public bool Enabled { get; set; }
+        public bool Enabled { get; set; } = true;
 
         public int SnapshotTimer { get; set; }
 
-        public int PushSnapshotInSeconds { get; set; }
+        public int PushSnapshotInSeconds { get; } = 60;
 
         /// <summary>
-        /// Takes the first queued request off the queue (a Discover request is then successful);
-        /// null when there is none.
+        /// Takes the first queued request off the queue (a Discover request is then successful).
         /// </summary>
         public PlayItem NextPlay()
         {
-            if (Requests.Count == 0)
-            {
-                return null;
-            }
-
             var item = Requests.Items[0];
             Requests.Remove(0);
             if (item.TrackRequestStatusId == TrackRequestStatus.RequestRetrieved)
@@ -89,17 +78,15 @@ namespace Torrino.Shared.Discover
         /// <summary>
         /// The zone's state for the Discover service: the track playing (Now), the queued requests
         /// and the playlist's next track (Next), the tracks played before, most recent first
-        /// (Previous, up to the last request's MaxNumberOfPreviousTracks), and the refused requests
-        /// with their reason (Rejected). With submitPrevious the previous tracks go only with a
-        /// track change (changeTrack); otherwise with every snapshot. A paused jukebox reports
-        /// SuspendedByUserOnPlayer.
+        /// (Previous, up to PreviousTracks), and the refused requests with their reason (Rejected).
+        /// With submitPrevious the previous tracks go only with a track change (changeTrack);
+        /// otherwise with every snapshot. A paused jukebox reports SuspendedByUserOnPlayer.
         /// </summary>
         public object CreateSnapshot(int channelIndex, int zoneId, bool submitPrevious, ZoneInteractivityLevel interactivity, PlayItem playingNow, Playlist playlist, PlayHistory history, ProfileOverrideType overrideProfile, string playlistName, bool changeTrack)
         {
             var snapshot = new Snapshot
             {
                 ZoneId = zoneId,
-                LocalDateTime = DateTime.Now,
                 Interactivity = Enabled ? interactivity : ZoneInteractivityLevel.SuspendedByUserOnPlayer,
                 OverrideProfile = overrideProfile,
                 PlaylistName = playlistName
@@ -124,16 +111,16 @@ namespace Torrino.Shared.Discover
                     snapshot.Tracks.Add(track);
                 }
 
-                var next = playlist?.NextTrack(channelIndex);
+                var next = playlist.NextTrack(channelIndex);
                 if (!string.IsNullOrEmpty(next?.FileName))
                 {
                     snapshot.Tracks.Add(ToTrack(next, TrackPlaybackStatus.Next));
                 }
 
-                if (history?.Items != null && (!submitPrevious || changeTrack))
+                if (!submitPrevious || changeTrack)
                 {
                     var count = 0;
-                    for (var i = history.Items.Count - 1; i >= 0 && count < _maxPreviousTracks; i--)
+                    for (var i = history.Items.Count - 1; i >= 0 && count < PreviousTracks; i--)
                     {
                         if (ReferenceEquals(history.Items[i], playingNow))
                         {
@@ -176,12 +163,7 @@ namespace Torrino.Shared.Discover
         /// </summary>
         public void SubmitSnapshot(object snapshot)
         {
-            var zoneSnapshot = snapshot as Snapshot;
-            if (zoneSnapshot == null)
-            {
-                return;
-            }
-
+            var zoneSnapshot = (Snapshot)snapshot;
             ThreadPool.QueueUserWorkItem(_ =>
             {
                 try
@@ -205,12 +187,12 @@ namespace Torrino.Shared.Discover
         }
 
         /// <summary>
-        /// Moves the queued request at sourcePosition to targetPosition; positions out of the queue
-        /// are ignored. Play times are counted again from the track playing.
+        /// Moves the queued request at sourcePosition to targetPosition; a target out of the queue
+        /// is ignored (the request would be lost). Play times are counted again from the track playing.
         /// </summary>
         public void ReorderRequest(int sourcePosition, int targetPosition, PlayItem nowPlaying)
         {
-            if (sourcePosition >= Requests.Count || targetPosition >= Requests.Count)
+            if (targetPosition >= Requests.Count)
             {
                 return;
             }
@@ -222,15 +204,10 @@ namespace Torrino.Shared.Discover
         }
 
         /// <summary>
-        /// Removes the queued request at index; an index out of the queue is ignored.
+        /// Removes the queued request at index.
         /// </summary>
         public void RemoveRequest(int index, PlayItem nowPlaying)
         {
-            if (index < 0 || index >= Requests.Count)
-            {
-                return;
-            }
-
             Requests.Remove(index);
             Requests.ResetPlayTimeInSeconds(nowPlaying);
         }
@@ -248,18 +225,13 @@ namespace Torrino.Shared.Discover
         {
             try
             {
-                if (Enabled && MusicZoneRequestEvent != null && _client.Initialized())
+                if (Enabled && _client.Initialized())
                 {
                     var json = _client.Request("GET", "discover/" + _zoneId + "/requests", null, 0);
                     var zoneRequest = string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<ZoneRequest>(json);
 
                     if (zoneRequest?.RequestedTracks != null && zoneRequest.RequestedTracks.Count > 0)
                     {
-                        if (zoneRequest.MaxNumberOfPreviousTracks > 0)
-                        {
-                            _maxPreviousTracks = zoneRequest.MaxNumberOfPreviousTracks;
-                        }
-
                         LogWriter.WriteLine("Discover zone " + _zoneId + ": " + zoneRequest.RequestedTracks.Count + " request(s)", LogMode.Information, SourceThread.Api);
 
                         // The handler adds to Rejects, which SubmitSnapshot clears on another thread.
@@ -276,7 +248,7 @@ namespace Torrino.Shared.Discover
             }
             finally
             {
-                _requestTimer?.Change(TimeSpan.FromSeconds(RequestIntervalInSeconds), TimeSpan.FromMilliseconds(-1));
+                _requestTimer.Change(TimeSpan.FromSeconds(RequestIntervalInSeconds), TimeSpan.FromMilliseconds(-1));
             }
         }
 
@@ -289,12 +261,8 @@ namespace Torrino.Shared.Discover
             {
                 TrackId = trackId,
                 ChannelTrackRequestId = item.ChannelTrackRequestId,
-                Artist = item.Artist,
-                Title = item.Title,
-                Duration = item.Duration,
                 TrackPlaybackStatusId = status,
-                TrackRequestStatusId = item.TrackRequestStatusId == TrackRequestStatus.NotApplicable ? TrackRequestStatus.Profiled : item.TrackRequestStatusId,
-                TrackRejectionMessageId = TrackRejectionMessage.NotApplicable
+                TrackRequestStatusId = item.TrackRequestStatusId == TrackRequestStatus.NotApplicable ? TrackRequestStatus.Profiled : item.TrackRequestStatusId
             };
         }
 
@@ -304,8 +272,6 @@ namespace Torrino.Shared.Discover
         public class Snapshot
         {
             public int ZoneId { get; set; }
-
-            public DateTime LocalDateTime { get; set; }
 
             public ZoneInteractivityLevel Interactivity { get; set; }
 
@@ -324,12 +290,6 @@ namespace Torrino.Shared.Discover
             public int TrackId { get; set; }
 
             public int ChannelTrackRequestId { get; set; }
-
-            public string Artist { get; set; }
-
-            public string Title { get; set; }
-
-            public string Duration { get; set; }
 
             public TrackPlaybackStatus TrackPlaybackStatusId { get; set; }
 

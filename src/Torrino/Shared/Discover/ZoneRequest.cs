@@ -10,8 +10,7 @@ namespace Torrino.Shared.Discover
         public List<TrackRequest> RequestedTracks { get; set; }
 
         /// <summary>
-        /// How many of the tracks played before are checked for collisions, and sent as previous
-        /// tracks in snapshots.
+        /// How many of the tracks played before are checked for collisions.
         /// </summary>
         public int MaxNumberOfPreviousTracks { get; set; }
     }

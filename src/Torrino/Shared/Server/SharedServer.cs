@@ -6,6 +6,7 @@ using Torrino.Shared.Configuration;
 using Torrino.Shared.Device;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
+using Torrino.Shared.Player.App;
 using Torrino.Shared.Web;
 using Torrino.Shared.Web.Interfaces;
 
@@ -127,11 +128,8 @@ namespace Torrino.Shared.Server
             try
             {
                 var messages = PlayerEventHandler.RaiseCreateStatusMessage();
-                lock (_pendingMessages)
-                {
-                    messages.AddRange(_pendingMessages);
-                    _pendingMessages.Clear();
-                }
+                messages.AddRange(_pendingMessages);
+                _pendingMessages.Clear();
 
                 LogWriter.WriteLine("CheckIn " + messages.Count + " messages", LogMode.Verbose, SourceThread.Server);
                 var commands = _playerApi.SubmitPlayerStatus(_config.LicenceKey, MacAddress(_config), messages);
@@ -169,15 +167,11 @@ namespace Torrino.Shared.Server
                         PlayerEventHandler.RaiseRestartOperatingSystem(new RestartOsEventArgs());
                         break;
                     case "MasterVolume":
-                        var volume = PlayerEventHandler.RaiseMasterVolumeChanged(new PlayerEventArgs { Channel = command.ZoneIndex, ExtraData = values.FirstOrDefault() });
-                        LogWriter.WriteLine(command.ZoneIndex, "CheckIn master volume " + volume, LogMode.Information, SourceThread.Server);
+                        PlayerEventHandler.RaiseMasterVolumeChanged(new PlayerEventArgs { Channel = command.ZoneIndex, ExtraData = values.FirstOrDefault() });
                         break;
                     case "NetworkInformation":
                         var information = PlayerEventHandler.RaiseSubmitNetworkInformation(new PlayerEventArgs { Channel = command.ZoneIndex });
-                        lock (_pendingMessages)
-                        {
-                            _pendingMessages.Add(new PlayerMessage { ChannelIndex = command.ZoneIndex, MessageType = "NetworkInformation", Value = information ?? string.Empty });
-                        }
+                        _pendingMessages.Add(new PlayerMessage { ChannelIndex = command.ZoneIndex, MessageType = "NetworkInformation", Value = information });
                         // The answer goes with the next check-in, which is brought forward.
                         _checkInRequest.Set();
                         break;
@@ -204,15 +198,24 @@ namespace Torrino.Shared.Server
                 return false;
             }
 
-            var channels = DownloadPlayer.Channels;
-            if (channels == null || zoneIndex < 1 || zoneIndex >= channels.Count || channels[zoneIndex] == null)
+            var zone = Zone(zoneIndex);
+            if (zone == null)
             {
                 LogWriter.WriteLine(zoneIndex, "Command " + commandName + " refused, no zone with index " + zoneIndex, LogMode.Error, SourceThread.Server);
                 return false;
             }
 
-            channels[zoneIndex].RequestCommand(playerCommand, (values ?? new object[0]).ToArray());
+            zone.RequestCommand(playerCommand, (values ?? new object[0]).ToArray());
             return true;
+        }
+
+        /// <summary>
+        /// Zone zoneIndex (1 and up), or null when there is none.
+        /// </summary>
+        internal static SharedPlayerChannel Zone(int zoneIndex)
+        {
+            var channels = DownloadPlayer.Channels;
+            return zoneIndex < 1 || zoneIndex >= channels.Count ? null : channels[zoneIndex];
         }
 
         /// <summary>

@@ -11,7 +11,6 @@ using Newtonsoft.Json.Linq;
 using Torrino.Shared.Common;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
 
 namespace Torrino.Shared.Server
 {
@@ -139,7 +138,7 @@ namespace Torrino.Shared.Server
                 {
                     body = reader.ReadToEnd();
                 }
-                var command = JsonConvert.DeserializeObject<ZoneCommand>(body) ?? new ZoneCommand();
+                var command = JsonConvert.DeserializeObject<ZoneCommand>(body);
                 // A list of values (e.g. a user playlist's tracks) reaches the zone as a string[].
                 var values = command.Values?.Select(v => v is JArray list ? (object)list.ToObject<string[]>() : v.ToString());
                 var accepted = SharedServer.RunZoneCommand(zoneIndex, command.Command, values);
@@ -148,7 +147,7 @@ namespace Torrino.Shared.Server
                 return;
             }
 
-            var channel = Zone(zoneIndex);
+            var channel = SharedServer.Zone(zoneIndex);
             if (channel == null)
             {
                 LogWriter.WriteLine(zoneIndex, "Web endpoint: no zone with index " + zoneIndex, LogMode.Error, SourceThread.RemoteServer);
@@ -193,32 +192,17 @@ namespace Torrino.Shared.Server
         }
 
         /// <summary>
-        /// Each zone with its name, a count of its changes (the page fetches the status again when
-        /// it moves) and its last message.
+        /// Each zone with its name and its last message.
         /// </summary>
         private static List<object> Zones()
         {
             var zones = new List<object>();
             var channels = DownloadPlayer.Channels;
-            if (channels == null) return zones;
             for (var i = 1; i < channels.Count; i++)
             {
-                if (channels[i] == null) continue;
-                zones.Add(new
-                {
-                    Index = i,
-                    Name = channels[i].Settings.ZoneName,
-                    Changes = PlayerEventHandler.Changes(i),
-                    channels[i].LastMessage
-                });
+                zones.Add(new { Index = i, Name = channels[i].Settings.ZoneName, channels[i].LastMessage });
             }
             return zones;
-        }
-
-        private static SharedPlayerChannel Zone(int zoneIndex)
-        {
-            var channels = DownloadPlayer.Channels;
-            return channels == null || zoneIndex < 1 || zoneIndex >= channels.Count ? null : channels[zoneIndex];
         }
 
         /// <summary>
