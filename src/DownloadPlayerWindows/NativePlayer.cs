@@ -20,21 +20,14 @@ namespace DownloadPlayerWindows
     /// </summary>
     public class NativePlayer : SharedPlayerChannel
     {
-        private const int SampleRate = 44100;
-
-        /// <summary>
-        /// BASS devices are initialised once per process and shared by the zones.
-        /// </summary>
-        private static readonly HashSet<int> InitialisedDevices = new HashSet<int>();
-
         private readonly object _playerLock = new object();
 
         /// <summary>
         /// Non-parent audio items, which play alongside the parent until they finish.
         /// </summary>
-        private readonly List<IVideoMediaPlayer> _overlayPlayers = new List<IVideoMediaPlayer>();
+        private readonly List<BassPlayer> _overlayPlayers = new List<BassPlayer>();
 
-        private IVideoMediaPlayer _player;
+        private BassPlayer _player;
         private QueryPlaybackMethod _playerQuery;
         private PlayItem _playerItem;
         private int _playerIndex;
@@ -52,17 +45,7 @@ namespace DownloadPlayerWindows
             ToggleVideoWindowChangedEvent += NativePlayer_ToggleVideoWindowChangedEvent;
         }
 
-        public PlayControl PlayControl { get; set; }
-
-        /// <summary>
-        /// Audio items (music, adverts, audio files) that are not visuals play through BASS.
-        /// </summary>
-        private static bool IsAudio(PlayItem item)
-        {
-            return item.IsVisual == false && (item.MediaType == PlayItemType.Audio ||
-                                              item.MediaType == PlayItemType.Music ||
-                                              item.MediaType == PlayItemType.Advert);
-        }
+        public PlayControl PlayControl { get; }
 
         private void NativePlayer_PlayTrackEvent(object sender, PlayItemEventArgs e)
         {
@@ -77,7 +60,8 @@ namespace DownloadPlayerWindows
                     return;
                 }
 
-                if (IsAudio(item))
+                if (item.MediaType == PlayItemType.Audio || item.MediaType == PlayItemType.Music ||
+                    item.MediaType == PlayItemType.Advert)
                 {
                     PlayAudio(item);
                     return;
@@ -102,24 +86,23 @@ namespace DownloadPlayerWindows
 
         private void PlayAudio(PlayItem item)
         {
-            if (!InitDevice(Settings.BassDeviceId))
+            // BASS sets a device up once per process: one it cannot select is not set up yet.
+            if (!Bass.BASS_SetDevice(Settings.BassDeviceId) && !Bass.BASS_Init(Settings.BassDeviceId, 44100, 0, IntPtr.Zero))
+                LogMessage("BASS_Init device " + Settings.BassDeviceId + " " + Bass.BASS_ErrorGetCode(), LogMode.Error, SourceThread.MediaPlayer);
+
+            var player = NextPlayer();
+            if (player.Play(Settings.VideoOutputMode, MediaTypeOf(item), IntPtr.Zero, PlayControl.VideoWindowSize, Settings,
+                    item, new DsDevice[0]) != 0)
             {
                 OnUnableToPlayTrack(item);
                 return;
             }
 
-            var player = NextPlayer();
-            player.Play(Settings.VideoOutputMode, MediaTypeOf(item), IntPtr.Zero, PlayControl.VideoWindowSize, Settings,
-                item, new DsDevice[0]);
             player.SetVolume(Settings.MasterVolume);
 
             if (item.IsParent || _player == null)
             {
                 ReplacePlayer(player, item, QueryPlaybackMethod.GetPosition);
-                lock (_playerLock)
-                {
-                    _volume = Settings.MasterVolume;
-                }
             }
             else
             {
@@ -133,7 +116,7 @@ namespace DownloadPlayerWindows
         /// <summary>
         /// The parent and the previous parent alternate between player 1 and player 2.
         /// </summary>
-        private IVideoMediaPlayer NextPlayer()
+        private BassPlayer NextPlayer()
         {
             _playerIndex = _playerIndex == 1 ? 2 : 1;
             return new BassPlayer(Settings.Index, DownloadPlayer.GeneralSettings.MediaPath, Settings.BassDeviceId, _playerIndex);
@@ -143,9 +126,9 @@ namespace DownloadPlayerWindows
         /// Makes the player current; the previous one fades down on its own thread (the fade
         /// blocks for the crossfade length) and is stopped by the fade.
         /// </summary>
-        private void ReplacePlayer(IVideoMediaPlayer player, PlayItem item, QueryPlaybackMethod query)
+        private void ReplacePlayer(BassPlayer player, PlayItem item, QueryPlaybackMethod query)
         {
-            IVideoMediaPlayer previous;
+            BassPlayer previous;
             lock (_playerLock)
             {
                 previous = _player;
@@ -167,28 +150,6 @@ namespace DownloadPlayerWindows
         private static MediaType MediaTypeOf(PlayItem item)
         {
             return item.IsAdvert ? MediaType.Advert : MediaType.Music;
-        }
-
-        /// <summary>
-        /// Initialises the zone's sound device the first time it is used in this process.
-        /// </summary>
-        private bool InitDevice(int deviceId)
-        {
-            lock (InitialisedDevices)
-            {
-                if (InitialisedDevices.Contains(deviceId))
-                    return true;
-
-                if (Bass.BASS_Init(deviceId, SampleRate, 0, IntPtr.Zero) == false)
-                {
-                    LogMessage("BASS_Init device " + deviceId + " " + Bass.BASS_ErrorGetCode(), LogMode.Error, SourceThread.MediaPlayer);
-                    return false;
-                }
-
-                LogMessage("BASS_Init device " + deviceId, LogMode.Information, SourceThread.MediaPlayer);
-                InitialisedDevices.Add(deviceId);
-                return true;
-            }
         }
 
         /// <summary>

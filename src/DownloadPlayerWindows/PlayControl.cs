@@ -5,10 +5,6 @@ using Torrino.Shared.Player;
 
 namespace DownloadPlayerWindows
 {
-    /// <summary>
-    /// The zone's display. A renderer is not rebuilt: this stand-in writes each visual item,
-    /// scene, OSD and ticker text it is given to the log.
-    /// </summary>
     public class PlayControl
     {
         private readonly int _channelIndex;
@@ -21,7 +17,7 @@ namespace DownloadPlayerWindows
         /// <summary>
         /// No window is opened, so the size stays empty.
         /// </summary>
-        public Size VideoWindowSize { get; set; }
+        public Size VideoWindowSize { get; }
 
         public void Show(PlayItem item, string layer)
         {

@@ -1,6 +1,6 @@
 // Stand-in for Bass.Net (Un4seen.Bass): a sound device is not rebuilt. A stream opened from a PCM
 // WAV file knows its length from the file's header; its position advances with the clock while it
-// plays and stops while it is paused. Volume, stop and free are kept; errors go to BASS_ErrorGetCode.
+// plays and stops while it is paused. Errors go to BASS_ErrorGetCode.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -13,8 +13,7 @@ namespace Un4seen.Bass
     {
         BASS_ACTIVE_STOPPED,
         BASS_ACTIVE_PLAYING,
-        BASS_ACTIVE_STALLED,
-        BASS_ACTIVE_PAUSED
+        BASS_ACTIVE_PAUSED = 3
     }
 
     public enum BASSAttribute
@@ -27,9 +26,7 @@ namespace Un4seen.Bass
         BASS_OK = 0,
         BASS_ERROR_FILEOPEN = 2,
         BASS_ERROR_HANDLE = 5,
-        BASS_ERROR_POSITION = 7,
         BASS_ERROR_INIT = 8,
-        BASS_ERROR_DEVICE = 23,
         BASS_ERROR_FILEFORM = 41
     }
 
@@ -37,11 +34,8 @@ namespace Un4seen.Bass
     public enum BASSFlag
     {
         BASS_DEFAULT = 0,
-        BASS_SPEAKER_FRONT = 0x1000000,
-        BASS_SPEAKER_LEFT = 0x10000000,
-        BASS_SPEAKER_RIGHT = 0x20000000,
-        BASS_SPEAKER_FRONTLEFT = BASS_SPEAKER_FRONT | BASS_SPEAKER_LEFT,
-        BASS_SPEAKER_FRONTRIGHT = BASS_SPEAKER_FRONT | BASS_SPEAKER_RIGHT
+        BASS_SPEAKER_FRONTLEFT = 0x11000000,
+        BASS_SPEAKER_FRONTRIGHT = 0x21000000
     }
 
     public static class Bass
@@ -52,8 +46,6 @@ namespace Un4seen.Bass
             public int BytesPerSecond;
             public long StartBytes;
             public Stopwatch Clock = new Stopwatch();
-            public float Volume = 1.0f;
-            public bool Started;
 
             public long Position => Math.Min(Length, StartBytes + (long) (Clock.Elapsed.TotalSeconds * BytesPerSecond));
         }
@@ -66,18 +58,12 @@ namespace Un4seen.Bass
         public static bool BASS_Init(int device, int freq, int flags, IntPtr win)
         {
             lock (Streams) Devices.Add(device);
-            return Ok(true);
-        }
-
-        public static bool BASS_Free()
-        {
-            lock (Streams) Devices.Clear();
-            return Ok(true);
+            return Ok();
         }
 
         public static bool BASS_SetDevice(int device)
         {
-            lock (Streams) return Devices.Contains(device) ? Ok(true) : Fail(BASSError.BASS_ERROR_INIT);
+            lock (Streams) return Devices.Contains(device) ? Ok() : Fail(BASSError.BASS_ERROR_INIT);
         }
 
         public static BASSError BASS_ErrorGetCode()
@@ -115,12 +101,7 @@ namespace Un4seen.Bass
                     }
                 }
             }
-            catch (IOException)
-            {
-                Fail(BASSError.BASS_ERROR_FILEOPEN);
-                return 0;
-            }
-            catch (UnauthorizedAccessException)
+            catch (Exception)
             {
                 Fail(BASSError.BASS_ERROR_FILEOPEN);
                 return 0;
@@ -131,37 +112,26 @@ namespace Un4seen.Bass
             {
                 var handle = _nextHandle++;
                 Streams[handle] = stream;
-                Ok(true);
+                Ok();
                 return handle;
             }
         }
 
         public static bool BASS_StreamFree(int handle)
         {
-            lock (Streams) return Streams.Remove(handle) ? Ok(true) : Fail(BASSError.BASS_ERROR_HANDLE);
+            lock (Streams) return Streams.Remove(handle) ? Ok() : Fail(BASSError.BASS_ERROR_HANDLE);
         }
 
         public static bool BASS_ChannelSetAttribute(int handle, BASSAttribute attrib, float value)
         {
-            var stream = Find(handle);
-            if (stream == null) return false;
-            stream.Volume = value;
-            return Ok(true);
-        }
-
-        public static bool BASS_ChannelGetAttribute(int handle, BASSAttribute attrib, ref float value)
-        {
-            var stream = Find(handle);
-            if (stream == null) return false;
-            value = stream.Volume;
-            return Ok(true);
+            return Find(handle) != null && Ok();
         }
 
         public static long BASS_ChannelGetLength(int handle)
         {
             var stream = Find(handle);
             if (stream == null) return -1;
-            Ok(true);
+            Ok();
             return stream.Length;
         }
 
@@ -169,7 +139,7 @@ namespace Un4seen.Bass
         {
             var stream = Find(handle);
             if (stream == null) return -1;
-            Ok(true);
+            Ok();
             return stream.Position;
         }
 
@@ -177,17 +147,16 @@ namespace Un4seen.Bass
         {
             var stream = Find(handle);
             if (stream == null) return false;
-            if (pos < 0 || pos > stream.Length) return Fail(BASSError.BASS_ERROR_POSITION);
             stream.StartBytes = pos;
             if (stream.Clock.IsRunning) stream.Clock.Restart(); else stream.Clock.Reset();
-            return Ok(true);
+            return Ok();
         }
 
         public static double BASS_ChannelBytes2Seconds(int handle, long pos)
         {
             var stream = Find(handle);
             if (stream == null) return -1;
-            Ok(true);
+            Ok();
             return (double) pos / stream.BytesPerSecond;
         }
 
@@ -195,10 +164,8 @@ namespace Un4seen.Bass
         {
             var stream = Find(handle);
             if (stream == null) return false;
-            if (restart) { stream.StartBytes = 0; stream.Clock.Reset(); }
-            stream.Started = true;
             stream.Clock.Start();
-            return Ok(true);
+            return Ok();
         }
 
         public static bool BASS_ChannelPause(int handle)
@@ -206,23 +173,19 @@ namespace Un4seen.Bass
             var stream = Find(handle);
             if (stream == null) return false;
             stream.Clock.Stop();
-            return Ok(true);
+            return Ok();
         }
 
         public static bool BASS_ChannelStop(int handle)
         {
-            var stream = Find(handle);
-            if (stream == null) return false;
-            stream.Clock.Stop();
-            stream.Started = false;
-            return Ok(true);
+            return BASS_ChannelPause(handle);
         }
 
         public static BASSActive BASS_ChannelIsActive(int handle)
         {
             var stream = Find(handle);
-            if (stream == null || !stream.Started || stream.Position >= stream.Length) return BASSActive.BASS_ACTIVE_STOPPED;
-            Ok(true);
+            if (stream == null || stream.Position >= stream.Length) return BASSActive.BASS_ACTIVE_STOPPED;
+            Ok();
             return stream.Clock.IsRunning ? BASSActive.BASS_ACTIVE_PLAYING : BASSActive.BASS_ACTIVE_PAUSED;
         }
 
@@ -236,10 +199,10 @@ namespace Un4seen.Bass
             return null;
         }
 
-        private static bool Ok(bool result)
+        private static bool Ok()
         {
             _error = BASSError.BASS_OK;
-            return result;
+            return true;
         }
 
         private static bool Fail(BASSError error)

@@ -7,11 +7,6 @@ namespace EO.Base
 
     public class ExceptionEventArgs : EventArgs
     {
-        public ExceptionEventArgs(Exception exception)
-        {
-            ErrorException = exception;
-        }
-
         public Exception ErrorException { get; }
     }
 

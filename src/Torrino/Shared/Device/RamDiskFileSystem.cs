@@ -36,20 +36,20 @@ namespace Torrino.Shared.Device
         /// <summary>
         /// Copies each item's media file to the path the player will open (decrypting it with the
         /// security token when encryption is on), then removes the zone's other cached files.
-        /// Items with no file, or whose file is missing, are skipped.
+        /// Items with no file name, or whose file is missing, are skipped.
         /// </summary>
         public void CacheFiles(List<PlayItem> items)
         {
             if (string.IsNullOrEmpty(_ramDiskMediaPath))
                 return;
 
-            var cached = new HashSet<string>(StringComparer.Ordinal);
+            var cached = new HashSet<string>();
 
             foreach (var item in items)
             {
                 try
                 {
-                    if (string.IsNullOrEmpty(item.FileName) || !item.FileExits)
+                    if (string.IsNullOrEmpty(item.FileName))
                         continue;
 
                     var source = item.LongFileName(_mediaPath, _encryption);

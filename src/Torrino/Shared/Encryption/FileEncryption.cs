@@ -71,7 +71,7 @@ namespace Torrino.Shared.Encryption
             var aes = Aes.Create();
             aes.Mode = CipherMode.CBC;
             aes.Padding = PaddingMode.PKCS7;
-            using (var derive = new Rfc2898DeriveBytes(token ?? string.Empty, salt, Iterations))
+            using (var derive = new Rfc2898DeriveBytes(token, salt, Iterations))
             {
                 aes.Key = derive.GetBytes(KeyLength);
             }

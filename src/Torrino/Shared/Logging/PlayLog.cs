@@ -6,8 +6,6 @@ namespace Torrino.Shared.Logging
 {
     public class PlayLog
     {
-        public const string FileName = "PlayLog.log";
-
         private static readonly object FileLock = new object();
 
         /// <summary>
@@ -16,12 +14,12 @@ namespace Torrino.Shared.Logging
         /// </summary>
         public static void ToFile(string applicationPath, int zoneId, PlaylistSource playlistSource, string trackId, string secondsOfDay, string playlistSourceTriggers, string fileName)
         {
-            var line = string.Join("\t", DateTime.Now.ToString("yyyy-MM-dd"), zoneId.ToString(), playlistSource.ToString(),
-                trackId, secondsOfDay, playlistSourceTriggers, fileName);
+            var line = string.Join("\t", DateTime.Now.ToString("yyyy-MM-dd"), zoneId, playlistSource, trackId, secondsOfDay,
+                playlistSourceTriggers, fileName);
 
             lock (FileLock)
             {
-                File.AppendAllText(Path.Combine(applicationPath, FileName), line + Environment.NewLine);
+                File.AppendAllText(Path.Combine(applicationPath, "PlayLog.log"), line + Environment.NewLine);
             }
         }
     }

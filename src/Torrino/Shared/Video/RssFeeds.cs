@@ -21,18 +21,14 @@ namespace Torrino.Shared.Video
 
             try
             {
-                var api = new PlayerApi(new WebApiClientConnectionSettings
-                {
-                    BaseUrl = DownloadPlayer.GeneralSettings.ServiceUrl,
-                    TimeoutInMilliseconds = 10000
-                });
+                var api = new PlayerApi(new WebApiClientConnectionSettings { BaseUrl = DownloadPlayer.GeneralSettings.ServiceUrl });
 
                 var tickers = api.GetLiveTickers(licenceKey, zoneId, DateTime.Now);
                 if (tickers != null)
                 {
                     foreach (var ticker in tickers)
                     {
-                        if (!string.IsNullOrEmpty(ticker?.Message))
+                        if (!string.IsNullOrEmpty(ticker.Message))
                             Feeds.Add(ticker.Message);
                     }
                 }
@@ -48,19 +44,8 @@ namespace Torrino.Shared.Video
         public List<string> Feeds { get; }
 
         /// <summary>
-        /// The next ticker message, going round the feeds; null when there are none.
+        /// The next ticker message, going round the feeds (the zone asks only when there are some).
         /// </summary>
-        public string Next
-        {
-            get
-            {
-                if (Feeds.Count == 0)
-                    return null;
-
-                var message = Feeds[_next % Feeds.Count];
-                _next = (_next + 1) % Feeds.Count;
-                return message;
-            }
-        }
+        public string Next => Feeds[_next++ % Feeds.Count];
     }
 }
