@@ -1,10 +1,8 @@
 namespace Torrino.Shared.Database
 {
+    /// <summary>A filter value (a genre, an era or a BPM) of the library.</summary>
     public class QueryRecord
     {
-        /// <summary>The value offered as a filter: a genre, an era or a BPM.</summary>
-        public string Name { get; set; }
-
         public bool Selected { get; set; }
     }
 }

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Mono.Data.Sqlite;
 using Torrino.Shared.Downloader;
-using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
 
 namespace Torrino.Shared.Database
@@ -15,11 +15,8 @@ namespace Torrino.Shared.Database
     {
         private const string TrackColumns = "t.track_id, t.file_name, t.server_path, t.media_type, t.artist, t.artist_id, t.title, t.genre, t.bpm, t.duration";
 
-        private readonly int _channelIndex;
-
         public SqliteDatabase(int channelIndex, string dataSource)
         {
-            _channelIndex = channelIndex;
             DataSource = dataSource;
         }
 
@@ -28,23 +25,22 @@ namespace Torrino.Shared.Database
 
         public int PlaylistId(string dateRequired)
         {
-            return Convert.ToInt32(Scalar("SELECT playlist_id FROM daily_playlists WHERE date = @p0", dateRequired) ?? 0);
+            return Query("SELECT playlist_id FROM daily_playlists WHERE date = @p0", r => Convert.ToInt32(r["playlist_id"]), dateRequired).FirstOrDefault();
         }
 
         public int ProfileCount(string id)
         {
-            return Convert.ToInt32(Scalar("SELECT COUNT(*) FROM profile_tracks WHERE profile_id = @p0", Convert.ToInt32(id)));
+            return ProfileRefs(id).Count;
         }
 
         public List<string> ProfileRefs(string id)
         {
-            return Query("SELECT track_id FROM profile_tracks WHERE profile_id = @p0 ORDER BY position",
-                r => Convert.ToString(r["track_id"]), Convert.ToInt32(id));
+            return LoadReferencePlaylist(Convert.ToInt32(id), ProfileType.Unknown, false, 0);
         }
 
         public int PlaylistCount(string id)
         {
-            return Convert.ToInt32(Scalar("SELECT COUNT(*) FROM daily_playlist_tracks WHERE playlist_id = @p0", Convert.ToInt32(id)));
+            return LoadPlaylist(Convert.ToInt32(id)).Count;
         }
 
         /// <summary>
@@ -53,13 +49,13 @@ namespace Torrino.Shared.Database
         /// </summary>
         public List<ProfileItem> LoadTimeTable(ProfileType id, DateTime date)
         {
-            return Query("SELECT p.profile_id, p.profile_type, p.name, p.shuffle, p.play_order, p.bpm_order, t.start_time " +
+            return Query("SELECT p.profile_id, p.name, p.shuffle, p.play_order, p.bpm_order, t.start_time " +
                          "FROM profiles p LEFT JOIN timetable t ON t.profile_id = p.profile_id AND (t.day IS NULL OR t.day = @p1) " +
                          "WHERE p.profile_type = @p0 AND (t.profile_id IS NOT NULL OR @p0 = 'Events') ORDER BY t.start_time",
                 r => new ProfileItem
                 {
                     ProfileId = Convert.ToInt32(r["profile_id"]),
-                    ProfileTypeId = ParseEnum(Convert.ToString(r["profile_type"]), ProfileType.Unknown),
+                    ProfileTypeId = id,
                     PlaylistName = Convert.ToString(r["name"]),
                     Shuffle = Convert.ToInt32(r["shuffle"]) != 0,
                     PlayOrder = Convert.ToString(r["play_order"]),
@@ -72,35 +68,24 @@ namespace Torrino.Shared.Database
 
         public List<TrackInfo> LoadDownloads()
         {
-            return Query("SELECT track_id, file_name, server_path, file_size, md5 FROM tracks ORDER BY track_id", ReadTrackInfo);
+            return Query("SELECT file_name, server_path, file_size, md5 FROM tracks ORDER BY track_id", ReadTrackInfo);
         }
 
         /// <summary>The files of the Events profiles.</summary>
         public List<TrackInfo> LoadEventTracks()
         {
-            return Query("SELECT DISTINCT t.track_id, t.file_name, t.server_path, t.file_size, t.md5 FROM tracks t " +
-                         "JOIN profile_tracks pt ON pt.track_id = t.track_id JOIN profiles p ON p.profile_id = pt.profile_id " +
-                         "WHERE p.profile_type = 'Events' ORDER BY t.track_id", ReadTrackInfo);
+            return Query("SELECT file_name, server_path, file_size, md5 FROM tracks WHERE track_id IN (SELECT pt.track_id FROM profile_tracks pt " +
+                         "JOIN profiles p ON p.profile_id = pt.profile_id WHERE p.profile_type = 'Events') ORDER BY track_id", ReadTrackInfo);
         }
 
         public List<InterruptItem> LoadInterrupts()
         {
-            return Query("SELECT key, file_name, command, args FROM interrupts", r =>
+            return Query("SELECT key, file_name, command, args FROM interrupts", r => new InterruptItem
             {
-                var command = Convert.ToString(r["command"]);
-                var commandId = ParseEnum(command, PlayerCommands.None);
-                if (commandId == PlayerCommands.None)
-                {
-                    LogWriter.WriteLine(_channelIndex, "LoadInterrupts() unknown command " + command, LogMode.Warning, SourceThread.Player);
-                }
-
-                return new InterruptItem
-                {
-                    Key = Convert.ToString(r["key"]),
-                    FileName = Convert.ToString(r["file_name"]),
-                    CommandId = commandId,
-                    Arguments = Convert.ToString(r["args"])
-                };
+                Key = Convert.ToString(r["key"]),
+                FileName = Convert.ToString(r["file_name"]),
+                CommandId = ParseEnum(Convert.ToString(r["command"]), PlayerCommands.None),
+                Arguments = Convert.ToString(r["args"])
             });
         }
 
@@ -119,7 +104,7 @@ namespace Torrino.Shared.Database
 
         public List<PlayItem> LoadSkins()
         {
-            return Query("SELECT " + TrackColumns + " FROM skins s JOIN tracks t ON t.track_id = s.track_id ORDER BY t.track_id", ReadPlayItem);
+            return LoadTracks("WHERE t.track_id IN (SELECT track_id FROM skins) ORDER BY t.track_id");
         }
 
         /// <summary>
@@ -147,55 +132,48 @@ namespace Torrino.Shared.Database
             return LoadAdvertRows(true);
         }
 
+        /// <summary>A visual profile's items (the profile comes from that visual type's timetable).</summary>
         public List<PlayItem> LoadVisuals(ProfileType visualType, int profileId)
         {
-            return Query("SELECT " + TrackColumns + " FROM profile_tracks pt JOIN tracks t ON t.track_id = pt.track_id " +
-                         "JOIN profiles p ON p.profile_id = pt.profile_id WHERE pt.profile_id = @p0 AND p.profile_type = @p1 ORDER BY pt.position",
-                r =>
-                {
-                    var item = ReadPlayItem(r);
-                    item.IsVisual = true;
-                    return item;
-                }, profileId, visualType.ToString());
+            var items = LoadPlaylist(profileId, visualType, false, 0);
+            items.ForEach(i => i.IsVisual = true);
+            return items;
         }
 
         /// <summary>Each advert file once, whatever its times.</summary>
         public List<PlayItem> LoadDistinctAdverts()
         {
-            return Query("SELECT " + TrackColumns + " FROM tracks t WHERE t.track_id IN (SELECT track_id FROM adverts) ORDER BY t.track_id", r =>
-            {
-                var item = ReadPlayItem(r);
-                item.IsAdvert = true;
-                return item;
-            });
+            var items = LoadTracks("WHERE t.track_id IN (SELECT track_id FROM adverts) ORDER BY t.track_id");
+            items.ForEach(i => i.IsAdvert = true);
+            return items;
         }
 
         /// <summary>Every file of the zone.</summary>
         public List<PlayItem> LoadLibrary()
         {
-            return Query("SELECT " + TrackColumns + " FROM tracks t ORDER BY t.artist, t.title", ReadPlayItem);
+            return LoadTracks("ORDER BY t.artist, t.title");
         }
 
         public List<PlayItem> LoadEra(string era)
         {
-            return Query("SELECT " + TrackColumns + " FROM tracks t WHERE t.era = @p0 ORDER BY t.artist, t.title", ReadPlayItem, era);
+            return LoadTracks("WHERE t.era = @p0 ORDER BY t.artist, t.title", era);
         }
 
         public List<PlayItem> LoadGenre(string genre)
         {
-            return Query("SELECT " + TrackColumns + " FROM tracks t WHERE t.genre = @p0 ORDER BY t.artist, t.title", ReadPlayItem, genre);
+            return LoadTracks("WHERE t.genre = @p0 ORDER BY t.artist, t.title", genre);
         }
 
         /// <summary>Tracks whose title contains the text.</summary>
         public List<PlayItem> LoadTitle(string title)
         {
-            return Query("SELECT " + TrackColumns + " FROM tracks t WHERE t.title LIKE @p0 ORDER BY t.title", ReadPlayItem, "%" + title + "%");
+            return LoadTracks("WHERE t.title LIKE @p0 ORDER BY t.title", "%" + title + "%");
         }
 
         /// <summary>Tracks whose artist contains the text.</summary>
         public List<PlayItem> LoadArtist(string artist)
         {
-            return Query("SELECT " + TrackColumns + " FROM tracks t WHERE t.artist LIKE @p0 ORDER BY t.artist, t.title", ReadPlayItem, "%" + artist + "%");
+            return LoadTracks("WHERE t.artist LIKE @p0 ORDER BY t.artist, t.title", "%" + artist + "%");
         }
 
         /// <summary>
@@ -203,26 +181,25 @@ namespace Torrino.Shared.Database
         /// </summary>
         public PlayItem LoadReference(string reference)
         {
-            var items = Query("SELECT " + TrackColumns + " FROM tracks t WHERE CAST(t.track_id AS TEXT) = @p0 OR t.file_name = @p0 LIMIT 1", ReadPlayItem, reference);
-            return items.Count > 0 ? items[0] : null;
+            return LoadTracks("WHERE CAST(t.track_id AS TEXT) = @p0 OR t.file_name = @p0 LIMIT 1", reference).FirstOrDefault();
         }
 
         /// <summary>The genres, none selected.</summary>
         public List<QueryRecord> GetStyles()
         {
-            return Query("SELECT DISTINCT genre AS name FROM tracks WHERE genre <> '' ORDER BY genre", r => new QueryRecord { Name = Convert.ToString(r["name"]), Selected = false });
+            return LoadRecords("SELECT DISTINCT genre FROM tracks WHERE genre <> ''", false);
         }
 
         /// <summary>The eras, all selected.</summary>
         public List<QueryRecord> GetEras()
         {
-            return Query("SELECT DISTINCT era AS name FROM tracks WHERE era <> '' ORDER BY era", r => new QueryRecord { Name = Convert.ToString(r["name"]), Selected = true });
+            return LoadRecords("SELECT DISTINCT era FROM tracks WHERE era <> ''", true);
         }
 
         /// <summary>The BPMs, all selected.</summary>
         public List<QueryRecord> GetBpms()
         {
-            return Query("SELECT DISTINCT bpm AS name FROM tracks WHERE bpm > 0 ORDER BY bpm", r => new QueryRecord { Name = Convert.ToString(r["name"]), Selected = true });
+            return LoadRecords("SELECT DISTINCT bpm FROM tracks WHERE bpm > 0", true);
         }
 
         /// <summary>
@@ -234,12 +211,12 @@ namespace Torrino.Shared.Database
 
         private List<PlayItem> LoadAdvertRows(bool timed)
         {
-            return Query("SELECT " + TrackColumns + ", a.play_time, a.timed, a.monday, a.tuesday, a.wednesday, a.thursday, a.friday, a.saturday, a.sunday " +
+            return Query("SELECT " + TrackColumns + ", a.play_time, a.monday, a.tuesday, a.wednesday, a.thursday, a.friday, a.saturday, a.sunday " +
                          "FROM adverts a JOIN tracks t ON t.track_id = a.track_id WHERE a.timed = @p0 ORDER BY a.play_time", r =>
             {
                 var item = ReadPlayItem(r);
                 item.IsAdvert = true;
-                item.Timed = Convert.ToInt32(r["timed"]) != 0;
+                item.Timed = timed;
                 item.PlayTime24Hrs = Convert.ToString(r["play_time"]);
                 item.PlayTimeInSeconds = (long)TimeSpan.Parse(item.PlayTime24Hrs).TotalSeconds;
                 item.ValidMonday = Convert.ToInt32(r["monday"]) != 0;
@@ -251,6 +228,18 @@ namespace Torrino.Shared.Database
                 item.ValidSunday = Convert.ToInt32(r["sunday"]) != 0;
                 return item;
             }, timed ? 1 : 0);
+        }
+
+        /// <summary>Tracks of the tracks table (alias t) that the where/order clause picks.</summary>
+        private List<PlayItem> LoadTracks(string clauses, params object[] values)
+        {
+            return Query("SELECT " + TrackColumns + " FROM tracks t " + clauses, ReadPlayItem, values);
+        }
+
+        /// <summary>One record a row of the single-column query.</summary>
+        private List<QueryRecord> LoadRecords(string sql, bool selected)
+        {
+            return Query(sql, r => new QueryRecord { Selected = selected });
         }
 
         private static string ProfileTracksSql(bool distinct, string columns)
@@ -283,16 +272,13 @@ namespace Torrino.Shared.Database
                 Genre1 = Convert.ToString(r["genre"]),
                 Bpm = Convert.ToInt32(r["bpm"]),
                 DurationInSeconds = duration,
-                DurationInMs = duration * 1000,
                 Duration = TimeSpan.FromSeconds(duration).ToString(@"hh\:mm\:ss"),
                 MediaType = mediaType,
                 BaseMediaType = (int)mediaType,
                 IsAdvert = mediaType == PlayItemType.Advert,
                 HasAudio = mediaType == PlayItemType.Music || mediaType == PlayItemType.Advert || mediaType == PlayItemType.Audio || mediaType == PlayItemType.Video,
                 HasVideo = mediaType == PlayItemType.Video,
-                IsParent = true,
-                Enabled = true,
-                FileExits = true
+                IsParent = true
             };
         }
 
@@ -300,7 +286,6 @@ namespace Torrino.Shared.Database
         {
             return new TrackInfo
             {
-                TrackId = Convert.ToString(r["track_id"]),
                 FileName = Convert.ToString(r["file_name"]),
                 ServerPath = Convert.ToString(r["server_path"]),
                 FileSize = Convert.ToInt64(r["file_size"]),
@@ -313,49 +298,30 @@ namespace Torrino.Shared.Database
             return Enum.TryParse(value, true, out T result) ? result : defaultValue;
         }
 
-        private SqliteConnection Open()
-        {
-            // FailIfMissing: a missing data.db is an error, not a new empty file.
-            var connection = new SqliteConnection("Data Source=" + DataSource + ";Version=3;FailIfMissing=True;");
-            connection.Open();
-            return connection;
-        }
-
-        private static SqliteCommand Command(SqliteConnection connection, string sql, object[] values)
-        {
-            var command = new SqliteCommand(sql, connection);
-            for (var i = 0; i < values.Length; i++)
-            {
-                command.Parameters.AddWithValue("@p" + i, values[i]);
-            }
-
-            return command;
-        }
-
+        /// <summary>Runs the query with its values as @p0, @p1...; one result a row.</summary>
         private List<T> Query<T>(string sql, Func<SqliteDataReader, T> read, params object[] values)
         {
             var results = new List<T>();
-            using (var connection = Open())
-            using (var command = Command(connection, sql, values))
-            using (var reader = command.ExecuteReader())
+            // FailIfMissing: a missing data.db is an error, not a new empty file.
+            using (var connection = new SqliteConnection("Data Source=" + DataSource + ";Version=3;FailIfMissing=True;"))
+            using (var command = new SqliteCommand(sql, connection))
             {
-                while (reader.Read())
+                connection.Open();
+                for (var i = 0; i < values.Length; i++)
                 {
-                    results.Add(read(reader));
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        results.Add(read(reader));
+                    }
                 }
             }
 
             return results;
-        }
-
-        private object Scalar(string sql, params object[] values)
-        {
-            using (var connection = Open())
-            using (var command = Command(connection, sql, values))
-            {
-                var result = command.ExecuteScalar();
-                return result == DBNull.Value ? null : result;
-            }
         }
     }
 }

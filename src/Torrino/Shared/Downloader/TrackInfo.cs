@@ -5,8 +5,6 @@ namespace Torrino.Shared.Downloader
     /// </summary>
     public class TrackInfo
     {
-        public string TrackId { get; set; }
-
         public string FileName { get; set; }
 
         /// <summary>Sub-folder of the media folder the file lies in ("" for the media folder itself).</summary>

@@ -28,9 +28,13 @@ namespace Torrino.Shared.Player
 
         private readonly string _rootDirectory;
 
+        /// <summary>For Playlist's own shuffle and reference-file reader.</summary>
+        private readonly Playlist _playlist;
+
         public PlaylistGenerator(int channelIndex, string rootDirectory)
         {
             _rootDirectory = rootDirectory;
+            _playlist = new Playlist(rootDirectory);
         }
 
         /// <summary>True when the playlist built is the date's daily playlist (played by the clock).</summary>
@@ -61,8 +65,9 @@ namespace Torrino.Shared.Player
             }
             else if (shuffle)
             {
-                items = new Playlist(_rootDirectory).ShuffleArray(channelIndex, items, artistCollisionDepth, trackCollisionDepth, evenChristmas, insertRatioAudio);
-                items = AfterHistory(channelIndex, items, playback, artistCollisionDepth, trackCollisionDepth);
+                items = _playlist.ShuffleArray(channelIndex, items, artistCollisionDepth, trackCollisionDepth, evenChristmas, insertRatioAudio);
+                // Start at the first track clear of the recent play history.
+                items = StartAt(items, items.FindIndex(i => Playlist.CheckCollision(channelIndex, playback.Items, i, artistCollisionDepth, trackCollisionDepth)));
             }
             else if (evenChristmas)
             {
@@ -70,8 +75,6 @@ namespace Torrino.Shared.Player
             }
 
             SaveState(channelIndex, profileId, items);
-
-            LogWriter.WriteLine(channelIndex, "Generate() profile " + profileId + " " + items.Count + " tracks", LogMode.Debug, SourceThread.Player);
             return FitDuration(items, playlistDuration);
         }
 
@@ -87,81 +90,30 @@ namespace Torrino.Shared.Player
                 return daily;
             }
 
-            var items = new List<PlayItem>();
-            var stateFile = StateFile(channelIndex, profileId);
-            if (!File.Exists(stateFile))
-            {
-                return items;
-            }
+            // The kept order, less the tracks no longer in the profile.
+            var profile = database.LoadPlaylist(profileId, profileTypeId, distinct, 0);
+            var items = _playlist.LoadReferenceFile(StateFile(channelIndex, profileId))
+                .Select(id => profile.Find(i => i.TrackId == id)).Where(i => i != null).ToList();
 
-            var inProfile = new HashSet<string>(database.ProfileRefs(profileId.ToString()));
-            foreach (var reference in File.ReadAllLines(stateFile))
-            {
-                if (!inProfile.Contains(reference))
-                {
-                    continue;
-                }
+            // Carry on after the most recent history entry the list holds.
+            var last = playback.Items.FindLast(h => items.Exists(i => i.TrackId == h.TrackId));
+            items = StartAt(items, last == null ? 0 : items.FindIndex(i => i.TrackId == last.TrackId) + 1);
 
-                var item = database.LoadReference(reference);
-                if (item != null)
-                {
-                    items.Add(item);
-                }
-            }
-
-            // Start after the most recent history entry the list holds.
-            var start = 0;
-            if (playback?.Items != null)
-            {
-                for (var i = playback.Items.Count - 1; i >= 0; i--)
-                {
-                    var last = items.FindIndex(item => item.TrackId == playback.Items[i].TrackId);
-                    if (last >= 0)
-                    {
-                        start = last + 1;
-                        break;
-                    }
-                }
-            }
-
-            items = items.Skip(start).Concat(items.Take(start)).ToList();
-
-            LogWriter.WriteLine(channelIndex, "GenerateState() profile " + profileId + " " + items.Count + " tracks from " + start, LogMode.Debug, SourceThread.Player);
             return FitDuration(items, playlistDuration);
         }
 
         private bool LoadDaily(IDataSource database, out List<PlayItem> items)
         {
-            items = null;
             var playlistId = database.PlaylistId(DateTime.Now.ToString("yyyy-MM-dd"));
             DailyPlaylist = playlistId > 0;
-
-            if (DailyPlaylist)
-            {
-                items = database.LoadPlaylist(playlistId);
-            }
-
+            items = DailyPlaylist ? database.LoadPlaylist(playlistId) : null;
             return DailyPlaylist;
         }
 
-        /// <summary>
-        /// Starts the list at its first track that does not collide with the end of the play
-        /// history; the tracks before it go to the end, in their order.
-        /// </summary>
-        private static List<PlayItem> AfterHistory(int channelIndex, List<PlayItem> items, PlayHistory playback, int artistCollisionDepth, int trackCollisionDepth)
+        /// <summary>The list from index start on, then the tracks before it; as it is when start is below 1.</summary>
+        private static List<PlayItem> StartAt(List<PlayItem> items, int start)
         {
-            if (playback?.Items == null || playback.Items.Count == 0)
-            {
-                return items;
-            }
-
-            var start = items.FindIndex(item => Playlist.CheckCollision(channelIndex, playback.Items, item, artistCollisionDepth, trackCollisionDepth));
-            if (start <= 0)
-            {
-                return items;
-            }
-
-            return items.Skip(start).Concat(items.Take(start)).ToList();
+            return start > 0 ? items.Skip(start).Concat(items.Take(start)).ToList() : items;
         }
 
         /// <summary>The first tracks that fit in the seconds given (at least one); all when 0.</summary>

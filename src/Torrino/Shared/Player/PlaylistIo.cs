@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Torrino.Shared.Database;
-using Torrino.Shared.Logging;
 
 namespace Torrino.Shared.Player
 {
@@ -15,16 +14,19 @@ namespace Torrino.Shared.Player
     /// </summary>
     public class PlaylistIo
     {
-        private const string UserPlaylistFolder = "playlists";
         private const string ListExtension = ".txt";
 
         private readonly int _channelIndex;
         private readonly string _rootDirectory;
 
+        /// <summary>Reads the list files with Playlist's own reference-file readers.</summary>
+        private readonly Playlist _lists;
+
         public PlaylistIo(int channelIndex, string rootDirectory)
         {
             _channelIndex = channelIndex;
             _rootDirectory = rootDirectory;
+            _lists = new Playlist(rootDirectory);
 
             UserPlaylists = new List<ProfileItem>();
             PlayerEvents = new Profile(channelIndex, rootDirectory);
@@ -47,13 +49,13 @@ namespace Torrino.Shared.Player
         /// <summary>The references of an exception list; empty when there is none.</summary>
         public string[] ReadChannelExceptions(int channelIndex, MusicExceptionType type)
         {
-            return ReadList(ExceptionFile(channelIndex, type));
+            return _lists.LoadReferenceFile(ExceptionFile(channelIndex, type)).ToArray();
         }
 
         public void AppendChannelExceptions(int channelIndex, string fileName, MusicExceptionType type)
         {
             var file = ExceptionFile(channelIndex, type);
-            if (ReadList(file).Contains(fileName))
+            if (_lists.LoadReferenceFile(file).Contains(fileName))
             {
                 return;
             }
@@ -65,20 +67,19 @@ namespace Torrino.Shared.Player
         public void RemoveChannelExceptions(int channelIndex, string fileName, MusicExceptionType type)
         {
             var file = ExceptionFile(channelIndex, type);
-            var lines = ReadList(file);
-            if (lines.Contains(fileName))
+            var lines = _lists.LoadReferenceFile(file);
+            if (lines.RemoveAll(l => l == fileName) > 0)
             {
-                File.WriteAllLines(file, lines.Where(l => l != fileName));
+                File.WriteAllLines(file, lines);
             }
         }
 
         /// <summary>Loads the favourite, disabled and skipped tracks from their lists.</summary>
         public void LoadExceptionList(int channelIndex, IDataSource database)
         {
-            var playlist = new Playlist(_rootDirectory);
-            PlayerFavorites = playlist.LoadPlaylistFromReferenceFile(channelIndex, ExceptionFile(channelIndex, MusicExceptionType.Favorites), database, MusicExceptionType.Favorites);
-            PlayerDisabled = playlist.LoadPlaylistFromReferenceFile(channelIndex, ExceptionFile(channelIndex, MusicExceptionType.Exceptions), database, MusicExceptionType.Exceptions);
-            PlayerSkipped = playlist.LoadPlaylistFromReferenceFile(channelIndex, ExceptionFile(channelIndex, MusicExceptionType.Skipped), database, MusicExceptionType.Skipped);
+            PlayerFavorites = _lists.LoadPlaylistFromReferenceFile(channelIndex, ExceptionFile(channelIndex, MusicExceptionType.Favorites), database, MusicExceptionType.Favorites);
+            PlayerDisabled = _lists.LoadPlaylistFromReferenceFile(channelIndex, ExceptionFile(channelIndex, MusicExceptionType.Exceptions), database, MusicExceptionType.Exceptions);
+            PlayerSkipped = _lists.LoadPlaylistFromReferenceFile(channelIndex, ExceptionFile(channelIndex, MusicExceptionType.Skipped), database, MusicExceptionType.Skipped);
         }
 
         /// <summary>Loads the event playlists, the user playlists and the exception lists.</summary>
@@ -87,8 +88,6 @@ namespace Torrino.Shared.Player
             PlayerEvents.Load(_channelIndex, database, ProfileType.Events, DateTime.Now);
             LoadUserPlaylists();
             LoadExceptionList(_channelIndex, database);
-
-            LogWriter.WriteLine(_channelIndex, "LoadPlaylists() user " + UserPlaylists.Count + " events " + PlayerEvents.Items.Count, LogMode.Debug, SourceThread.Player);
         }
 
         /// <summary>True when the item is on the disabled (exceptions) list.</summary>
@@ -111,11 +110,11 @@ namespace Torrino.Shared.Player
             {
                 Name = p.PlaylistName,
                 Deleted = p.Deleted,
-                Tracks = p.Deleted ? new List<string>() : ReadList(p.PlaylistFileName).ToList()
+                Tracks = _lists.LoadReferenceFile(p.PlaylistFileName)
             }).ToList();
         }
 
-        /// <summary>Writes (or deletes) the playlists the central service sends, then reloads.</summary>
+        /// <summary>Writes (or deletes) the playlists the central service sends, then reloads them.</summary>
         public void SynchronisePlaylists(int channelIndex, IDataSource database, List<ZonePlaylist> playlists)
         {
             foreach (var playlist in playlists)
@@ -128,12 +127,12 @@ namespace Torrino.Shared.Player
                 else
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(file));
-                    File.WriteAllLines(file, playlist.Tracks ?? new List<string>());
+                    File.WriteAllLines(file, playlist.Tracks);
                 }
             }
 
             UserPlaylists.RemoveAll(p => p.Deleted);
-            LoadPlaylists(database);
+            LoadUserPlaylists();
         }
 
         /// <summary>Deletes the playlist's file; the playlist stays listed as Deleted for the next synchronisation.</summary>
@@ -153,10 +152,10 @@ namespace Torrino.Shared.Player
         public void SavePlaylist(string name, string[] tracks)
         {
             var file = UserPlaylistFile(name);
-            var existing = ReadList(file);
+            var existing = _lists.LoadReferenceFile(file);
 
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.AppendAllLines(file, tracks.Where(t => !string.IsNullOrEmpty(t) && !existing.Contains(t)).Distinct());
+            File.AppendAllLines(file, tracks.Except(existing));
             LoadUserPlaylists();
         }
 
@@ -165,31 +164,20 @@ namespace Torrino.Shared.Player
         {
             var file = UserPlaylistFile(name);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllLines(file, (tracks ?? new List<PlayItem>()).Select(t => t.FileName));
+            File.WriteAllLines(file, tracks.Select(t => t.FileName));
             LoadUserPlaylists();
         }
 
         private void LoadUserPlaylists()
         {
-            var deleted = UserPlaylists.Where(p => p.Deleted && !File.Exists(p.PlaylistFileName)).ToList();
-            var folder = Path.GetDirectoryName(UserPlaylistFile("x"));
+            var folder = UserPlaylistFolder();
+            var files = Directory.Exists(folder) ? Directory.GetFiles(folder, "*" + ListExtension) : new string[0];
 
-            var playlists = new List<ProfileItem>();
-            if (Directory.Exists(folder))
-            {
-                foreach (var file in Directory.GetFiles(folder, "*" + ListExtension).OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
-                {
-                    playlists.Add(new ProfileItem
-                    {
-                        ProfileTypeId = ProfileType.User,
-                        PlaylistName = Path.GetFileNameWithoutExtension(file),
-                        PlaylistFileName = file
-                    });
-                }
-            }
-
-            playlists.AddRange(deleted.Where(d => playlists.All(p => !string.Equals(p.PlaylistName, d.PlaylistName, StringComparison.OrdinalIgnoreCase))));
-            UserPlaylists = playlists;
+            // A deleted playlist stays listed until it is synchronised or made again.
+            UserPlaylists = files.OrderBy(f => f, StringComparer.OrdinalIgnoreCase)
+                .Select(f => new ProfileItem { ProfileTypeId = ProfileType.User, PlaylistName = Path.GetFileNameWithoutExtension(f), PlaylistFileName = f })
+                .Concat(UserPlaylists.Where(p => p.Deleted && !File.Exists(p.PlaylistFileName)))
+                .ToList();
         }
 
         private string ZoneFolder(int channelIndex)
@@ -204,17 +192,12 @@ namespace Torrino.Shared.Player
 
         private string UserPlaylistFile(string name)
         {
-            return Path.Combine(ZoneFolder(_channelIndex), UserPlaylistFolder, name + ListExtension);
+            return Path.Combine(UserPlaylistFolder(), name + ListExtension);
         }
 
-        private static string[] ReadList(string file)
+        private string UserPlaylistFolder()
         {
-            if (!File.Exists(file))
-            {
-                return new string[0];
-            }
-
-            return File.ReadAllLines(file).Where(l => !string.IsNullOrEmpty(l)).ToArray();
+            return Path.Combine(ZoneFolder(_channelIndex), "playlists");
         }
     }
 }

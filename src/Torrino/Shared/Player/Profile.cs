@@ -12,22 +12,18 @@ namespace Torrino.Shared.Player
     /// </summary>
     public class Profile
     {
-        private readonly int _channelIndex;
-
         public Profile(int channelIndex, string applicationPath)
         {
-            _channelIndex = channelIndex;
             Items = new List<ProfileItem>();
         }
 
-        public List<ProfileItem> Items { get; set; }
+        public List<ProfileItem> Items { get; private set; }
 
         public void Load(int channelIndex, IDataSource database, ProfileType profileType, DateTime date)
         {
             try
             {
                 Items = database.LoadTimeTable(profileType, date);
-                SortByStartTime();
             }
             catch (Exception ex)
             {
@@ -86,33 +82,18 @@ namespace Torrino.Shared.Player
         public void Add(ProfileItem item)
         {
             Items.Add(item);
-            SortByStartTime();
-        }
-
-        private void SortByStartTime()
-        {
             // OrderBy is stable, so slots at the same time keep their order.
             Items = Items.OrderBy(i => i.StartTime.TimeOfDay).ToList();
         }
 
-        /// <summary>Index of the last slot started at or before the time of day; the last slot before the first start.</summary>
+        /// <summary>
+        /// Index of the last slot started at or before the time of day; the last slot before the
+        /// first start; -1 when there is none.
+        /// </summary>
         private int CurrentIndex(TimeSpan timeOfDay)
         {
-            if (Items == null || Items.Count == 0)
-            {
-                return -1;
-            }
-
-            var index = Items.Count - 1;
-            for (var i = 0; i < Items.Count; i++)
-            {
-                if (Items[i].StartTime.TimeOfDay <= timeOfDay)
-                {
-                    index = i;
-                }
-            }
-
-            return index;
+            var index = Items.FindLastIndex(i => i.StartTime.TimeOfDay <= timeOfDay);
+            return index < 0 ? Items.Count - 1 : index;
         }
     }
 }
