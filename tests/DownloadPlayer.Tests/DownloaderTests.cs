@@ -2,17 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Threading;
 using DownloadPlayerWindows;
-using Mono.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using PlayerService;
 using Torrino.Shared.Configuration;
 using Torrino.Shared.Database;
 using Torrino.Shared.Device;
 using Torrino.Shared.Downloader;
-using Torrino.Shared.Encryption;
 using Torrino.Shared.Player;
 using Torrino.Shared.Player.App;
 using Xunit;
@@ -42,7 +38,6 @@ namespace DownloadPlayerTests
             _serviceFolder = Path.Combine(_root, "service");
             _app = Path.Combine(_root, "player");
             Directory.CreateDirectory(Path.Combine(_serviceFolder, "media"));
-            Directory.CreateDirectory(Path.Combine(_serviceFolder, "1"));
             File.WriteAllText(Path.Combine(_serviceFolder, "zones.json"),
                 "[{\"ZoneIndex\":1,\"ZoneId\":11,\"ZoneName\":\"Shop\",\"ChannelGroupId\":3,\"LastUpdated\":\"" + ZoneUpdated.ToString("o") + "\"}]");
             for (var i = 0; i < MediaFiles.Length; i++)
@@ -50,7 +45,8 @@ namespace DownloadPlayerTests
                 File.WriteAllBytes(Path.Combine(_serviceFolder, "media", MediaFiles[i]), Enumerable.Repeat((byte)(i + 1), 1000 * (i + 1)).ToArray());
             }
 
-            MakeDatabase(Path.Combine(_serviceFolder, "1", "data.db"));
+            CreateDatabase(Path.Combine(_serviceFolder, "1", "data.db"), string.Concat(MediaFiles.Select((name, i) =>
+                "INSERT INTO tracks (file_name, file_size) VALUES ('" + name + "', " + 1000 * (i + 1) + ");")));
 
             var port = FreePort();
             _service = new Service(_serviceFolder, port);
@@ -225,13 +221,7 @@ namespace DownloadPlayerTests
                 _downloader.RequestRestart(1);
             }
 
-            var deadline = DateTime.Now.AddSeconds(30);
-            while (DistributionReports().Count == before || _downloader.DaemonStatus != DownloadDaemonStatus.Complete)
-            {
-                Assert.True(DateTime.Now < deadline, "no download pass reported");
-                Thread.Sleep(100);
-            }
-
+            Assert.True(WaitUntil(() => DistributionReports().Count > before && _downloader.DaemonStatus == DownloadDaemonStatus.Complete, 30), "no download pass reported");
             return DistributionReports().Last();
         }
 
@@ -246,29 +236,6 @@ namespace DownloadPlayerTests
         private string MediaFile(string name)
         {
             return Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, name);
-        }
-
-        private void MakeDatabase(string file)
-        {
-            using (var connection = new SqliteConnection("Data Source=" + file))
-            {
-                connection.Open();
-                using (var command = connection.CreateCommand())
-                {
-                    command.CommandText = "CREATE TABLE tracks (track_id INTEGER PRIMARY KEY, file_name TEXT NOT NULL, server_path TEXT NOT NULL DEFAULT '', file_size INTEGER NOT NULL DEFAULT 0, md5 TEXT NOT NULL DEFAULT '')";
-                    command.ExecuteNonQuery();
-                    command.CommandText = "INSERT INTO tracks (file_name, file_size, md5) VALUES (@name, @size, @md5)";
-                    foreach (var name in MediaFiles)
-                    {
-                        var media = Path.Combine(_serviceFolder, "media", name);
-                        command.Parameters.Clear();
-                        command.Parameters.AddWithValue("@name", name);
-                        command.Parameters.AddWithValue("@size", new FileInfo(media).Length);
-                        command.Parameters.AddWithValue("@md5", Md5Sum.GetMd5(media));
-                        command.ExecuteNonQuery();
-                    }
-                }
-            }
         }
     }
 }

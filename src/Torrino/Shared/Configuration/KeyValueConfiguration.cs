@@ -140,7 +140,7 @@ namespace Torrino.Shared.Configuration
             return owner;
         }
 
-        private static object Parse(string value, Type type)
+        internal static object Parse(string value, Type type)
         {
             if (type.IsEnum) return Enum.Parse(type, value, true);
             if (type == typeof(DateTime)) return DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);

@@ -47,11 +47,11 @@ namespace Torrino.Shared.Database
                 }
 
                 var databaseFile = DatabasePathFile(applicationPath, index);
-                if (!force && System.IO.File.Exists(databaseFile) && Zone.LastUpdated.ToUniversalTime() <= channelSettings.LastUpdated)
+                if (!force && File.Exists(databaseFile) && Zone.LastUpdated.ToUniversalTime() <= channelSettings.LastUpdated)
                     return false;
 
                 LogWriter.WriteLine(index, "Downloading data.db of " + Zone.LastUpdated.ToUniversalTime().ToString("u"), LogMode.Information, SourceThread.Downloader);
-                return new WebApiClient(connection).DownloadFile(index + "/data.db", System.IO.Path.GetDirectoryName(databaseFile), 0).Success;
+                return new WebApiClient(connection).DownloadFile(index + "/data.db", Path.GetDirectoryName(databaseFile), 0).Success;
             }
             catch (Exception exception)
             {

@@ -19,25 +19,13 @@ namespace Torrino.Shared.Encryption
         }
 
         /// <summary>
-        /// True when the file's md5 is the expected one (hex, any case).
-        /// </summary>
-        public static bool VerifyMd5(string fileName, string expectedMd5)
-        {
-            return File.Exists(fileName) && string.Equals(GetMd5(fileName), expectedMd5?.Trim(), StringComparison.OrdinalIgnoreCase);
-        }
-
-        /// <summary>
         /// Checks a file against the md5 written beside it in fileName + ".md5" (the md5sum tool's
-        /// format: the hex digest first, then anything). False when either file is missing.
+        /// format: the hex digest first, then the file name). Throws when either file is missing.
         /// </summary>
         public static bool VerifyMd5File(string fileName)
         {
-            var md5File = fileName + ".md5";
-            if (!File.Exists(md5File))
-                return false;
-            var text = File.ReadAllText(md5File).Trim();
-            var end = text.IndexOfAny(new[] { ' ', '\t', '\r', '\n' });
-            return VerifyMd5(fileName, end < 0 ? text : text.Substring(0, end));
+            var expected = File.ReadAllText(fileName + ".md5").Trim().Split(' ')[0];
+            return string.Equals(GetMd5(fileName), expected, StringComparison.OrdinalIgnoreCase);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Reflection;
 using Torrino.Shared.Configuration;
 using Torrino.Shared.Logging;
@@ -13,17 +12,10 @@ namespace Torrino.Shared.Server
         /// <summary>
         /// Reads the player's settings from the central service: zone 0's go into the download
         /// settings given (or, for names those lack, the general settings), a zone's into that
-        /// zone's settings, which are then saved. Names are the settings' property names.
+        /// zone's settings, which are then saved. Names are the settings' property names. True
+        /// when a zone-0 value changed (the caller saves those).
         /// </summary>
-        public static void Download(DownloadConfiguration downloaderSettings)
-        {
-            Update(downloaderSettings);
-        }
-
-        /// <summary>
-        /// As Download; true when a zone-0 value changed (the caller saves those).
-        /// </summary>
-        internal static bool Update(DownloadConfiguration downloaderSettings)
+        public static bool Download(DownloadConfiguration downloaderSettings)
         {
             var general = DownloadPlayer.GeneralSettings;
             var api = new PlayerApi(new WebApiClientConnectionSettings { BaseUrl = general.ServiceUrl });
@@ -37,15 +29,8 @@ namespace Torrino.Shared.Server
                 try
                 {
                     if (setting.ZoneIndex == 0)
-                    {
                         changed |= Set(downloaderSettings, setting) || Set(general, setting);
-                        continue;
-                    }
-
-                    var channels = DownloadPlayer.Channels;
-                    if (channels == null || setting.ZoneIndex >= channels.Count || channels[setting.ZoneIndex] == null)
-                        continue;
-                    if (Set(channels[setting.ZoneIndex].Settings, setting))
+                    else if (Set(DownloadPlayer.Channels[setting.ZoneIndex].Settings, setting))
                         DownloadPlayer.SaveSettings(setting.ZoneIndex);
                 }
                 catch (Exception exception)
@@ -62,14 +47,11 @@ namespace Torrino.Shared.Server
         /// </summary>
         private static bool Set(object target, PlayerSettingCore setting)
         {
-            var property = target?.GetType().GetProperty(setting.Name ?? string.Empty, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+            var property = target.GetType().GetProperty(setting.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
             if (property == null || !property.CanWrite)
                 return false;
 
-            var type = property.PropertyType;
-            var value = type.IsEnum
-                ? Enum.Parse(type, setting.Value, true)
-                : Convert.ChangeType(setting.Value, type, CultureInfo.InvariantCulture);
+            var value = KeyValueConfiguration.Parse(setting.Value, property.PropertyType);
             if (Equals(property.GetValue(target, null), value))
                 return false;
 

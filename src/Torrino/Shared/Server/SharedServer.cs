@@ -216,10 +216,10 @@ namespace Torrino.Shared.Server
         }
 
         /// <summary>
-        /// The MAC address sent at check-in: the setting (key Macaddress, MachineKey) when given,
+        /// The MAC address sent to the central service: the setting (key Macaddress, MachineKey) when given,
         /// else that of the machine's first interface that is up.
         /// </summary>
-        private static string MacAddress(GeneralConfiguration config)
+        internal static string MacAddress(GeneralConfiguration config)
         {
             return string.IsNullOrEmpty(config.MachineKey) ? NetworkDevice.GetMacAddress() : config.MachineKey;
         }

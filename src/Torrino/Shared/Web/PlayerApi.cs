@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
 using Newtonsoft.Json;
 using Torrino.Shared.Downloader;
 using Torrino.Shared.Logging;
@@ -13,7 +12,8 @@ namespace Torrino.Shared.Web
     /// <summary>
     /// The central player service's calls, over HTTP with JSON bodies. Reads are GETs that carry
     /// the licence key in the query; what the player sends is POSTed with the key in the body.
-    /// A call that fails returns null (false, 0, or a refused licence).
+    /// A call that fails returns null (false, or a refused licence). The calls the player never
+    /// makes are not supported.
     /// </summary>
     public class PlayerApi : IPlayerApi
     {
@@ -26,7 +26,7 @@ namespace Torrino.Shared.Web
 
         public PlayerInfoCore SearchPlayer(string installCode)
         {
-            return Get<PlayerInfoCore>("player/" + Escape(installCode));
+            throw new NotSupportedException();
         }
 
         public LicenceStatus GetLicenceStatus(string licenceKey, string macAddress)
@@ -36,7 +36,7 @@ namespace Torrino.Shared.Web
 
         public List<ZoneCore> GetPlayerZones(string licenceKey)
         {
-            return Get<List<ZoneCore>>("zones" + Query(licenceKey));
+            throw new NotSupportedException();
         }
 
         public ZoneCore GetPlayerZone(string licenceKey, int channelIndex)
@@ -51,7 +51,8 @@ namespace Torrino.Shared.Web
 
         public bool SubmitDistributionProjectStatus(string licenceKey, string macAddress, DistributionProject distributionProject, long distributionProjectId)
         {
-            return Send("distribution", new { LicenceKey = licenceKey, MacAddress = macAddress, DistributionProjectId = distributionProjectId, DistributionProject = distributionProject });
+            var body = new { LicenceKey = licenceKey, MacAddress = macAddress, DistributionProjectId = distributionProjectId, DistributionProject = distributionProject };
+            return _client.Request("POST", "distribution", JsonConvert.SerializeObject(body), 0) != null;
         }
 
         public List<PlayerCommand> SubmitPlayerStatus(string licenceKey, string macAddress, List<PlayerMessage> checkInMessages)
@@ -61,22 +62,22 @@ namespace Torrino.Shared.Web
 
         public bool SubmitPlayLog(PlayLog playLog, string licenceKey)
         {
-            return Send("playlog", new { LicenceKey = licenceKey, PlayLog = playLog });
+            throw new NotSupportedException();
         }
 
         public List<Ticker> GetLiveTickers(string licenceKey, int zoneId, DateTime localDateTime)
         {
-            return Get<List<Ticker>>("tickers/" + zoneId + Query(licenceKey) + "&localDateTime=" + Escape(localDateTime.ToString("s")));
+            return Get<List<Ticker>>("tickers/" + zoneId + Query(licenceKey) + "&localDateTime=" + Uri.EscapeDataString(localDateTime.ToString("s")));
         }
 
         public List<ZonePlaylist> GetZonePlaylistTracks(string licenceKey, int zoneId)
         {
-            return Get<List<ZonePlaylist>>("playlists/" + zoneId + Query(licenceKey));
+            throw new NotSupportedException();
         }
 
         public int SyncZonePlaylistTracks(List<ZonePlaylist> zonePlaylists, string licenceKey, int zoneId)
         {
-            return Post<int>("playlists/" + zoneId, new { LicenceKey = licenceKey, ZonePlaylists = zonePlaylists });
+            throw new NotSupportedException();
         }
 
         private T Get<T>(string endpoint)
@@ -87,11 +88,6 @@ namespace Torrino.Shared.Web
         private T Post<T>(string endpoint, object body)
         {
             return Parse<T>(_client.Request("POST", endpoint, JsonConvert.SerializeObject(body), 0));
-        }
-
-        private bool Send(string endpoint, object body)
-        {
-            return _client.Request("POST", endpoint, JsonConvert.SerializeObject(body), 0) != null && _client.StatusCode == HttpStatusCode.OK;
         }
 
         private static T Parse<T>(string json)
@@ -109,12 +105,7 @@ namespace Torrino.Shared.Web
 
         private static string Query(string licenceKey)
         {
-            return "?licenceKey=" + Escape(licenceKey);
-        }
-
-        private static string Escape(string value)
-        {
-            return Uri.EscapeDataString(value ?? string.Empty);
+            return "?licenceKey=" + Uri.EscapeDataString(licenceKey);
         }
     }
 }

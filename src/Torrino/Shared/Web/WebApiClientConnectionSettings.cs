@@ -7,6 +7,6 @@ namespace Torrino.Shared.Web
     {
         public string BaseUrl { get; set; }
 
-        public int TimeoutInMilliseconds { get; set; }
+        public int TimeoutInMilliseconds { get; set; } = 30000;
     }
 }

@@ -7,8 +7,6 @@ namespace Torrino.Shared.Web
     /// </summary>
     public class ZoneCore
     {
-        public int ZoneIndex { get; set; }
-
         public DateTime LastUpdated { get; set; }
 
         public int ChannelGroupId { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Torrino.Shared.Device;
 using Torrino.Shared.Logging;
 
@@ -17,7 +18,12 @@ namespace Torrino.Shared.Player.App
         {
             try
             {
-                var drive = DriveOf(Path.GetFullPath(path));
+                // The mounted drive with the longest root the path lies under (Mono's DriveInfo(path) is always "/").
+                var fullPath = Path.GetFullPath(path) + Path.DirectorySeparatorChar;
+                var drive = DriveInfo.GetDrives()
+                    .Where(d => fullPath.StartsWith(d.RootDirectory.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                    .OrderBy(d => d.RootDirectory.FullName.Length)
+                    .Last();
                 var used = (drive.TotalSize - drive.AvailableFreeSpace) * 100.0 / drive.TotalSize;
                 Status = used >= threshold ? DiskUsageStatus.Stop : used >= warning ? DiskUsageStatus.Warning : DiskUsageStatus.Normal;
                 var mode = Status == DiskUsageStatus.Normal ? LogMode.Verbose : LogMode.Warning;
@@ -28,35 +34,5 @@ namespace Torrino.Shared.Player.App
                 LogWriter.WriteLine("GetDiskUsage " + exception.Message, LogMode.Error, SourceThread.Downloader);
             }
         }
-
-        /// <summary>
-        /// The mounted drive with the longest root that the path lies under.
-        /// </summary>
-        private static DriveInfo DriveOf(string fullPath)
-        {
-            DriveInfo found = null;
-            var foundLength = 0;
-            foreach (var drive in DriveInfo.GetDrives())
-            {
-                try
-                {
-                    var root = drive.RootDirectory.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-                    if (!(fullPath + Path.DirectorySeparatorChar).StartsWith(root, StringComparison.Ordinal) || drive.TotalSize <= 0)
-                        continue;
-                    if (root.Length > foundLength)
-                    {
-                        found = drive;
-                        foundLength = root.Length;
-                    }
-                }
-                catch (Exception)
-                {
-                    // Drives that cannot be read (pseudo file systems, no access) are skipped.
-                }
-            }
-
-            return found;
-        }
     }
 }
-

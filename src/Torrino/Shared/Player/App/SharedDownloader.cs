@@ -1,13 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Net.NetworkInformation;
 using System.Threading;
 using Torrino.Shared.Configuration;
 using Torrino.Shared.Database;
 using Torrino.Shared.Device;
 using Torrino.Shared.Downloader;
-using Torrino.Shared.Encryption;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Server;
 using Torrino.Shared.Web;
@@ -26,14 +23,12 @@ namespace Torrino.Shared.Player.App
         private const int PassIntervalSeconds = 300;
 
         private Thread _downloadThread;
-        // Shared, so a pass the offline update (SharedDiskUpdate) requests reaches the running download thread.
+        // Shared, so a pass the offline update (SharedDiskUpdate) requests reaches the download thread.
         private static volatile bool _restartRequested;
-        private DateTime _delayUntil = DateTime.MinValue;
 
         public SharedDownloader(DownloadConfiguration settings)
         {
             Settings = settings;
-            DaemonStatus = DownloadDaemonStatus.Waiting;
         }
 
         public DownloadConfiguration Settings { get; }
@@ -57,7 +52,6 @@ namespace Torrino.Shared.Player.App
 
         public virtual void Start()
         {
-            _restartRequested = true;
             _downloadThread = new Thread(DownloadProcess) { Name = "Downloader", IsBackground = true, Priority = ThreadPriority.BelowNormal };
             _downloadThread.Start();
             Thread.Sleep(0);
@@ -94,12 +88,10 @@ namespace Torrino.Shared.Player.App
         }
 
         /// <summary>
-        /// No pass starts for the given seconds, and the caller waits them out (the offline update
-        /// gives outstanding downloads and the zones that time).
+        /// Waits the given seconds (the offline update gives outstanding downloads and the zones that time).
         /// </summary>
         public void DelayDownloads(int seconds)
         {
-            _delayUntil = DateTime.Now.AddSeconds(seconds);
             Thread.Sleep(seconds * 1000);
         }
 
@@ -110,11 +102,7 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    if (DateTime.Now < _delayUntil)
-                    {
-                        DaemonStatus = DownloadDaemonStatus.Pause;
-                    }
-                    else if (_restartRequested || DateTime.Now >= nextPass)
+                    if (_restartRequested || DateTime.Now >= nextPass)
                     {
                         _restartRequested = false;
                         DownloadPass();
@@ -141,12 +129,12 @@ namespace Torrino.Shared.Player.App
             var general = DownloadPlayer.GeneralSettings;
             var connection = new WebApiClientConnectionSettings { BaseUrl = general.ServiceUrl };
             var api = new PlayerApi(connection);
-            var macAddress = MacAddress();
+            var macAddress = SharedServer.MacAddress(general);
 
             general.LicenceStatus = api.GetLicenceStatus(general.LicenceKey, macAddress);
             LogMessage("Licence status " + general.LicenceStatus, LogMode.Verbose, SourceThread.Downloader);
 
-            if (ServerSettings.Update(Settings))
+            if (ServerSettings.Download(Settings))
                 DownloaderSettingsChangedEvent?.Invoke(this, EventArgs.Empty);
 
             if (!DownloadHelper.DownloadTimeReady(Settings.AllowedDownloadDays, Settings.AllowedDownloadHours))
@@ -175,28 +163,13 @@ namespace Torrino.Shared.Player.App
             if (DownloadDatabase.Check0KDatabase(general.ApplicationPath, channelIndex))
                 return 0;
 
-            List<TrackInfo> tracks;
-            var database = new SqliteDatabase(channelIndex, DownloadDatabase.DatabasePathFile(general.ApplicationPath, channelIndex));
-            try
-            {
-                tracks = database.LoadDownloads();
-                if (Settings.DynamicDownloads)
-                    tracks.AddRange(database.LoadEventTracks());
-            }
-            finally
-            {
-                database.Dispose();
-            }
-
+            var tracks = new SqliteDatabase(channelIndex, DownloadDatabase.DatabasePathFile(general.ApplicationPath, channelIndex)).LoadDownloads();
             var project = new DistributionProject { ZoneIndex = channelIndex };
             var failed = 0;
-            var seen = new HashSet<string>();
             foreach (var track in tracks)
             {
                 // The file lies in media/<ServerPath>/<FileName>, here and on the service.
-                var relative = string.IsNullOrEmpty(track.ServerPath) ? track.FileName : track.ServerPath.Trim('/', '\\') + "/" + track.FileName;
-                if (!seen.Add(relative))
-                    continue;
+                var relative = string.IsNullOrEmpty(track.ServerPath) ? track.FileName : track.ServerPath + "/" + track.FileName;
                 project.FilesTotal++;
                 var file = Path.Combine(general.MediaPath, relative);
                 if (File.Exists(file) && new FileInfo(file).Length == track.FileSize)
@@ -219,18 +192,10 @@ namespace Torrino.Shared.Player.App
 
                 UpdateUi("Downloading " + relative);
                 var result = client.DownloadFile("media/" + string.Join("/", Array.ConvertAll(relative.Split('/'), Uri.EscapeDataString)), Path.GetDirectoryName(file), track.FileSize);
-                if (result.Success && !string.IsNullOrEmpty(track.Md5) && !Md5Sum.VerifyMd5(file, track.Md5))
-                {
-                    File.Delete(file);
-                    result.Success = false;
-                    result.Message = "md5 differs";
-                }
-
                 if (!result.Success)
                 {
                     failed++;
                     project.Message = relative + ": " + result.Message;
-                    LogWriter.WriteLine(channelIndex, "Download failed " + project.Message, LogMode.Error, SourceThread.Downloader);
                     continue;
                 }
 
@@ -242,29 +207,8 @@ namespace Torrino.Shared.Player.App
             project.Status = project.FilesComplete == project.FilesTotal ? DistributionStatus.Completed
                 : failed > 0 ? DistributionStatus.Failed : DistributionStatus.Warning;
             LogWriter.WriteLine(channelIndex, string.Format("Downloads {0}: {1} of {2} in place, {3} fetched", project.Status, project.FilesComplete, project.FilesTotal, project.FilesDownloaded), LogMode.Information, SourceThread.Downloader);
-            api.SubmitDistributionProjectStatus(general.LicenceKey, macAddress, project, LastDistributionProjectId(channelIndex));
+            api.SubmitDistributionProjectStatus(general.LicenceKey, macAddress, project, DownloadPlayer.Channels?[channelIndex].Settings.LastDistributionProjectId ?? 0);
             return project.FilesComplete;
-        }
-
-        private static long LastDistributionProjectId(int channelIndex)
-        {
-            var channels = DownloadPlayer.Channels;
-            return channels != null && channelIndex < channels.Count && channels[channelIndex] != null ? channels[channelIndex].Settings.LastDistributionProjectId : 0;
-        }
-
-        /// <summary>
-        /// The first network card's MAC address, which the service pairs with the licence key.
-        /// </summary>
-        private static string MacAddress()
-        {
-            foreach (var networkInterface in NetworkInterface.GetAllNetworkInterfaces())
-            {
-                var address = networkInterface.GetPhysicalAddress().ToString();
-                if (networkInterface.NetworkInterfaceType != NetworkInterfaceType.Loopback && address.Length > 0)
-                    return address;
-            }
-
-            return string.Empty;
         }
     }
 }
