@@ -68,13 +68,13 @@ namespace Torrino.Shared.Database
 
         public List<TrackInfo> LoadDownloads()
         {
-            return Query("SELECT file_name, server_path, file_size, md5 FROM tracks ORDER BY track_id", ReadTrackInfo);
+            return Query("SELECT file_name, server_path, file_size FROM tracks ORDER BY track_id", ReadTrackInfo);
         }
 
         /// <summary>The files of the Events profiles.</summary>
         public List<TrackInfo> LoadEventTracks()
         {
-            return Query("SELECT file_name, server_path, file_size, md5 FROM tracks WHERE track_id IN (SELECT pt.track_id FROM profile_tracks pt " +
+            return Query("SELECT file_name, server_path, file_size FROM tracks WHERE track_id IN (SELECT pt.track_id FROM profile_tracks pt " +
                          "JOIN profiles p ON p.profile_id = pt.profile_id WHERE p.profile_type = 'Events') ORDER BY track_id", ReadTrackInfo);
         }
 
@@ -288,8 +288,7 @@ namespace Torrino.Shared.Database
             {
                 FileName = Convert.ToString(r["file_name"]),
                 ServerPath = Convert.ToString(r["server_path"]),
-                FileSize = Convert.ToInt64(r["file_size"]),
-                Md5 = Convert.ToString(r["md5"])
+                FileSize = Convert.ToInt64(r["file_size"])
             };
         }
 

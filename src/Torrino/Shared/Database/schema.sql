@@ -4,7 +4,7 @@
 
 -- Every media file the zone uses: music, adverts, visuals, branding. The file lies in
 -- media/<server_path>/<file_name>. media_type: Music, Advert, Visual, Image, Video, Audio, ...
--- duration in seconds; file_size in bytes and md5 (hex) let the downloader check the file.
+-- duration in seconds; file_size in bytes lets the downloader check the file.
 CREATE TABLE tracks (
     track_id INTEGER PRIMARY KEY,
     file_name TEXT NOT NULL,
@@ -17,8 +17,7 @@ CREATE TABLE tracks (
     era TEXT NOT NULL DEFAULT '',
     bpm INTEGER NOT NULL DEFAULT 0,
     duration INTEGER NOT NULL DEFAULT 0,
-    file_size INTEGER NOT NULL DEFAULT 0,
-    md5 TEXT NOT NULL DEFAULT ''
+    file_size INTEGER NOT NULL DEFAULT 0
 );
 
 -- A playlist the zone can play: profile_type Music (timetable slots), Events (event playlists),

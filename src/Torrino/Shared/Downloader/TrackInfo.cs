@@ -1,7 +1,7 @@
 namespace Torrino.Shared.Downloader
 {
     /// <summary>
-    /// A media file a zone's database lists: where it goes in the media folder and how to check it.
+    /// A media file a zone's database lists: where it goes in the media folder and its size.
     /// </summary>
     public class TrackInfo
     {
@@ -12,8 +12,5 @@ namespace Torrino.Shared.Downloader
 
         /// <summary>Expected size in bytes.</summary>
         public long FileSize { get; set; }
-
-        /// <summary>Expected md5 of the file, lower-case hex.</summary>
-        public string Md5 { get; set; }
     }
 }
