@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.ServiceProcess;
-using System.Threading;
 using System.Windows.Forms;
 using Torrino.Shared.Configuration;
 using Torrino.Shared.Logging;
@@ -40,7 +39,6 @@ namespace DownloadPlayerWindows
                 return;
             }
 
-            DownloadPlayer.Skin = new Skin();
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             var splash = new FrmSplash();
@@ -48,7 +46,7 @@ namespace DownloadPlayerWindows
             splash.Shown += (sender, e) => StartService();
             Application.Run(splash);
 
-            if (DownloadPlayer.Channels?.Count > 1 && DownloadPlayer.Channels[1].Settings.UserInterfaceMode == UserInterfaceType.WebUIEmbedded)
+            if (DownloadPlayer.Channels.Count > 1 && DownloadPlayer.Channels[1].Settings.UserInterfaceMode == UserInterfaceType.WebUIEmbedded)
                 Application.Run(new PlayerWindow());
             else
                 Application.Run(new SystemTrayApp());
@@ -56,9 +54,9 @@ namespace DownloadPlayerWindows
         }
 
         /// <summary>
-        /// Creates the server, the downloader, the offline update and a player per zone, starts each
-        /// on its own thread and returns at once. Channels[0], the platform-wide entry, holds no
-        /// player (null).
+        /// Creates and starts the server, the downloader, the offline update and a player per zone;
+        /// each runs on its own thread, so this returns at once. Channels[0], the platform-wide
+        /// entry, holds no player (null).
         /// </summary>
         public static void StartService()
         {
@@ -66,7 +64,6 @@ namespace DownloadPlayerWindows
             LogWriter.Level = settings.LogLevel;
             LogWriter.LogFile = Path.Combine(settings.ApplicationPath, "DownloadPlayer.log");
             LogWriter.WriteLine("Starting " + DownloadPlayer.ApplicationName, LogMode.Information, SourceThread.System);
-            DownloadPlayer.ModeShutdownApp = false;
 
             DownloadPlayer.Channels = new List<SharedPlayerChannel> { null };
             for (var i = 1; i <= settings.Channels; i++)
@@ -75,94 +72,33 @@ namespace DownloadPlayerWindows
                 zone.Read();
                 DownloadPlayer.Channels.Add(new NativePlayer(zone));
             }
-            DownloadPlayer.TotalChannels = DownloadPlayer.Channels.Count;
 
-            try
-            {
-                DownloadPlayer.Server = new NativeServer(settings);
-            }
-            catch (Exception exception)
-            {
-                LogWriter.WriteLine("StartService Server " + exception.Message, LogMode.Error, SourceThread.System);
-            }
-            try
-            {
-                DownloadPlayer.Downloader = new NativeDownloader(DownloadPlayer.DownloaderSettings);
-            }
-            catch (Exception exception)
-            {
-                LogWriter.WriteLine("StartService Downloader " + exception.Message, LogMode.Error, SourceThread.System);
-            }
-            try
-            {
-                _diskUpdate = new SharedDiskUpdate(DownloadPlayer.DownloaderSettings);
-            }
-            catch (Exception exception)
-            {
-                LogWriter.WriteLine("StartService DiskUpdate " + exception.Message, LogMode.Error, SourceThread.System);
-            }
-
-            var connection = new WebApiClientConnectionSettings { BaseUrl = settings.ServiceUrl, TimeoutInMilliseconds = 30000 };
-            StartPart("Server", () => DownloadPlayer.Server.Start(connection));
-            StartPart("Downloader", () => DownloadPlayer.Downloader.Start());
-            StartPart("DiskUpdate", () => _diskUpdate.Start());
+            DownloadPlayer.Server = new NativeServer(settings);
+            DownloadPlayer.Downloader = new NativeDownloader(DownloadPlayer.DownloaderSettings);
+            _diskUpdate = new SharedDiskUpdate(DownloadPlayer.DownloaderSettings);
+            DownloadPlayer.Server.Start(new WebApiClientConnectionSettings { BaseUrl = settings.ServiceUrl });
+            DownloadPlayer.Downloader.Start();
+            _diskUpdate.Start();
             for (var i = 1; i < DownloadPlayer.Channels.Count; i++)
-                StartPart("Zone " + i, DownloadPlayer.Channels[i].Start);
+                DownloadPlayer.Channels[i].Start();
 
             DownloadPlayer.IsRunning = true;
         }
 
         /// <summary>
         /// Sets ModeShutdownApp, then stops the zones, the offline update, the downloader and the
-        /// server, each on its own so that one failing does not keep the others running.
+        /// server.
         /// </summary>
         public static void StopService()
         {
             DownloadPlayer.ModeShutdownApp = true;
             LogWriter.WriteLine("Stopping " + DownloadPlayer.ApplicationName, LogMode.Information, SourceThread.System);
-            if (DownloadPlayer.Channels != null)
-            {
-                for (var i = 1; i < DownloadPlayer.Channels.Count; i++)
-                {
-                    var channel = DownloadPlayer.Channels[i];
-                    StopPart("Zone " + i, () => channel.Stop());
-                }
-            }
-            StopPart("DiskUpdate", () => _diskUpdate?.Stop());
-            StopPart("Downloader", () => DownloadPlayer.Downloader?.Stop());
-            StopPart("Server", () => DownloadPlayer.Server?.Stop());
+            for (var i = 1; i < DownloadPlayer.Channels.Count; i++)
+                DownloadPlayer.Channels[i].Stop();
+            _diskUpdate.Stop();
+            DownloadPlayer.Downloader.Stop();
+            DownloadPlayer.Server.Stop();
             DownloadPlayer.IsRunning = false;
-        }
-
-        /// <summary>
-        /// Runs a part's Start on a thread of its own, so a part that fails or takes long does not
-        /// hold the others.
-        /// </summary>
-        private static void StartPart(string name, Action start)
-        {
-            new Thread(() =>
-            {
-                try
-                {
-                    start();
-                }
-                catch (Exception exception)
-                {
-                    LogWriter.WriteLine("StartService " + name + " " + exception.Message, LogMode.Error, SourceThread.System);
-                }
-            }) { Name = "Start " + name, IsBackground = true }.Start();
-        }
-
-        private static void StopPart(string name, Action stop)
-        {
-            try
-            {
-                stop();
-            }
-            catch (Exception exception)
-            {
-                LogWriter.WriteLine("StopService " + name + " " + exception.Message, LogMode.Error, SourceThread.System);
-            }
         }
 
         /// <summary>

@@ -6,12 +6,12 @@ namespace DownloadPlayerWindows
     public static class UiHelper
     {
         /// <summary>
-        /// Gives the control the skin's colour and, when one is set, its font.
+        /// Gives the control the skin's colour and font.
         /// </summary>
         public static void SkinControl(Control control, Color foreColor, Font font)
         {
             control.ForeColor = foreColor;
-            if (font != null) control.Font = font;
+            control.Font = font;
         }
 
         /// <summary>

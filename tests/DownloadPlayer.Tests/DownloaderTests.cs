@@ -57,8 +57,7 @@ namespace DownloadPlayerTests
             _service.Start();
 
             DownloadPlayer.ModeShutdownApp = false;
-            DownloadPlayer.Channels = null;
-            DownloadPlayer.TotalChannels = 2;
+            DownloadPlayer.Channels = new List<SharedPlayerChannel> { null, null };
             DownloadPlayer.GeneralSettings = new GeneralSettings
             {
                 ApplicationPath = _app,

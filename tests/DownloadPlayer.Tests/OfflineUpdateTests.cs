@@ -52,7 +52,6 @@ namespace DownloadPlayerTests
             };
             DownloadPlayer.DownloaderSettings = new DownloadConfiguration { DeviceMountedbyOs = true, DeviceMountPoint = _device };
             DownloadPlayer.Channels = new List<SharedPlayerChannel> { null, new NativePlayer(new PlayerSettings { Index = 1, ZoneId = 11, MasterVolume = 100, CheckForUpdatesInSeconds = 100000 }) };
-            DownloadPlayer.TotalChannels = DownloadPlayer.Channels.Count;
         }
 
         public void Dispose()

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -24,6 +23,7 @@ namespace DownloadPlayerTests
         public StartupTests()
         {
             Directory.CreateDirectory(_folder);
+            DownloadPlayer.ModeShutdownApp = false;
         }
 
         public void Dispose()
@@ -92,7 +92,8 @@ namespace DownloadPlayerTests
             Assert.IsType<NativeServer>(DownloadPlayer.Server);
             Assert.IsType<NativeDownloader>(DownloadPlayer.Downloader);
             Assert.True(File.Exists(Path.Combine(_folder, "zone2.cfg")));
-            var threads = DownloadPlayer.Channels.Skip(1).Select(PlayerThread).ToList();
+            var field = typeof(SharedPlayerChannel).GetField("_playerThread", BindingFlags.Instance | BindingFlags.NonPublic);
+            var threads = DownloadPlayer.Channels.Skip(1).Select(channel => (Thread) field.GetValue(channel)).ToList();
             Assert.All(threads, thread => Assert.NotNull(thread));
 
             Program.StopService();
@@ -100,19 +101,6 @@ namespace DownloadPlayerTests
             Assert.True(DownloadPlayer.ModeShutdownApp);
             Assert.False(DownloadPlayer.IsRunning);
             Assert.All(threads, thread => Assert.True(thread.Join(10000)));
-        }
-
-        /// <summary>
-        /// The zone's player thread, once its Start has run on the start thread.
-        /// </summary>
-        private static Thread PlayerThread(SharedPlayerChannel channel)
-        {
-            var field = typeof(SharedPlayerChannel).GetField("_playerThread", BindingFlags.Instance | BindingFlags.NonPublic);
-            var watch = Stopwatch.StartNew();
-            Thread thread;
-            while ((thread = (Thread) field.GetValue(channel)) == null && watch.ElapsedMilliseconds < 5000)
-                Thread.Sleep(50);
-            return thread;
         }
     }
 }

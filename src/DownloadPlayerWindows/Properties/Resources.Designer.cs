@@ -8,11 +8,6 @@ namespace DownloadPlayerWindows.Properties
     /// </summary>
     internal class Resources
     {
-        private static ResourceManager _resourceManager;
-
-        internal static ResourceManager ResourceManager =>
-            _resourceManager ?? (_resourceManager = new ResourceManager("DownloadPlayerWindows.Properties.Resources", typeof(Resources).Assembly));
-
-        internal static Icon icon_light => (Icon) ResourceManager.GetObject("icon_light");
+        internal static Icon icon_light => (Icon) new ResourceManager(typeof(Resources)).GetObject("icon_light");
     }
 }

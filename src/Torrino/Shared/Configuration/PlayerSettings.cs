@@ -167,10 +167,7 @@ namespace Torrino.Shared.Configuration
         /// </summary>
         public void Update(ChannelSettings settings)
         {
-            var configuration = new KeyValueConfiguration();
-            foreach (var item in settings)
-                configuration.Set(item.Key, item.Value);
-            KeyValueConfiguration.Apply(this, configuration, Keys);
+            KeyValueConfiguration.Apply(this, settings, Keys);
         }
     }
 }

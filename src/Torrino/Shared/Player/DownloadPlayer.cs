@@ -18,7 +18,7 @@ namespace Torrino.Shared.Player
         /// <summary>
         /// Also the service name and its event-log source (ProjectInstaller's ServiceName).
         /// </summary>
-        public static string ApplicationName { get; set; } = "Download Player";
+        public static string ApplicationName { get; } = "Download Player";
 
         public static GeneralSettings GeneralSettings { get; set; }
 
@@ -30,7 +30,7 @@ namespace Torrino.Shared.Player
 
         public static bool IsRunning { get; set; }
 
-        public static Skin Skin { get; set; }
+        public static Skin Skin { get; } = new Skin();
 
         /// <summary>
         /// Index 0 is the platform-wide entry and holds no player (null); the zones are 1..N.
@@ -38,36 +38,29 @@ namespace Torrino.Shared.Player
         public static List<SharedPlayerChannel> Channels { get; set; }
 
         /// <summary>
-        /// Channels.Count: the zones plus the platform-wide entry at index 0.
+        /// The zones plus the platform-wide entry at index 0.
         /// </summary>
-        public static int TotalChannels { get; set; }
+        public static int TotalChannels => Channels.Count;
 
         public static SharedDownloader Downloader { get; set; }
 
         public static SharedServer Server { get; set; }
 
-        public static SupportedPlatforms Platform { get; set; } = SupportedPlatforms.Windows;
+        public static SupportedPlatforms Platform { get; } = SupportedPlatforms.Windows;
 
         /// <summary>
         /// 0 saves the general and the downloader settings, 1..N that zone's settings.
         /// </summary>
         public static void SaveSettings(int channelIndex)
         {
-            try
+            if (channelIndex == 0)
             {
-                if (channelIndex == 0)
-                {
-                    GeneralSettings.Write();
-                    DownloaderSettings.Write();
-                }
-                else
-                {
-                    Channels[channelIndex].Settings.Write();
-                }
+                GeneralSettings.Write();
+                DownloaderSettings.Write();
             }
-            catch (Exception exception)
+            else
             {
-                LogWriter.WriteLine(channelIndex, "SaveSettings " + exception.Message, LogMode.Error, SourceThread.System);
+                Channels[channelIndex].Settings.Write();
             }
         }
 

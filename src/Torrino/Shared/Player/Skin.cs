@@ -7,10 +7,10 @@ namespace Torrino.Shared.Player
     /// </summary>
     public class Skin
     {
-        public string TextColor1 { get; set; } = "#FFFFFF";
+        public string TextColor1 { get; } = "#FFFFFF";
 
-        public string BackgroundColor1 { get; set; } = "#202020";
+        public string BackgroundColor1 { get; } = "#202020";
 
-        public Font FontHeading1 { get; set; } = new Font(FontFamily.GenericSansSerif, 12);
+        public Font FontHeading1 { get; } = new Font(FontFamily.GenericSansSerif, 12);
     }
 }

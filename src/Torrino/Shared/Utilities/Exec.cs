@@ -13,8 +13,7 @@ namespace Torrino.Shared.Utilities
     {
         public static bool IsMounted(string device)
         {
-            return File.Exists("/proc/mounts") &&
-                   File.ReadAllLines("/proc/mounts").Any(line => line.Split(' ')[0] == device);
+            return File.ReadAllLines("/proc/mounts").Any(line => line.Split(' ')[0] == device);
         }
 
         public static bool Umount(string device)
@@ -29,15 +28,13 @@ namespace Torrino.Shared.Utilities
         }
 
         /// <summary>
-        /// Copies the script to the temp folder and runs it there with the shell; a missing script is
-        /// skipped. The script is stopped once the time limit has passed.
+        /// Runs the script with the shell in the temp folder; a missing script is skipped. The script
+        /// is stopped once the time limit has passed.
         /// </summary>
         public static void RunInTmpAsRoot(string script, int timeoutInMilliseconds)
         {
-            if (!File.Exists(script)) return;
-            var tmpScript = Path.Combine(Path.GetTempPath(), Path.GetFileName(script));
-            File.Copy(script, tmpScript, true);
-            Run("/bin/sh", "\"" + tmpScript + "\"", timeoutInMilliseconds);
+            if (File.Exists(script))
+                Run("/bin/sh", "\"" + script + "\"", timeoutInMilliseconds);
         }
 
         private static bool Run(string fileName, string arguments, int timeoutInMilliseconds)
