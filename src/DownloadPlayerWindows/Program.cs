@@ -62,7 +62,6 @@ namespace DownloadPlayerWindows
         {
             var settings = DownloadPlayer.GeneralSettings;
             LogWriter.Level = settings.LogLevel;
-            LogWriter.LogFile = Path.Combine(settings.ApplicationPath, "DownloadPlayer.log");
             LogWriter.WriteLine("Starting " + DownloadPlayer.ApplicationName, LogMode.Information, SourceThread.System);
 
             DownloadPlayer.Channels = new List<SharedPlayerChannel> { null };

@@ -18,7 +18,6 @@ namespace DownloadPlayerTests
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "startup-" + Guid.NewGuid().ToString("N"));
         private readonly LogMode _logLevel = LogWriter.Level;
-        private readonly string _logFile = LogWriter.LogFile;
 
         public StartupTests()
         {
@@ -29,7 +28,6 @@ namespace DownloadPlayerTests
         public void Dispose()
         {
             LogWriter.Level = _logLevel;
-            LogWriter.LogFile = _logFile;
             DownloadPlayer.ModeShutdownApp = false;
             Directory.Delete(_folder, true);
         }
