@@ -53,7 +53,7 @@ namespace DownloadPlayerTests
             _service.Start();
 
             DownloadPlayer.ModeShutdownApp = false;
-            DownloadPlayer.Channels = new List<SharedPlayerChannel> { null, null };
+            DownloadPlayer.Channels = new List<SharedPlayerChannel> { null, new TestZone(new PlayerSettings { Index = 1 }) };
             DownloadPlayer.GeneralSettings = new GeneralSettings
             {
                 ApplicationPath = _app,

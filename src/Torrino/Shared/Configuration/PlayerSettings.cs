@@ -167,7 +167,10 @@ namespace Torrino.Shared.Configuration
         /// </summary>
         public void Update(ChannelSettings settings)
         {
-            KeyValueConfiguration.Apply(this, settings, Keys);
+            var configuration = new KeyValueConfiguration();
+            foreach (var item in settings)
+                configuration.Set(item.Key, item.Value);
+            KeyValueConfiguration.Apply(this, configuration, Keys);
         }
     }
 }

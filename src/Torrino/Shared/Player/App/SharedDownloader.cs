@@ -207,7 +207,7 @@ namespace Torrino.Shared.Player.App
             project.Status = project.FilesComplete == project.FilesTotal ? DistributionStatus.Completed
                 : failed > 0 ? DistributionStatus.Failed : DistributionStatus.Warning;
             LogWriter.WriteLine(channelIndex, string.Format("Downloads {0}: {1} of {2} in place, {3} fetched", project.Status, project.FilesComplete, project.FilesTotal, project.FilesDownloaded), LogMode.Information, SourceThread.Downloader);
-            api.SubmitDistributionProjectStatus(general.LicenceKey, macAddress, project, DownloadPlayer.Channels?[channelIndex].Settings.LastDistributionProjectId ?? 0);
+            api.SubmitDistributionProjectStatus(general.LicenceKey, macAddress, project, DownloadPlayer.Channels[channelIndex].Settings.LastDistributionProjectId);
             return project.FilesComplete;
         }
     }
