@@ -90,8 +90,9 @@ namespace DownloadPlayerWindows
             if (!Bass.BASS_SetDevice(Settings.BassDeviceId) && !Bass.BASS_Init(Settings.BassDeviceId, 44100, 0, IntPtr.Zero))
                 LogMessage("BASS_Init device " + Settings.BassDeviceId + " " + Bass.BASS_ErrorGetCode(), LogMode.Error, SourceThread.MediaPlayer);
 
+            // Each player gets its own copy of the settings: it keeps its item's crossfade there.
             var player = NextPlayer();
-            if (player.Play(Settings.VideoOutputMode, MediaTypeOf(item), IntPtr.Zero, PlayControl.VideoWindowSize, Settings,
+            if (player.Play(Settings.VideoOutputMode, MediaTypeOf(item), IntPtr.Zero, PlayControl.VideoWindowSize, Settings.Clone(),
                     item, new DsDevice[0]) != 0)
             {
                 OnUnableToPlayTrack(item);
@@ -183,7 +184,9 @@ namespace DownloadPlayerWindows
                     }
 
                     var item = _playerItem;
-                    var finished = _player.IsPlayerFinished(Settings.Index, _playerQuery, ref item);
+                    // A stream that has reached its end is finished whatever its crossfade (-1 for an interrupt).
+                    var finished = _player.IsPlayerFinished(Settings.Index, _playerQuery, ref item) ||
+                                   _playerQuery == QueryPlaybackMethod.GetPosition && _player.Position >= _player.Duration;
 
                     if (_playerQuery == QueryPlaybackMethod.GetPosition)
                     {

@@ -11,6 +11,7 @@ using Torrino.Shared.Device;
 using Torrino.Shared.Downloader;
 using Torrino.Shared.Player;
 using Torrino.Shared.Player.App;
+using Torrino.Shared.Web;
 using Xunit;
 
 using static DownloadPlayerTests.TestSupport;
@@ -196,6 +197,19 @@ namespace DownloadPlayerTests
             Assert.Equal((int)DistributionStatus.Failed, pass["Status"].Value<int>());
             Assert.Equal(1, pass["FilesDownloaded"].Value<int>());
             Assert.Equal(1, _downloader.TotalDownloaded);
+        }
+
+        [Fact]
+        public void ServiceSettingsReachOnlyStoredSettingsSoTheLicenceStaysRefused()
+        {
+            File.WriteAllText(Path.Combine(_serviceFolder, "settings.json"),
+                "[{\"ZoneIndex\":0,\"Name\":\"LicenceStatus\",\"Value\":\"1\"},{\"ZoneIndex\":1,\"Name\":\"MasterVolume\",\"Value\":\"40\"}]");
+
+            CheckforUpdate(true, new PlayerSettings { Index = 1 });
+            RunPass();
+
+            Assert.Equal(LicenceStatus.Disabled, DownloadPlayer.GeneralSettings.LicenceStatus);
+            Assert.Equal(40, DownloadPlayer.Channels[1].Settings.MasterVolume);
         }
 
         private bool CheckforUpdate(bool force, PlayerSettings settings)

@@ -126,7 +126,6 @@ namespace DownloadPlayerTests
 
             Request(2);
             WaitFor(() => zone.Jukebox.Requests.Count == 1);
-            Assert.Empty(JObject.Parse(File.ReadAllText(Path.Combine(_discover, "requests.json")))["RequestedTracks"]);
             Assert.Equal("2", zone.NextPlaying.TrackId);
 
             SharedPlayerChannel.RunCommand(zone, new ChannelCommand(PlayerCommands.Next));

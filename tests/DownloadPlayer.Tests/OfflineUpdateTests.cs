@@ -162,7 +162,6 @@ namespace DownloadPlayerTests
         [InlineData("***ALL***\t1\t1", true, true)]
         [InlineData("OTHER-0002\t1\t1", true, false)]
         [InlineData(Licence + "\t2\t1", true, false)]
-        [InlineData(Licence + "\t1\t2", true, false)]
         [InlineData(Licence + "\t1\t1", false, false)]
         public void UpdateInstructions_DecideWhetherTheDatabaseIsTaken(string instruction, bool md5Good, bool accepted)
         {

@@ -57,8 +57,11 @@ namespace DownloadPlayerTests
             };
         }
 
-        [Fact]
-        public void Zone_PlaysTwoTracksInTurn()
+        /// <summary>
+        /// Zone 1 whose timetable plays the 3 s tracks t1.wav and t2.wav in turn (and the rows
+        /// given), with the downloads done.
+        /// </summary>
+        private NativePlayer TimetableZone(int crossFade, string rows = "")
         {
             WriteWav(Path.Combine(_media, "t1.wav"), 3);
             WriteWav(Path.Combine(_media, "t2.wav"), 3);
@@ -68,34 +71,102 @@ namespace DownloadPlayerTests
                 "INSERT INTO tracks (track_id, file_name, media_type, artist, title, duration) VALUES (1, 't1.wav', 'Music', 'A', 'One', 3), (2, 't2.wav', 'Music', 'B', 'Two', 3);" +
                 "INSERT INTO profiles (profile_id, profile_type, name, shuffle) VALUES (1, 'Music', 'Day', 0);" +
                 "INSERT INTO profile_tracks VALUES (1, 1, 1), (1, 2, 2);" +
-                "INSERT INTO timetable VALUES (1, NULL, '00:00:00');");
+                "INSERT INTO timetable VALUES (1, NULL, '00:00:00');" + rows);
 
             var downloader = new SharedDownloader(DownloadPlayer.DownloaderSettings);
             typeof(SharedDownloader).GetProperty("TotalDownloaded").SetValue(downloader, 1);
             DownloadPlayer.Downloader = downloader;
+            return Zone(crossFade);
+        }
 
-            var zone = Zone(0);
-            var started = new List<Tuple<string, DateTime>>();
-            zone.PlayTrackEvent += (s, e) => { lock (started) started.Add(Tuple.Create(e.Item.FileName, DateTime.Now)); };
+        /// <summary>The items the zone started: file name, crossfade, time.</summary>
+        private readonly List<Tuple<string, int, DateTime>> _started = new List<Tuple<string, int, DateTime>>();
+
+        private List<Tuple<string, int, DateTime>> Started()
+        {
+            lock (_started) return _started.ToList();
+        }
+
+        /// <summary>Starts the zone, runs the step once its first track plays, then stops the zone.</summary>
+        private void Run(NativePlayer zone, Action whilePlaying)
+        {
+            zone.PlayTrackEvent += (s, e) => { lock (_started) _started.Add(Tuple.Create(e.Item.FileName, e.Item.CrossFade, DateTime.Now)); };
             try
             {
                 zone.Start();
-                WaitUntil(() => { lock (started) return started.Count >= 2; }, 30);
+                WaitUntil(() => Started().Count >= 1, 30);
+                whilePlaying();
             }
             finally
             {
                 zone.Dispose();
                 DownloadPlayer.Downloader = null;
             }
+        }
 
-            lock (started)
+        [Fact]
+        public void Zone_PlaysTwoTracksInTurn()
+        {
+            Run(TimetableZone(0), () => WaitUntil(() => Started().Count >= 2, 30));
+
+            var started = Started();
+            Assert.True(started.Count >= 2, "tracks started: " + started.Count);
+            Assert.Equal(new[] { "t1.wav", "t2.wav" }, started.Take(2).Select(t => t.Item1).ToArray());
+            // The next track starts when BassPlayer reports the 3 s file finished by its position.
+            var gap = (started[1].Item3 - started[0].Item3).TotalSeconds;
+            Assert.InRange(gap, 2.5, 5);
+        }
+
+        [Fact]
+        public void ReturnToTimeTable_TrackIsFollowedWhenItEnds_AndTheZoneKeepsItsCrossfade()
+        {
+            var zone = TimetableZone(1);
+            // The interrupt's track plays with crossfade -1; the next one follows when it ends.
+            int Interrupt() => Started().FindIndex(t => t.Item2 == -1);
+            Run(zone, () =>
             {
-                Assert.True(started.Count >= 2, "tracks started: " + started.Count);
-                Assert.Equal(new[] { "t1.wav", "t2.wav" }, started.Take(2).Select(t => t.Item1).ToArray());
-                // The next track starts when BassPlayer reports the 3 s file finished by its position.
-                var gap = (started[1].Item2 - started[0].Item2).TotalSeconds;
-                Assert.InRange(gap, 2.5, 5);
-            }
+                zone.RequestCommand(PlayerCommands.ReturnToTimeTable);
+                WaitUntil(() => Interrupt() >= 0 && Started().Count > Interrupt() + 1, 15);
+            });
+
+            Assert.True(Interrupt() >= 0, "no track started with the interrupt crossfade");
+            Assert.True(Started().Count > Interrupt() + 1, "no track followed the interrupt's track");
+            Assert.Equal(1, zone.Settings.CrossFade.Duration);
+        }
+
+        [Fact]
+        public void InterruptKeyboard_PlaysTheAdvertOfItsKey()
+        {
+            WriteWav(Path.Combine(_media, "sale.wav"), 2);
+            // The advert is due on no day, so only the interrupt plays it.
+            var zone = TimetableZone(0, "INSERT INTO tracks (track_id, file_name, media_type, duration) VALUES (3, 'sale.wav', 'Advert', 2);" +
+                "INSERT INTO adverts (track_id, play_time, monday, tuesday, wednesday, thursday, friday, saturday, sunday) VALUES (3, '00:00:00', 0, 0, 0, 0, 0, 0, 0);" +
+                "INSERT INTO interrupts (key, command, args) VALUES ('F5', 'PlayAdvertByName', 'sale.wav');");
+            Run(zone, () =>
+            {
+                zone.RequestCommand(PlayerCommands.InterruptKeyboard, "F5");
+                WaitUntil(() => Started().Any(t => t.Item1 == "sale.wav"), 10);
+            });
+
+            Assert.Contains("sale.wav", Started().Select(t => t.Item1));
+        }
+
+        [Fact]
+        public void ResumeTimetable_DuringAStream_BringsTheTimetablesMusicBack()
+        {
+            var zone = TimetableZone(0);
+            int Stream() => Started().FindIndex(t => t.Item1 == "stream.isl");
+            Run(zone, () =>
+            {
+                zone.RequestCommand(PlayerCommands.StreamUrlNow, "http://127.0.0.1:9/live");
+                WaitUntil(() => Stream() >= 0, 10);
+                zone.RequestCommand(PlayerCommands.ResumeTimetable);
+                WaitUntil(() => Started().Count > Stream() + 1, 10);
+            });
+
+            Assert.True(Stream() >= 0, "the stream did not start");
+            Assert.True(Started().Count > Stream() + 1, "nothing followed the stream");
+            Assert.StartsWith("t", Started()[Stream() + 1].Item1);
         }
 
         [Fact]

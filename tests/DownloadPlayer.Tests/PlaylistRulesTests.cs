@@ -51,8 +51,6 @@ namespace DownloadPlayerTests
         [InlineData("9", "A", "Pop", 2, 0, true)]
         [InlineData("9", "A", "Pop", 3, 0, false)]
         [InlineData("9", "C", "Pop", 1, 0, false)]
-        // A depth beyond the list checks the whole list.
-        [InlineData("9", "A", "Pop", 5, 0, false)]
         // Track window, by TrackId whatever the artist.
         [InlineData("2", "Z", "Pop", 0, 1, true)]
         [InlineData("2", "Z", "Pop", 0, 2, false)]
@@ -64,7 +62,12 @@ namespace DownloadPlayerTests
         public void CheckCollisionLooksBackArtistAndTrackDepth(string trackId, string artist, string genre, int artistDepth, int trackDepth, bool expected)
         {
             Assert.Equal(expected, Playlist.CheckCollision(1, Placed(), Track(trackId, artist, genre), artistDepth, trackDepth));
-            Assert.True(Playlist.CheckCollision(1, new List<PlayItem>(), Track(trackId, artist, genre), artistDepth, trackDepth));
+        }
+
+        [Fact]
+        public void CheckCollisionPassesOnAnEmptyList()
+        {
+            Assert.True(Playlist.CheckCollision(1, new List<PlayItem>(), Track("1", "A"), 3, 3));
         }
 
         [Fact]

@@ -135,6 +135,12 @@ namespace DownloadPlayerTests
             Request("POST", "/api/zones/1/command", "{\"Command\":\"SaveAppendPlaylist\",\"Values\":[\"Mine\",[\"a.wav\",\"b.wav\"]]}", out status);
             Assert.Equal(HttpStatusCode.OK, status);
             Assert.Equal(new[] { "a.wav", "b.wav" }, (string[])Pending(_zone).Params[1]);
+
+            // An object reaches the zone as the type its command reads: here settings that land in the zone's file.
+            Request("POST", "/api/zones/1/command", "{\"Command\":\"SaveChannelSettings\",\"Values\":[{\"Mastervolume\":\"55\"}]}", out status);
+            Assert.Equal(HttpStatusCode.OK, status);
+            SharedPlayerChannel.RunCommand(_zone, Pending(_zone));
+            Assert.Contains("Mastervolume=55", File.ReadAllText(Path.Combine(_folder, "zone1.cfg")));
         }
 
         [Theory]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Mono.Data.Sqlite;
 using Torrino.Shared.Configuration;
 using Torrino.Shared.Database;
@@ -115,19 +116,22 @@ namespace DownloadPlayerTests
         [Fact]
         public void Timetable_Gives_The_Slot_Running_At_A_Time()
         {
-            var now = DateTime.Now;
-            // The slots sit around the current time; the last two minutes and the last hour of the day are not tried.
-            if (now.TimeOfDay < TimeSpan.FromMinutes(2) || now.TimeOfDay > TimeSpan.FromHours(22.5))
+            // The slot running now starts halfway between midnight and now, the next one halfway
+            // between now and midnight; the few seconds around midnight, where they would meet, are waited out.
+            while (DateTime.Now.TimeOfDay.TotalSeconds < 5 || DateTime.Now.TimeOfDay.TotalSeconds > 86395)
             {
-                return;
+                Thread.Sleep(1000);
             }
 
-            string At(TimeSpan offset) => (now.TimeOfDay + offset).ToString(@"hh\:mm\:ss");
+            var now = DateTime.Now;
+            var start = TimeSpan.FromSeconds(Math.Floor(now.TimeOfDay.TotalSeconds / 2));
+            var next = TimeSpan.FromSeconds(Math.Floor((now.TimeOfDay.TotalSeconds + 86400) / 2));
+            string At(TimeSpan time) => time.ToString(@"hh\:mm\:ss");
             var today = (int)now.DayOfWeek;
             var database = MakeDatabase(
                 "INSERT INTO profiles (profile_id, profile_type, name) VALUES (1, 'Music', 'Early'), (2, 'Music', 'Now'), (3, 'Music', 'Later'), (4, 'Music', 'Tomorrow'), (5, 'Events', 'Party');" +
-                $"INSERT INTO timetable (profile_id, day, start_time) VALUES (1, NULL, '00:00:00'), (2, {today}, '{At(TimeSpan.FromMinutes(-1))}'), " +
-                $"(3, NULL, '{At(TimeSpan.FromHours(1))}'), (4, {(today + 1) % 7}, '{At(TimeSpan.FromMinutes(-2))}');");
+                $"INSERT INTO timetable (profile_id, day, start_time) VALUES (1, NULL, '00:00:00'), (2, {today}, '{At(start)}'), " +
+                $"(3, NULL, '{At(next)}'), (4, {(today + 1) % 7}, '{At(start)}');");
 
             var profile = new Profile(Zone, _root);
             profile.Load(Zone, database, ProfileType.Music, now);
@@ -135,8 +139,8 @@ namespace DownloadPlayerTests
             Assert.Equal(new[] { 1, 2, 3 }, profile.Items.Select(i => i.ProfileId));
             Assert.Equal(2, profile.CurrentProfile(false).ProfileId);
             Assert.Equal(3, profile.CurrentProfile(true).ProfileId);
-            Assert.Equal(3660, profile.PlaylistDuration(2, false));
-            Assert.InRange(profile.PlaylistDuration(2, true), 3595, 3600);
+            Assert.Equal((int)(next - start).TotalSeconds, profile.PlaylistDuration(2, false));
+            Assert.InRange(profile.PlaylistDuration(2, true), (int)(next - now.TimeOfDay).TotalSeconds - 5, (int)(next - now.TimeOfDay).TotalSeconds + 1);
             Assert.Equal(0, profile.PlaylistDuration(99, true));
             Assert.Equal(3, profile.SelectProfileByName("later").ProfileId);
             Assert.Null(profile.SelectProfileByName("Party"));

@@ -33,5 +33,15 @@ namespace Torrino.Shared.Configuration
         public string RamDiskMediaPath { get; set; } = "";
 
         public int BassChannelId { get; set; }
+
+        /// <summary>
+        /// A copy with its own CrossFade, so a player can set its item's crossfade there.
+        /// </summary>
+        public ChannelConfiguration Clone()
+        {
+            var copy = (ChannelConfiguration) MemberwiseClone();
+            copy.CrossFade = new CrossFade { Duration = CrossFade.Duration };
+            return copy;
+        }
     }
 }

@@ -12,7 +12,7 @@ namespace Torrino.Shared.Configuration
     {
         public const string FileName = "downloader.cfg";
 
-        private static readonly Dictionary<ConfigurationAttribute, string> Keys = new Dictionary<ConfigurationAttribute, string>
+        internal static readonly Dictionary<ConfigurationAttribute, string> Keys = new Dictionary<ConfigurationAttribute, string>
         {
             { ConfigurationAttribute.Dynamicdownloads, nameof(DynamicDownloads) },
             { ConfigurationAttribute.Diskspacemanagement, nameof(DiskSpaceManagement) },

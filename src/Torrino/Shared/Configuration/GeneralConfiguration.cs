@@ -14,7 +14,7 @@ namespace Torrino.Shared.Configuration
     {
         public const string FileName = "general.cfg";
 
-        private static readonly Dictionary<ConfigurationAttribute, string> Keys = new Dictionary<ConfigurationAttribute, string>
+        internal static readonly Dictionary<ConfigurationAttribute, string> Keys = new Dictionary<ConfigurationAttribute, string>
         {
             { ConfigurationAttribute.Remoteip, nameof(HttpIp) },
             { ConfigurationAttribute.Remoteport, nameof(HttpPort) },

@@ -14,7 +14,7 @@ namespace Torrino.Shared.Configuration
     /// </summary>
     public class PlayerSettings : ChannelConfiguration
     {
-        private static readonly Dictionary<ConfigurationAttribute, string> Keys = new Dictionary<ConfigurationAttribute, string>
+        internal static readonly Dictionary<ConfigurationAttribute, string> Keys = new Dictionary<ConfigurationAttribute, string>
         {
             { ConfigurationAttribute.Channelid, nameof(ZoneId) },
             { ConfigurationAttribute.Name, nameof(ZoneName) },

@@ -6,7 +6,6 @@ namespace Torrino.Shared.Player
         StreamOnHour,
         StreamUrlNow,
         ResumeTimeTableOnHour,
-        ResumeTimetable,
         DiscoverRemoveItem,
         DiscoverReorderItem,
         DiscoverClear,
@@ -55,6 +54,8 @@ namespace Torrino.Shared.Player
         InterruptCamera,
         InterruptPlayByFileName,
         InterruptLoadPlaylist,
-        PlayUrl
+        PlayUrl,
+        // Queued by the hour check after a stream; it goes back to the timetable.
+        ResumeTimetable = ReturnToTimeTable
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Torrino.Shared.Configuration;
 using Torrino.Shared.Logging;
@@ -12,8 +13,9 @@ namespace Torrino.Shared.Server
         /// <summary>
         /// Reads the player's settings from the central service: zone 0's go into the download
         /// settings given (or, for names those lack, the general settings), a zone's into that
-        /// zone's settings, which are then saved. Names are the settings' property names. True
-        /// when a zone-0 value changed (the caller saves those).
+        /// zone's settings, which are then saved. Names are the property names of the stored
+        /// settings (those in the settings files' key tables); others are skipped. True when a
+        /// zone-0 value changed (the caller saves those).
         /// </summary>
         public static bool Download(DownloadConfiguration downloaderSettings)
         {
@@ -29,8 +31,8 @@ namespace Torrino.Shared.Server
                 try
                 {
                     if (setting.ZoneIndex == 0)
-                        changed |= Set(downloaderSettings, setting) || Set(general, setting);
-                    else if (Set(DownloadPlayer.Channels[setting.ZoneIndex].Settings, setting))
+                        changed |= Set(downloaderSettings, DownloadConfiguration.Keys, setting) || Set(general, GeneralConfiguration.Keys, setting);
+                    else if (Set(DownloadPlayer.Channels[setting.ZoneIndex].Settings, PlayerSettings.Keys, setting))
                         DownloadPlayer.SaveSettings(setting.ZoneIndex);
                 }
                 catch (Exception exception)
@@ -43,12 +45,12 @@ namespace Torrino.Shared.Server
         }
 
         /// <summary>
-        /// Sets the property of that name (any case) when the target has it and the value differs.
+        /// Sets the property of that name (any case) when the target stores it (keys) and the value differs.
         /// </summary>
-        private static bool Set(object target, PlayerSettingCore setting)
+        private static bool Set(object target, Dictionary<ConfigurationAttribute, string> keys, PlayerSettingCore setting)
         {
             var property = target.GetType().GetProperty(setting.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-            if (property == null || !property.CanWrite)
+            if (property == null || !keys.ContainsValue(property.Name))
                 return false;
 
             var value = KeyValueConfiguration.Parse(setting.Value, property.PropertyType);

@@ -9,6 +9,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using Torrino.Shared.Common;
+using Torrino.Shared.Configuration;
+using Torrino.Shared.Device;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
 
@@ -24,6 +26,16 @@ namespace Torrino.Shared.Server
         {
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
             Converters = { new StringEnumConverter() }
+        };
+
+        /// <summary>
+        /// The type a command reads from a JSON object (or list of objects) it is given.
+        /// </summary>
+        private static readonly Dictionary<string, Type> ObjectValues = new Dictionary<string, Type>
+        {
+            { nameof(PlayerCommands.SetAudioCard), typeof(AudioCard) },
+            { nameof(PlayerCommands.SaveChannelSettings), typeof(ChannelSettings) },
+            { nameof(PlayerCommands.ResyncUserPlaylists), typeof(List<ZonePlaylist>) }
         };
 
         private readonly HttpListener _listener = new HttpListener();
@@ -139,8 +151,11 @@ namespace Torrino.Shared.Server
                     body = reader.ReadToEnd();
                 }
                 var command = JsonConvert.DeserializeObject<ZoneCommand>(body);
-                // A list of values (e.g. a user playlist's tracks) reaches the zone as a string[].
-                var values = command.Values?.Select(v => v is JArray list ? (object)list.ToObject<string[]>() : v.ToString());
+                // A whole number reaches the zone as an int, an object (or list of objects) as the type
+                // its command reads, another list (e.g. a user playlist's tracks) as a string[].
+                var values = command.Values?.Select(v => v.Type == JTokenType.Integer ? v.ToObject<int>()
+                    : v is JContainer && ObjectValues.TryGetValue(command.Command, out var type) ? v.ToObject(type)
+                    : v is JArray list ? list.ToObject<string[]>() : (object)v.ToString());
                 var accepted = SharedServer.RunZoneCommand(zoneIndex, command.Command, values);
                 Write(response, accepted ? 200 : 400, "application/json",
                     Json(accepted ? (object)new { Accepted = true } : new { Accepted = false, Error = "Command refused: " + command.Command + " for zone " + zoneIndex }));

@@ -243,7 +243,7 @@ namespace Torrino.Shared.Video
         /// <summary>
         /// This call blocks the calling thread for the whole fade. It makes ten steps of 0.1 volume
         /// and sleeps Duration*100 ms between steps, so a 5 s crossfade sleeps 500 ms per step.
-        /// With no CrossfadeSettings the steps run with no delay.
+        /// With no CrossfadeSettings, or a negative (interrupt) crossfade, the steps run with no delay.
         /// </summary>
         public void Fade(CrossfadeType requestFade, CrossfadeDirection crossfadeDirection)
         {
@@ -256,7 +256,7 @@ namespace Torrino.Shared.Video
 
                 float volume;
                 var crossfadeSeconds = 0;
-                if (CrossfadeSettings != null)
+                if (CrossfadeSettings != null && CrossfadeSettings.Duration > 0)
                     crossfadeSeconds = CrossfadeSettings.Duration;
 
                 var msecs = crossfadeSeconds * 1000 / 10;

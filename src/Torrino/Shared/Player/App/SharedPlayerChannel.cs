@@ -1821,11 +1821,13 @@ namespace Torrino.Shared.Player.App
         /// </summary>
         private void CheckCommands()
         {
+            // The command that runs is the one completed; one it queues runs on a later tick.
+            var command = _channelCommand;
             try
             {
-                lock (_channelCommand.CommandLock)
+                lock (command.CommandLock)
                 {
-                    CheckCommandsUnlocked();
+                    CheckCommandsUnlocked(command);
                 }
             }
 
@@ -1835,24 +1837,24 @@ namespace Torrino.Shared.Player.App
             }
             finally
             {
-                lock (_channelCommand.CommandLock)
+                lock (command.CommandLock)
                 {
-                    _channelCommand.Complete();
+                    command.Complete();
                 }
             }
         }
 
-        private void CheckCommandsUnlocked()
+        private void CheckCommandsUnlocked(ChannelCommand command)
         {
             try
             {
-                if (_channelCommand.Command == PlayerCommands.None)
+                if (command.Command == PlayerCommands.None)
                 {
                     return;
                 }
 
-                LogMessage("Executing " + _channelCommand.Command + " with parameters " + _channelCommand.PrintParameters(), LogMode.Information, SourceThread.Player);
-                RunCommand(this, _channelCommand);
+                LogMessage("Executing " + command.Command + " with parameters " + command.PrintParameters(), LogMode.Information, SourceThread.Player);
+                RunCommand(this, command);
             }
 
             catch (Exception exception1)
