@@ -6,6 +6,7 @@ namespace Torrino.Shared.Player
         StreamOnHour,
         StreamUrlNow,
         ResumeTimeTableOnHour,
+        ResumeTimetable,
         DiscoverRemoveItem,
         DiscoverReorderItem,
         DiscoverClear,
@@ -54,8 +55,6 @@ namespace Torrino.Shared.Player
         InterruptCamera,
         InterruptPlayByFileName,
         InterruptLoadPlaylist,
-        PlayUrl,
-        // Queued by the hour check after a stream; it goes back to the timetable.
-        ResumeTimetable = ReturnToTimeTable
+        PlayUrl
     }
 }

@@ -2791,6 +2791,7 @@ namespace Torrino.Shared.Player.App
             { PlayerCommands.ShuffleFeatureArtist, typeof(PlaylistFeaturedArtist).FullName },
             { PlayerCommands.ShuffleBpm, typeof(PlaylistShuffleBpm).FullName },
             { PlayerCommands.ReturnToTimeTable, typeof(ReturnToTimeTable).FullName },
+            { PlayerCommands.ResumeTimetable, typeof(ReturnToTimeTable).FullName },
 
             { PlayerCommands.DeleteUserPlaylist, typeof(UserPlaylistDelete).FullName },
             { PlayerCommands.CreateUserPlaylist, typeof(UserPlaylistCreate).FullName },
