@@ -184,9 +184,7 @@ namespace DownloadPlayerWindows
                     }
 
                     var item = _playerItem;
-                    // A stream that has reached its end is finished whatever its crossfade (-1 for an interrupt).
-                    var finished = _player.IsPlayerFinished(Settings.Index, _playerQuery, ref item) ||
-                                   _playerQuery == QueryPlaybackMethod.GetPosition && _player.Position >= _player.Duration;
+                    var finished = _player.IsPlayerFinished(Settings.Index, _playerQuery, ref item);
 
                     if (_playerQuery == QueryPlaybackMethod.GetPosition)
                     {

@@ -213,8 +213,8 @@ namespace Torrino.Shared.Video
                 Position = (long) Bass.BASS_ChannelBytes2Seconds(_streamId, pos);
 
                 // With a Duration of 187 s and a 5 s crossfade, this reports finished once the
-                // position reaches 182 s.
-                if (Position >= Duration - Settings.CrossFade.Duration)
+                // position reaches 182 s; a negative (interrupt) crossfade counts as none.
+                if (Position >= Duration - Math.Max(0, Settings.CrossFade.Duration))
                 {
                     LogWriter.WriteLine(_channelIndex, "Player " + _playerIndex + " IsPlayerFinished() On Position.",
                         LogMode.Verbose, SourceThread.MediaPlayer);
