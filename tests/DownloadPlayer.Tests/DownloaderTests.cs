@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DownloadPlayerWindows;
 using Newtonsoft.Json.Linq;
 using PlayerService;
@@ -123,6 +124,12 @@ namespace DownloadPlayerTests
         [Fact]
         public void DownloadsRunOnlyOnAllowedDaysAndHours()
         {
+            // The pass must run in the hour the ranges are made from: the last seconds of an hour are waited out.
+            while (DateTime.Now.Minute == 59 && DateTime.Now.Second >= 50)
+            {
+                Thread.Sleep(1000);
+            }
+
             var now = DateTime.Now;
             var today = now.DayOfWeek.ToString().Substring(0, 3);
             var otherDay = now.AddDays(1).DayOfWeek.ToString();

@@ -92,6 +92,8 @@ namespace DownloadPlayerTests
             Assert.True(File.Exists(Path.Combine(_folder, "zone2.cfg")));
             var field = typeof(SharedPlayerChannel).GetField("_playerThread", BindingFlags.Instance | BindingFlags.NonPublic);
             var threads = DownloadPlayer.Channels.Skip(1).Select(channel => (Thread) field.GetValue(channel)).ToList();
+            // The downloader's thread ends too, before the next test clears ModeShutdownApp.
+            threads.Add((Thread) typeof(SharedDownloader).GetField("_downloadThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(DownloadPlayer.Downloader));
             Assert.All(threads, thread => Assert.NotNull(thread));
 
             Program.StopService();
