@@ -135,20 +135,75 @@ namespace DownloadPlayerTests
         }
 
         [Fact]
-        public void InterruptKeyboard_PlaysTheAdvertOfItsKey()
+        public void PlayByFileName_WhilePaused_PlaysTheRequestedFile()
+        {
+            WriteWav(Path.Combine(_media, "t3.wav"), 3);
+            var zone = TimetableZone(0, "INSERT INTO tracks (track_id, file_name, media_type, duration) VALUES (3, 't3.wav', 'Music', 3);");
+            Run(zone, () =>
+            {
+                zone.RequestCommand(PlayerCommands.Pause);
+                WaitUntil(() => zone.CurrentState == PlayerState.Paused, 5);
+                zone.RequestCommand(PlayerCommands.PlayByFileName, "t3.wav");
+                WaitUntil(() => Started().Any(t => t.Item1 == "t3.wav"), 10);
+            });
+
+            Assert.Contains("t3.wav", Started().Select(t => t.Item1));
+        }
+
+        [Fact]
+        public void SchedulePlaylist_LoadsTheNamedEventPlaylist()
+        {
+            WriteWav(Path.Combine(_media, "t3.wav"), 3);
+            var zone = TimetableZone(0, "INSERT INTO tracks (track_id, file_name, media_type, duration) VALUES (3, 't3.wav', 'Music', 3);" +
+                "INSERT INTO profiles (profile_id, profile_type, name, shuffle) VALUES (2, 'Events', 'Promo', 0); INSERT INTO profile_tracks VALUES (2, 3, 1);");
+            Run(zone, () =>
+            {
+                zone.RequestCommand(PlayerCommands.SchedulePlaylist, "Promo");
+                WaitUntil(() => Started().Any(t => t.Item1 == "t3.wav"), 15);
+            });
+
+            Assert.Contains("t3.wav", Started().Select(t => t.Item1));
+        }
+
+        [Fact]
+        public void InterruptKeyboard_PlaysTheAdvertOfItsKey_AndInterruptCameraShowsTheCamera()
         {
             WriteWav(Path.Combine(_media, "sale.wav"), 2);
             // The advert is due on no day, so only the interrupt plays it.
             var zone = TimetableZone(0, "INSERT INTO tracks (track_id, file_name, media_type, duration) VALUES (3, 'sale.wav', 'Advert', 2);" +
                 "INSERT INTO adverts (track_id, play_time, monday, tuesday, wednesday, thursday, friday, saturday, sunday) VALUES (3, '00:00:00', 0, 0, 0, 0, 0, 0, 0);" +
                 "INSERT INTO interrupts (key, command, args) VALUES ('F5', 'PlayAdvertByName', 'sale.wav');");
+            var camera = false;
             Run(zone, () =>
             {
                 zone.RequestCommand(PlayerCommands.InterruptKeyboard, "F5");
                 WaitUntil(() => Started().Any(t => t.Item1 == "sale.wav"), 10);
+                zone.PlayTrackEvent += (s, e) => camera |= e.Item.MediaType == PlayItemType.Camera;
+                zone.RequestCommand(PlayerCommands.InterruptCamera);
+                WaitUntil(() => camera, 5);
             });
 
             Assert.Contains("sale.wav", Started().Select(t => t.Item1));
+            Assert.True(camera, "the camera was not shown");
+        }
+
+        [Fact]
+        public void UnreadableFile_IsReportedUnableToPlay()
+        {
+            File.WriteAllText(Path.Combine(_media, "bad.wav"), "not a sound file");
+            var zone = Zone(0);
+            PlayItem unable = null;
+            zone.UnableToPlayTrackEvent += (s, e) => unable = e.Item;
+            try
+            {
+                var track = Track("bad.wav", 3, 0);
+                zone.OnPlayTrack(track, PlaylistSource.Music);
+                Assert.Same(track, unable);
+            }
+            finally
+            {
+                zone.Dispose();
+            }
         }
 
         [Fact]

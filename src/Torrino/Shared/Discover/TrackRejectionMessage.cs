@@ -26,9 +26,7 @@ namespace Torrino.Shared.Discover
         ServerRejected = 7,
         [EnumMember]
         UserDisabled = 8,
-        /// <summary>
-        /// Unlike the others, this member has no EnumMember attribute.
-        /// </summary>
+        [EnumMember]
         QueueMaxReached = 9
         
     }

@@ -398,9 +398,7 @@ namespace Torrino.Shared.Player
                         CurrentItem.DateTimePlayed = DateTime.Now;
                         CurrentItem.PlayTime24Hrs = DateTime.Now.ToString("HH:mm:ss");
                         // The end time is formatted as a clock string and wraps past midnight with
-                        // no date. For example, a start of 23:59:00 with a 2-minute duration gives
-                        // an end before the start, which IsVisualFinished then treats as already
-                        // finished.
+                        // no date, so IsVisualFinished adds the duration to DateTimePlayed instead.
                         CurrentItem.EndTime24Hrs = TimeUtils.FormatToHourMinutesSeconds(TimeUtils.FormatToSeconds(CurrentItem.PlayTime24Hrs) + TimeUtils.FormatToSeconds(CurrentItem.Duration), false);
                         CurrentItem.ParseMediaType(Path.GetDirectoryName(CurrentItem.LongFileName(general.MediaPath, false)), general.LicenceKey, settings.ZoneId.ToString(), general.StoreId, parentDurationInSeconds);
                         CurrentItem.IsParent = false;
@@ -721,7 +719,7 @@ namespace Torrino.Shared.Player
                 {
                     return true;
                 }
-                else if (TimeUtils.FormatToSeconds(DateTime.Now.ToString("HH:mm:ss")) >= TimeUtils.FormatToSeconds(CurrentItem.EndTime24Hrs))
+                else if (DateTime.Now >= CurrentItem.DateTimePlayed.AddSeconds(TimeUtils.FormatToSeconds(CurrentItem.Duration)))
                 {
                     LogWriter.WriteLine(settings.Index, "IsVisualFinished " + CurrentItem.FileName, LogMode.Verbose, SourceThread.Player);
                     return true;

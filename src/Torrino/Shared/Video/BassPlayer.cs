@@ -85,9 +85,14 @@ namespace Torrino.Shared.Video
             var flags = _bassHelper.GetBassFlagFromBalance(channelSettings.BassChannelId);
             LogWriter.WriteLine(_channelIndex, "Player " + _playerIndex + " ChannelFlags() " + flags,
                 LogMode.Verbose, SourceThread.MediaPlayer);
-            // A failed create leaves _streamId at 0. The later calls then fail and are only
-            // logged, and Play still returns 0.
+            // A failed create leaves _streamId at 0 and Play returns -1.
             _streamId = Bass.BASS_StreamCreateFile(mediaUri, 0, 0, flags);
+            if (_streamId == 0)
+            {
+                LogWriter.WriteLine(_channelIndex, "Player " + _playerIndex + " BASS_StreamCreateFile " + Bass.BASS_ErrorGetCode(),
+                    LogMode.Error, SourceThread.MediaPlayer);
+                return -1;
+            }
 
             // The volume starts at full, so a later FadeDown starts from 1.0 and does not jump.
             if (Bass.BASS_ChannelSetAttribute(_streamId, BASSAttribute.BASS_ATTRIB_VOL, 1.0f) == false)
@@ -124,10 +129,8 @@ namespace Torrino.Shared.Video
 
             // Length of the stream in bytes.
             var bob = Bass.BASS_ChannelGetLength(_streamId);
-            // The byte length is divided by 100 before it is multiplied, and the percent is cut to
-            // a whole number. For a length of 1,000,050 bytes and 42.7 %, the position is 10,000 *
-            // 42 = 420,000.
-            var seekPosition = bob / 100 * (long) positionPercent;
+            // For a length of 1,000,050 bytes and 42.7 %, the position is 427,021.
+            var seekPosition = (long) (bob * positionPercent / 100);
 
             if (Bass.BASS_ChannelSetPosition(_streamId, seekPosition) == false)
                 LogWriter.WriteLine(_channelIndex, "Player " + _playerIndex + " Seek() failed.", LogMode.Verbose,
@@ -145,8 +148,8 @@ namespace Torrino.Shared.Video
                 return -1;
             }
 
-            // Stop frees the stream but does not reset _streamId. A second Stop, or the one
-            // Dispose makes, passes the old handle again.
+            // Stop frees the stream and resets _streamId, so a second Stop, or the one Dispose
+            // makes, frees nothing again.
             if (Bass.BASS_ChannelStop(_streamId) == false)
                 LogWriter.WriteLine(_channelIndex, "Player " + _playerIndex + " BASS_ChannelStop() " + Bass.BASS_ErrorGetCode(),
                     LogMode.Error, SourceThread.MediaPlayer);
@@ -155,6 +158,7 @@ namespace Torrino.Shared.Video
                 if (Bass.BASS_StreamFree(_streamId) == false)
                     LogWriter.WriteLine(_channelIndex, "Player " + _playerIndex + " BASS_ASIO_SetDevice " + Bass.BASS_ErrorGetCode(),
                         LogMode.Error, SourceThread.MediaPlayer);
+            _streamId = 0;
 
             return 0;
         }
@@ -380,10 +384,9 @@ namespace Torrino.Shared.Video
         public void Dispose()
         {
             LogWriter.WriteLine(_channelIndex, "Player " + _playerIndex + " BASS_StreamFree() ", LogMode.Verbose, SourceThread.MediaPlayer);
-            // Stop already frees a non-zero stream, so this second free usually fails and logs an
-            // error.
+            // Stop already frees a non-zero stream and resets the handle, so this frees nothing.
             Stop(_channelIndex);
-            if (Bass.BASS_StreamFree(_streamId) == false)
+            if (_streamId != 0 && Bass.BASS_StreamFree(_streamId) == false)
                 LogWriter.WriteLine(_channelIndex, "Player " + _playerIndex + " BASS_StreamFree " + Bass.BASS_ErrorGetCode(),
                     LogMode.Error, SourceThread.MediaPlayer);
         }

@@ -95,11 +95,9 @@ namespace Torrino.Shared.Video
         #endregion
 
         /// <summary>
-        /// This hides Component.Dispose rather than overriding it. It runs only when it is called
-        /// through a VisualObject reference. Disposing through IDisposable or a parent container
-        /// skips the release of the font and image above.
+        /// Runs however the control is disposed, through IDisposable or a parent container too.
         /// </summary>
-        public void Dispose()
+        protected override void Dispose(bool disposing)
         {
             try
             {
@@ -113,7 +111,7 @@ namespace Torrino.Shared.Video
             }
 
             // The owned resources are released first, and then the control handle is freed.
-            base.Dispose();
+            base.Dispose(disposing);
         }
 
         public string ResolveUri(string applicationPath, string fileNameAndPath, string altPath)

@@ -1652,7 +1652,7 @@ namespace Torrino.Shared.Player.App
                 // fires on the next pass.
                 if (NextHour >= 0)
                 {
-                    if (DateTime.Now.Hour >= NextHour)
+                    if (DateTime.Now.Hour >= NextHour || NextHour == 24 && DateTime.Now.Hour == 0)
                     {
                         NextHour = -1;
 
@@ -3002,9 +3002,11 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    var profile = new ProfileItem();
+                    // The name is that of an event playlist, looked up below.
+                    var profile = new ProfileItem { ProfileTypeId = ProfileType.Events };
 
                     var playlist = command.GetParameter(0, "");
+                    profile.PlaylistName = playlist;
                     var playNext = command.GetParameter(1, true);
                     var reShuffleWhenComplete = command.GetParameter(2, true);
                     var playerUser = PlayerUser.RemoteUser;
@@ -3126,7 +3128,7 @@ namespace Torrino.Shared.Player.App
                     FileSystem.CreateDirectory(tempDir, false);
                     FileSystem.Touch(instartFile, stream);
 
-                    // CheckTimedTasks fires when DateTime.Now.Hour >= NextHour.
+                    // CheckTimedTasks fires when DateTime.Now.Hour >= NextHour, or at hour 0 for 24.
                     channel.NextHour = DateTime.Now.Hour + 1;
                     channel.StreamOnHour = true;
                     channel.ResumeOnHour = false;
@@ -3547,8 +3549,8 @@ namespace Torrino.Shared.Player.App
 
                     var item = channel._playerDownloads.RequestTrackByFileNameNoIndexChange(fileName);
 
-                    // Resume playback if paused
-                    if (channel.CurrentState == PlayerState.Paused && item.FileName == fileName)
+                    // Resume playback if paused on the requested file
+                    if (channel.CurrentState == PlayerState.Paused && channel.NowPlaying.FileName == fileName)
                     {
                         channel.CurrentState = PlayerState.Playing;
                         channel.OnChangePlayState(PlayerState.Playing);
@@ -4209,7 +4211,8 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    channel.Play(new PlayItem { MediaType = PlayItemType.Camera }, CrossfadeInterrupt, PlaylistSource.VisualPrimary);
+                    // The camera has no file, so it is marked as needing none.
+                    channel.Play(new PlayItem { MediaType = PlayItemType.Camera, FileName = "NotRequired", FileExits = false }, CrossfadeInterrupt, PlaylistSource.VisualPrimary);
                     return true;
                 }
                 catch (Exception exception)
@@ -4365,7 +4368,7 @@ namespace Torrino.Shared.Player.App
                         IsAdvert = true,
                         Duration = "02:00:00",
                         DurationInSeconds = 7200,
-                        DurationInMs = 720000,
+                        DurationInMs = 7200000,
                         ExtraData = file,
                         BaseMediaType = 7,
                         MediaType = PlayItemType.Web,
