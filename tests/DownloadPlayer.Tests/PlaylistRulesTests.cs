@@ -222,5 +222,50 @@ namespace DownloadPlayerTests
             Assert.Same(second, timeTable.Playing(2, 1000));
             Assert.Same(second, timeTable.Playing(2, 1500));
         }
+
+        [Fact]
+        public void RequestTrackByTimeLeavesTheCoveringEarlierTrackInPlace()
+        {
+            var playlist = new Playlist(_root);
+            var first = Track("1", "A");
+            var second = Track("2", "B");
+            first.PlayTimeInSeconds = 1000;
+            first.DurationInSeconds = 300;
+            second.PlayTimeInSeconds = 1200;
+            playlist.Items.AddRange(new[] { first, second });
+
+            // 1100 is still inside the first track, so it plays; the next call moves on to the second.
+            Assert.Same(first, playlist.RequestTrackByTime(1100));
+            Assert.Equal(new[] { first, second }, playlist.Items);
+            Assert.Same(second, playlist.RequestTrackByTime(1100));
+        }
+
+        [Fact]
+        public void EmptyPlaylistGivesAnEmptyItemForPreviousAndIndexRequests()
+        {
+            var playlist = new Playlist(_root);
+
+            Assert.True(string.IsNullOrEmpty(playlist.RequestPreviousTrack().FileName));
+            Assert.True(string.IsNullOrEmpty(playlist.RequestPreviousTrackNoIndexChange().FileName));
+            Assert.True(string.IsNullOrEmpty(playlist.RequestTrackByIndex(0).FileName));
+        }
+
+        [Fact]
+        public void FeaturedArtistKeepsTheLastArtistsTracks()
+        {
+            var featured = Playlist.FeaturedArtist(1, new List<PlayItem> { Track("1", "A"), Track("2", "A"), Track("3", "B") }, false, 0);
+
+            Assert.Equal(new[] { "1", "2", "3" }, featured.Select(t => t.TrackId).OrderBy(id => id));
+        }
+
+        [Fact]
+        public void BuildBpmDropsATrackThatCollidesWithTheTrackKeptBeforeIt()
+        {
+            var tracks = new List<PlayItem> { Track("1", "A"), Track("2", "A"), Track("3", "B") };
+
+            var built = Playlist.BuildBpm(1, tracks, 0, PlaylistSortType.Artist, 1, 0);
+
+            Assert.Equal(new[] { "A", "B" }, built.Select(t => t.Artist));
+        }
     }
 }

@@ -339,6 +339,11 @@ namespace Torrino.Shared.Player
         public PlayItem RequestPreviousTrack()
         {            
             PlayItem returnValue = new PlayItem();
+
+            if (Items.Count == 0)
+            {
+                return returnValue;
+            }
             
             PlayIndex -= 1;
             if (PlayIndex < 0)
@@ -367,6 +372,11 @@ namespace Torrino.Shared.Player
         {
             PlayItem returnValue = new PlayItem();
 
+            if (Items.Count == 0)
+            {
+                return returnValue;
+            }
+
             int playIndex = PlayIndex - 1;
 
             if (playIndex < 0)
@@ -393,6 +403,11 @@ namespace Torrino.Shared.Player
         public PlayItem RequestTrackByIndex(int index)
         {
             PlayItem returnValue = new PlayItem();
+
+            if (Items.Count == 0)
+            {
+                return returnValue;
+            }
 
             // Zero or negative indices become Count, which the next check turns into 0. So index 0
             // and below, or Count and above, all select the first track.
@@ -546,7 +561,7 @@ namespace Torrino.Shared.Player
 
                                 previous.Played = true;
                                 Items.Remove(previous);
-                                Items.Insert(x, previous);
+                                Items.Insert(lookBehind, previous);
 
                                 return previous;
                             }
@@ -1145,13 +1160,13 @@ namespace Torrino.Shared.Player
 
                 List<PlayItem> collisions = new List<PlayItem>();
 
-                // Each track is checked against the whole built list, including itself. Tracks
-                // that pass are gathered in list order.
+                // Each track is checked against the tracks already kept before it. Tracks that
+                // pass are gathered in list order.
                 if (artistCollisionDepth != 0 || trackCollisionDepth != 0)
                 {
                     foreach (PlayItem playItem in playListToShuffle)
                     {
-                        if (CheckCollision(channelIndex, playListToShuffle, playItem, artistCollisionDepth, trackCollisionDepth))
+                        if (CheckCollision(channelIndex, collisions, playItem, artistCollisionDepth, trackCollisionDepth))
                         {
                             collisions.Insert(collisions.Count, playItem);
                         }
@@ -1240,7 +1255,7 @@ namespace Torrino.Shared.Player
 
                 List<PlayItem> tracks = new List<PlayItem>();
                 // The starting blank PlayItem makes the first track always begin a new group. A
-                // group is added to artists only when the next artist starts.
+                // group is added to artists when the next artist starts, the last one after the loop.
                 PlayItem itemCompare = new PlayItem();
                
                 foreach (PlayItem item in playListToShuffle)
@@ -1265,6 +1280,11 @@ namespace Torrino.Shared.Player
                             tracks.Add(item);
                         }
                     }
+                }
+
+                if (tracks.Count >= 1)
+                {
+                    artists.Add(tracks);
                 }
 
                 foreach (List<PlayItem> list in artists)
