@@ -658,8 +658,7 @@ namespace Torrino.Shared.Player
                     break;
                 }
 
-                // The loop stops before index 0, so the first entry is never returned.
-                for (int i = nowPlaying - 1; i > 0; i--)
+                for (int i = nowPlaying - 1; i >= 0; i--)
                 {
                     var playItem = Items[i];
 
@@ -1520,10 +1519,9 @@ namespace Torrino.Shared.Player
                 ProfileId = playlistId;
                 PlayIndex = -1;
 
-                // Only the average BPM is recomputed here. TotalTimeFromPlaylist keeps its
-                // previous value.
                 Items = database.LoadPlaylist(playlistId);
                 CalculateAverageBpm(channelIndex);
+                CalculateTotalTime(channelIndex);
             }
             catch (Exception ex)
             {
