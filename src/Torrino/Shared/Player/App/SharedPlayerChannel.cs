@@ -3025,7 +3025,7 @@ namespace Torrino.Shared.Player.App
                     {
                         if (profile.ProfileId == 0)
                         {
-                            profile = channel.Events.SelectProfileByName(profile.PlaylistName);
+                            profile = channel.Events.SelectProfileByName(profile.PlaylistName) ?? throw new ArgumentException("no event playlist " + playlist);
                         }
                     }
 
