@@ -109,20 +109,25 @@ namespace DownloadPlayerTests
             new FileEncryption(SecurityFile.Token()).EncryptFile(plain, Path.Combine(folder, SharedDiskUpdate.FileUpdateInstruction));
         }
 
-        [Fact]
-        public void DeviceUpdate_ReplacesTheZoneContent_MarksTheDevice_AndIsNotAppliedTwice()
+        /// <summary>Zone 1 playing old.wav, which the downloader fetched before; returns the files it plays.</summary>
+        private List<string> StartZone()
         {
-            // The zone plays what the downloader fetched before.
             WriteWav(Path.Combine(_app, "media", "old.wav"), 3);
             MakeDatabase(Path.Combine(_app, "data", "1", "data.db"), "old.wav");
             var downloader = new SharedDownloader(DownloadPlayer.DownloaderSettings);
             typeof(SharedDownloader).GetProperty("TotalDownloaded").SetValue(downloader, 1);
             DownloadPlayer.Downloader = downloader;
-            var zone = DownloadPlayer.Channels[1];
             var played = new List<string>();
-            zone.PlayTrackEvent += (s, e) => { lock (played) played.Add(e.Item.FileName); };
-            zone.Start();
+            DownloadPlayer.Channels[1].PlayTrackEvent += (s, e) => { lock (played) played.Add(e.Item.FileName); };
+            DownloadPlayer.Channels[1].Start();
             WaitUntil(() => { lock (played) return played.Contains("old.wav"); }, 20);
+            return played;
+        }
+
+        [Fact]
+        public void DeviceUpdate_ReplacesTheZoneContent_MarksTheDevice_AndIsNotAppliedTwice()
+        {
+            var played = StartZone();
 
             // The device: instructions for this licence, media in media/, the scripts in its root.
             MakeUpdate(Licence + "\t1\t1");
@@ -156,6 +161,24 @@ namespace DownloadPlayerTests
             // The device now holds the licence-key file: it is left alone.
             update.Apply(_device);
             Assert.Equal(2, File.ReadAllLines(Path.Combine(_root, "scripts.log")).Length);
+        }
+
+        [Fact]
+        public void DeviceUpdate_TakesMediaFromTheRoot_AndAppliesTheListedZoneThoughALaterZoneIsNotListed()
+        {
+            var played = StartZone();
+            DownloadPlayer.Channels.Add(new NativePlayer(new PlayerSettings { Index = 2, ZoneId = 12, CheckForUpdatesInSeconds = 100000 }));
+            // Instructions for zone 1 only; the media in the device's root, no media/ folder.
+            MakeUpdate(Licence + "\t1\t1");
+            Directory.Delete(Path.Combine(_device, "media"));
+            WriteWav(Path.Combine(_device, "new.wav"), 3);
+
+            new DiskUpdate().Apply(_device);
+
+            Assert.True(File.Exists(Path.Combine(_device, Licence)));
+            Assert.True(File.Exists(Path.Combine(_app, "media", "new.wav")));
+            Assert.False(File.Exists(Path.Combine(_app, "data", "2", "data.db")));
+            Assert.True(WaitUntil(() => { lock (played) return played.Contains("new.wav"); }, 20));
         }
 
         [Theory]

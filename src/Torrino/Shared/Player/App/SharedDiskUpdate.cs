@@ -210,15 +210,17 @@ namespace Torrino.Shared.Player.App
                     return;
                 }
 
+                var updated = false;
                 for (int i = 1; i < DownloadPlayer.TotalChannels; i++)
                 {
-                    //check for a valid license
+                    //check for a valid license, a channel the update is not for is skipped
                     if (!CheckDatabaseIsValid(DownloadPlayer.GeneralSettings.LicenceKey, i, mountPoint,Path.Combine(databasePath, i.ToString()), Path.Combine(mountPoint, Folders.DirUpdateOffline)))
                     {
                         LogMessage(@"USB attached but not valid update for this license",
                             LogMode.Warning, SourceThread.Downloader);
-                        return;
+                        continue;
                     }
+                    updated = true;
                     LogMessage(@"USB update running, pausing playback.", LogMode.Warning, SourceThread.Downloader);
                     //pause all players
                     DownloadPlayer.Channels[i].RequestCommand(PlayerCommands.UpdateStop);
@@ -246,13 +248,14 @@ namespace Torrino.Shared.Player.App
                         if (item.ParseMediaType("", file) != PlayItemType.Unknown)
                             files.Add(file);
                     }
-                    //get all disk media in media folder
-                    foreach (var file in Directory.GetFiles(Path.Combine(mountPoint, Folders.DirMedia)))
-                    {
-                        var item = new PlayItem();
-                        if (item.ParseMediaType("", file) != PlayItemType.Unknown)
-                            files.Add(file);
-                    }
+                    //get all disk media in media folder, when the disk has one
+                    if (Directory.Exists(Path.Combine(mountPoint, Folders.DirMedia)))
+                        foreach (var file in Directory.GetFiles(Path.Combine(mountPoint, Folders.DirMedia)))
+                        {
+                            var item = new PlayItem();
+                            if (item.ParseMediaType("", file) != PlayItemType.Unknown)
+                                files.Add(file);
+                        }
                     //copy
                     foreach (var media in files)
                     {
@@ -271,6 +274,8 @@ namespace Torrino.Shared.Player.App
                     LogMessage(@"USB starting player.", LogMode.Warning, SourceThread.Downloader);
                     DownloadPlayer.Channels[i].RequestCommand(PlayerCommands.UpdateStart);
                 }
+                if (!updated)
+                    return;
                 LogMessage(@"USB update completed.", LogMode.Warning, SourceThread.Downloader);
                 //write license
                 FileSystem.Touch(Path.Combine(mountPoint, DownloadPlayer.GeneralSettings.LicenceKey),"OK");
