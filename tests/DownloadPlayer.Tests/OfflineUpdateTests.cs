@@ -181,6 +181,19 @@ namespace DownloadPlayerTests
             Assert.True(WaitUntil(() => { lock (played) return played.Contains("new.wav"); }, 20));
         }
 
+        [Fact]
+        public void RootDatabase_IsTakenOnlyWithInstructionsForThisLicence()
+        {
+            var target = Path.Combine(_app, "data", "1", "data.db");
+            MakeDatabase(Path.Combine(_device, "data.db"), "root.wav");
+            Assert.False(new DiskUpdate().CheckDatabase(_device));
+            Assert.False(File.Exists(target));
+
+            MakeUpdate(Licence + "\t1\t1");
+            Assert.True(new DiskUpdate().CheckDatabase(_device));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(_device, "data.db")), File.ReadAllBytes(target));
+        }
+
         [Theory]
         [InlineData("***ALL***\t1\t1", true, true)]
         [InlineData("OTHER-0002\t1\t1", true, false)]

@@ -305,16 +305,6 @@ namespace Torrino.Shared.Player.App
         {
             try
             {
-                if (File.Exists(Path.Combine(mountPoint, "data.db")))
-                {
-                    LogMessage(@"Copying data.db to " + databasePath, LogMode.Information, SourceThread.Downloader);
-                    if (!FileSystem.Copy(Path.Combine(mountPoint,"data.db"),Path.Combine( databasePath , "data.db")))
-                    {
-                        LogMessage(@"Unable to copy data.db aborting.", LogMode.Error, SourceThread.Downloader);
-                        return false;
-                    }
-                    return true;
-                }
                 var dirs = Directory.GetDirectories(offlineUpdatePath);
                 foreach (var dir in dirs)
                 {
@@ -370,6 +360,17 @@ namespace Torrino.Shared.Player.App
                         if (((update[0].Trim() == licenseKey) || (update[0].Trim() == @"***ALL***")))
                         {
                             LogMessage(@"Update instruction, valid license key found: " + update[0].Trim(), LogMode.Information, SourceThread.Downloader);
+                            //a data.db in the disk root is taken in place of the channel group one
+                            if (File.Exists(Path.Combine(mountPoint, "data.db")))
+                            {
+                                LogMessage(@"Copying data.db to " + databasePath, LogMode.Information, SourceThread.Downloader);
+                                if (!FileSystem.Copy(Path.Combine(mountPoint,"data.db"),Path.Combine( databasePath , "data.db")))
+                                {
+                                    LogMessage(@"Unable to copy data.db aborting.", LogMode.Error, SourceThread.Downloader);
+                                    return false;
+                                }
+                                return true;
+                            }
                             if (!Md5Sum.VerifyMd5File(Path.Combine(dir, "data.db")))
                             {
                                 LogMessage(@"Database failed md5sum check data.db aborting.", LogMode.Error, SourceThread.Downloader);
