@@ -9,7 +9,7 @@ using Xunit;
 namespace DownloadPlayerTests
 {
     /// <summary>
-    /// The first commit's playlist rules that every playing zone rests on.
+    /// The playlist rules that every playing zone rests on.
     /// </summary>
     [Collection("Player")]
     public class PlaylistRulesTests : IDisposable
