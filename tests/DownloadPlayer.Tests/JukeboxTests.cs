@@ -1,12 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using Newtonsoft.Json.Linq;
 using PlayerService;
 using Torrino.Shared.Configuration;
 using Torrino.Shared.Database;
-using Torrino.Shared.Discover;
 using Torrino.Shared.Player;
 using Torrino.Shared.Player.App;
 using Torrino.Shared.Player.Command;
