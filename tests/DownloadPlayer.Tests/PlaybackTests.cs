@@ -49,7 +49,7 @@ namespace DownloadPlayerTests
 
         private static PlayItem Track(string fileName, int seconds, int crossFade)
         {
-            var now = DateTime.Now.Ticks / 10000000;
+            var now = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
             return new PlayItem("1", fileName, fileName)
             {
                 MediaType = PlayItemType.Audio, IsParent = true, HasAudio = true, CrossFade = crossFade,
@@ -245,7 +245,7 @@ namespace DownloadPlayerTests
 
                 // A video parent has no stream: its scheduled end (less its crossfade) decides.
                 var video = new PlayItem("2", "clip.mp4", "Clip") { MediaType = PlayItemType.Video, IsParent = true };
-                video.EndTimeInSeconds = DateTime.Now.Ticks / 10000000 + 60;
+                video.EndTimeInSeconds = DateTime.Now.Ticks / TimeSpan.TicksPerSecond + 60;
                 zone.OnPlayTrack(video, PlaylistSource.Music);
                 Assert.True(zone.OnIsPlayerPlaying(video));
                 video.CrossFade = 60;
