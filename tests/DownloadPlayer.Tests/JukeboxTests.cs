@@ -91,7 +91,7 @@ namespace DownloadPlayerTests
         /// <summary>Queues the requests at the stand-in, as a user does (README).</summary>
         private void Request(params int[] trackIds)
         {
-            var tracks = trackIds.Select((id, i) => new JObject { ["TrackId"] = id, ["ChannelTrackRequestId"] = 100 + id });
+            var tracks = trackIds.Select(id => new JObject { ["TrackId"] = id, ["ChannelTrackRequestId"] = 100 + id });
             File.WriteAllText(Path.Combine(_discover, "requests.json"), new JObject { ["MaxNumberOfPreviousTracks"] = 5, ["RequestedTracks"] = new JArray(tracks) }.ToString());
         }
 

@@ -41,13 +41,13 @@ namespace DownloadPlayerTests
         public static void WriteWav(string path, int seconds)
         {
             const int rate = 8000;
-            var data = rate * seconds;
-            using (var w = new BinaryWriter(File.Create(path)))
+            var dataSize = rate * seconds;
+            using (var writer = new BinaryWriter(File.Create(path)))
             {
-                w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + data); w.Write(Encoding.ASCII.GetBytes("WAVE"));
-                w.Write(Encoding.ASCII.GetBytes("fmt ")); w.Write(16); w.Write((short) 1); w.Write((short) 1);
-                w.Write(rate); w.Write(rate); w.Write((short) 1); w.Write((short) 8);
-                w.Write(Encoding.ASCII.GetBytes("data")); w.Write(data); w.Write(Enumerable.Repeat((byte) 128, data).ToArray());
+                writer.Write(Encoding.ASCII.GetBytes("RIFF")); writer.Write(36 + dataSize); writer.Write(Encoding.ASCII.GetBytes("WAVE"));
+                writer.Write(Encoding.ASCII.GetBytes("fmt ")); writer.Write(16); writer.Write((short) 1); writer.Write((short) 1);
+                writer.Write(rate); writer.Write(rate); writer.Write((short) 1); writer.Write((short) 8);
+                writer.Write(Encoding.ASCII.GetBytes("data")); writer.Write(dataSize); writer.Write(Enumerable.Repeat((byte) 128, dataSize).ToArray());
             }
         }
 
