@@ -1251,9 +1251,9 @@ namespace Torrino.Shared.Player.App
                         //  No logging required.
                         return;
                     }
-                    catch (Exception exception1)
+                    catch (Exception exception)
                     {
-                        LogMessage("PlayerProcess " + exception1.Message, LogMode.Error, SourceThread.Player);
+                        LogMessage("PlayerProcess " + exception.Message, LogMode.Error, SourceThread.Player);
                     }
                 }
             }
@@ -1857,9 +1857,9 @@ namespace Torrino.Shared.Player.App
                 RunCommand(this, command);
             }
 
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                LogMessage("PlayerCommand " + exception1, LogMode.Error, SourceThread.Player);
+                LogMessage("PlayerCommand " + exception, LogMode.Error, SourceThread.Player);
             }
         }
 
