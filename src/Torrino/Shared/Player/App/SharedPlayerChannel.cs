@@ -1409,7 +1409,7 @@ namespace Torrino.Shared.Player.App
                         // others play as music with the zone crossfade.
                         if (timedTask.BaseMediaType == 2)
                         {
-                            Play(timedTask, 0, PlaylistSource.Adverts);
+                            Play(timedTask, CrossfadeZero, PlaylistSource.Adverts);
                         }
                         else
                         {
@@ -1451,7 +1451,7 @@ namespace Torrino.Shared.Player.App
             {
                 if (CheckAdvert())
                 {
-                    Play(CurrentAdvert, 0, PlaylistSource.Adverts);
+                    Play(CurrentAdvert, CrossfadeZero, PlaylistSource.Adverts);
                     // Cleared after playing so CheckAdvert fetches the next advert by time on its
                     // next call.
                     CurrentAdvert = null;
@@ -1583,7 +1583,7 @@ namespace Torrino.Shared.Player.App
                             // The parent item's duration is passed so the visual chosen can be
                             // fitted to it.
                             var nextVisual = _visualsTimeTablePrimary.PrepareNextPlayItem(Settings, DownloadPlayer.GeneralSettings, PlayingNowParent.DurationInSeconds);
-                            Play(nextVisual, 0, PlaylistSource.VisualPrimary);
+                            Play(nextVisual, CrossfadeZero, PlaylistSource.VisualPrimary);
                         }
                 }
                 if (Settings.SecondaryPlaylistEnabled == false)
@@ -1599,7 +1599,7 @@ namespace Torrino.Shared.Player.App
                 _visualTimeTableSecondary.CheckIfTimeSlotChanged(Settings, Database, false);
 
                 var next = _visualTimeTableSecondary.PrepareNextPlayItem(Settings, DownloadPlayer.GeneralSettings, PlayingNowParent.DurationInSeconds);
-                Play(next, 0, PlaylistSource.VisualSecondary);
+                Play(next, CrossfadeZero, PlaylistSource.VisualSecondary);
             }
             catch (Exception exception)
             {
