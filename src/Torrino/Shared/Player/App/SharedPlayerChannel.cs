@@ -786,8 +786,7 @@ namespace Torrino.Shared.Player.App
         {
             try
             {
-                var type = (typeof(PlayerSettings));
-                var member = type.GetProperty(name);
+                var member = typeof(PlayerSettings).GetProperty(name);
 
                 member?.SetValue(Settings, value, null);
             }
