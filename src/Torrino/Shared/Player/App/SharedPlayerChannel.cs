@@ -786,8 +786,7 @@ namespace Torrino.Shared.Player.App
         {
             try
             {
-                var type = (typeof(PlayerSettings));
-                var member = type.GetProperty(name);
+                var member = typeof(PlayerSettings).GetProperty(name);
 
                 member?.SetValue(Settings, value, null);
             }
@@ -1251,9 +1250,9 @@ namespace Torrino.Shared.Player.App
                         //  No logging required.
                         return;
                     }
-                    catch (Exception exception1)
+                    catch (Exception exception)
                     {
-                        LogMessage("PlayerProcess " + exception1.Message, LogMode.Error, SourceThread.Player);
+                        LogMessage("PlayerProcess " + exception.Message, LogMode.Error, SourceThread.Player);
                     }
                 }
             }
@@ -1409,7 +1408,7 @@ namespace Torrino.Shared.Player.App
                         // others play as music with the zone crossfade.
                         if (timedTask.BaseMediaType == 2)
                         {
-                            Play(timedTask, 0, PlaylistSource.Adverts);
+                            Play(timedTask, CrossfadeZero, PlaylistSource.Adverts);
                         }
                         else
                         {
@@ -1451,7 +1450,7 @@ namespace Torrino.Shared.Player.App
             {
                 if (CheckAdvert())
                 {
-                    Play(CurrentAdvert, 0, PlaylistSource.Adverts);
+                    Play(CurrentAdvert, CrossfadeZero, PlaylistSource.Adverts);
                     // Cleared after playing so CheckAdvert fetches the next advert by time on its
                     // next call.
                     CurrentAdvert = null;
@@ -1583,7 +1582,7 @@ namespace Torrino.Shared.Player.App
                             // The parent item's duration is passed so the visual chosen can be
                             // fitted to it.
                             var nextVisual = _visualsTimeTablePrimary.PrepareNextPlayItem(Settings, DownloadPlayer.GeneralSettings, PlayingNowParent.DurationInSeconds);
-                            Play(nextVisual, 0, PlaylistSource.VisualPrimary);
+                            Play(nextVisual, CrossfadeZero, PlaylistSource.VisualPrimary);
                         }
                 }
                 if (Settings.SecondaryPlaylistEnabled == false)
@@ -1599,7 +1598,7 @@ namespace Torrino.Shared.Player.App
                 _visualTimeTableSecondary.CheckIfTimeSlotChanged(Settings, Database, false);
 
                 var next = _visualTimeTableSecondary.PrepareNextPlayItem(Settings, DownloadPlayer.GeneralSettings, PlayingNowParent.DurationInSeconds);
-                Play(next, 0, PlaylistSource.VisualSecondary);
+                Play(next, CrossfadeZero, PlaylistSource.VisualSecondary);
             }
             catch (Exception exception)
             {
@@ -1857,9 +1856,9 @@ namespace Torrino.Shared.Player.App
                 RunCommand(this, command);
             }
 
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                LogMessage("PlayerCommand " + exception1, LogMode.Error, SourceThread.Player);
+                LogMessage("PlayerCommand " + exception, LogMode.Error, SourceThread.Player);
             }
         }
 
