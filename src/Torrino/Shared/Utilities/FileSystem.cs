@@ -28,7 +28,7 @@ namespace Torrino.Shared.Utilities
             }
         }
 
-        /// <summary>Makes sure the directory exists. Every caller passes false for flag.</summary>
+        /// <summary>Makes sure the directory exists.</summary>
         public static void CreateDirectory(string path, bool flag)
         {
             Directory.CreateDirectory(path);

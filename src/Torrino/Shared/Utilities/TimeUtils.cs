@@ -24,7 +24,7 @@ namespace Torrino.Shared.Utilities
         }
 
         /// <summary>
-        /// Seconds written "HH:mm:ss", wrapping at midnight. Every caller passes false (or nothing) for flag.
+        /// Seconds written "HH:mm:ss", wrapping at midnight.
         /// </summary>
         public static string FormatToHourMinutesSeconds(int seconds, bool flag = false)
         {
