@@ -1,5 +1,3 @@
-using System;
-
 namespace Torrino.Shared.Server
 {
     public delegate int MasterVolumeChanged(object sender, PlayerEventArgs e);

@@ -1,5 +1,3 @@
-using System;
-
 namespace Torrino.Shared.Server
 {
     public delegate string SubmitNetworkInformation(object sender, PlayerEventArgs e);
