@@ -36,7 +36,7 @@ namespace Torrino.Shared.Discover
             _zoneId = zoneId;
             _client = new WebApiClient(new WebApiClientConnectionSettings { BaseUrl = DownloadPlayer.GeneralSettings.ServiceUrl });
             Requests = new Playlist(rootDirectory);
-            _requestTimer = new Timer(RequestTimerTick, null, TimeSpan.FromSeconds(RequestIntervalInSeconds), TimeSpan.FromMilliseconds(-1));
+            _requestTimer = new Timer(RequestTimerTick, null, TimeSpan.FromSeconds(RequestIntervalInSeconds), Timeout.InfiniteTimeSpan);
         }
 
         public event EventHandler<JukeboxEventArgs> MusicZoneRequestEvent;
@@ -248,7 +248,7 @@ namespace Torrino.Shared.Discover
             }
             finally
             {
-                _requestTimer.Change(TimeSpan.FromSeconds(RequestIntervalInSeconds), TimeSpan.FromMilliseconds(-1));
+                _requestTimer.Change(TimeSpan.FromSeconds(RequestIntervalInSeconds), Timeout.InfiniteTimeSpan);
             }
         }
 
