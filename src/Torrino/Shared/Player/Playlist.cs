@@ -1133,8 +1133,8 @@ namespace Torrino.Shared.Player
         {
             try
             {
-                PlayItemSorter stc = new PlayItemSorter(bpmDirection);
-                playListToShuffle.Sort(0, playListToShuffle.Count, stc);
+                PlayItemSorter sorter = new PlayItemSorter(bpmDirection);
+                playListToShuffle.Sort(0, playListToShuffle.Count, sorter);
 
                 Random randomNumber = new Random();
 
@@ -1244,8 +1244,8 @@ namespace Torrino.Shared.Player
         {
             try
             {
-                PlayItemSorter stc = new PlayItemSorter(PlaylistSortType.Artist);
-                playListToShuffle.Sort(0, playListToShuffle.Count, stc);
+                PlayItemSorter sorter = new PlayItemSorter(PlaylistSortType.Artist);
+                playListToShuffle.Sort(0, playListToShuffle.Count, sorter);
 
                 List<PlayItem> returnList = new List<PlayItem>();
 
