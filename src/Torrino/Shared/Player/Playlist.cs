@@ -1217,17 +1217,17 @@ namespace Torrino.Shared.Player
         {
             try
             {
-                string genre = "";
+                string firstArtist = "";
                 for (int i = 0; i < Items.Count; i++)
                 {
                     PlayItem playItem = Items[i];
 
                     if (i == 0)
                     {
-                        genre = playItem.Artist;
+                        firstArtist = playItem.Artist;
                     }
 
-                    if (genre.ToLower() != playItem.Artist.ToLower())
+                    if (firstArtist.ToLower() != playItem.Artist.ToLower())
                     {
                         return false;
                     }
