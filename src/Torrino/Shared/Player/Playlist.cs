@@ -737,7 +737,7 @@ namespace Torrino.Shared.Player
 
                 foreach (PlayItem item in Items)
                 {
-                    TotalTimeFromPlaylist += Convert.ToInt32(item.DurationInSeconds);
+                    TotalTimeFromPlaylist += item.DurationInSeconds;
                 }
             }
             catch (Exception ex)
