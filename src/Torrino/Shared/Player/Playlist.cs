@@ -122,9 +122,9 @@ namespace Torrino.Shared.Player
             if (Items == null)
                 return false;
 
-            foreach (PlayItem refPlayer in Items)
+            foreach (PlayItem existingItem in Items)
             {
-                if (refPlayer.TrackId == item.TrackId)
+                if (existingItem.TrackId == item.TrackId)
                     return true;
             }
 
