@@ -1332,9 +1332,9 @@ namespace Torrino.Shared.Player
                 return false;
             }
 
-            foreach (string t in exceptList)
+            foreach (string listedItem in exceptList)
             {
-                if (t == checkItem)
+                if (listedItem == checkItem)
                 {
                     return true;
                 }
