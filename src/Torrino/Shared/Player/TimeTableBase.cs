@@ -108,12 +108,12 @@ namespace Torrino.Shared.Player
         /// change a standard timetable event momentarily to another.  Useful for background
         /// TTS messaging.
         /// </summary>
-        /// <param name="p"></param>
-        public void ScheduleProfileItem(ProfileItem p)
+        /// <param name="profileItem"></param>
+        public void ScheduleProfileItem(ProfileItem profileItem)
         {
             // The stored item is only held; CheckTimeSlotChanged tests it and does nothing with
             // it.
-            ScheduledTimeSlot = p;
+            ScheduledTimeSlot = profileItem;
         }
         #region Load Time Table Variants 
 
