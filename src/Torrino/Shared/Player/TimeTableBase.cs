@@ -629,15 +629,15 @@ namespace Torrino.Shared.Player
         {
             // Sentinel returned when nothing can be matched; callers can tell it apart by the
             // "Error" artist and title, never null.
-            PlayItem pi = new PlayItem() { Artist = "Error", Title = "Error" };
+            PlayItem errorItem = new PlayItem() { Artist = "Error", Title = "Error" };
 
             if (PlayList == null)
             {
-                return pi;
+                return errorItem;
             }
             else if (PlayList.Count <= 0)
             {
-                return pi;
+                return errorItem;
             }
             else
             {
@@ -692,7 +692,7 @@ namespace Torrino.Shared.Player
                     }
                     else
                     {
-                        return pi;
+                        return errorItem;
                     }                    
                 }
                 catch (Exception ex)
@@ -700,7 +700,7 @@ namespace Torrino.Shared.Player
                     // Logged against channel 1 because this method receives no settings to get the
                     // real index from.
                     LogWriter.WriteLine(1, "Playing " + ex.Message, LogMode.Verbose, SourceThread.Player);
-                    return pi;
+                    return errorItem;
                 }
             }
         }
