@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Torrino.Shared.Database;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Utilities;
