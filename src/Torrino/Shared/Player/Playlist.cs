@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Torrino.Shared.Database;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Utilities;
@@ -122,9 +121,9 @@ namespace Torrino.Shared.Player
             if (Items == null)
                 return false;
 
-            foreach (PlayItem refPlayer in Items)
+            foreach (PlayItem existingItem in Items)
             {
-                if (refPlayer.TrackId == item.TrackId)
+                if (existingItem.TrackId == item.TrackId)
                     return true;
             }
 
@@ -737,7 +736,7 @@ namespace Torrino.Shared.Player
 
                 foreach (PlayItem item in Items)
                 {
-                    TotalTimeFromPlaylist += Convert.ToInt32(item.DurationInSeconds);
+                    TotalTimeFromPlaylist += item.DurationInSeconds;
                 }
             }
             catch (Exception ex)
@@ -1133,8 +1132,8 @@ namespace Torrino.Shared.Player
         {
             try
             {
-                PlayItemSorter stc = new PlayItemSorter(bpmDirection);
-                playListToShuffle.Sort(0, playListToShuffle.Count, stc);
+                PlayItemSorter sorter = new PlayItemSorter(bpmDirection);
+                playListToShuffle.Sort(0, playListToShuffle.Count, sorter);
 
                 Random randomNumber = new Random();
 
@@ -1217,17 +1216,17 @@ namespace Torrino.Shared.Player
         {
             try
             {
-                string genre = "";
+                string firstArtist = "";
                 for (int i = 0; i < Items.Count; i++)
                 {
                     PlayItem playItem = Items[i];
 
                     if (i == 0)
                     {
-                        genre = playItem.Artist;
+                        firstArtist = playItem.Artist;
                     }
 
-                    if (genre.ToLower() != playItem.Artist.ToLower())
+                    if (firstArtist.ToLower() != playItem.Artist.ToLower())
                     {
                         return false;
                     }
@@ -1244,8 +1243,8 @@ namespace Torrino.Shared.Player
         {
             try
             {
-                PlayItemSorter stc = new PlayItemSorter(PlaylistSortType.Artist);
-                playListToShuffle.Sort(0, playListToShuffle.Count, stc);
+                PlayItemSorter sorter = new PlayItemSorter(PlaylistSortType.Artist);
+                playListToShuffle.Sort(0, playListToShuffle.Count, sorter);
 
                 List<PlayItem> returnList = new List<PlayItem>();
 
@@ -1332,9 +1331,9 @@ namespace Torrino.Shared.Player
                 return false;
             }
 
-            foreach (string t in exceptList)
+            foreach (string listedItem in exceptList)
             {
-                if (t == checkItem)
+                if (listedItem == checkItem)
                 {
                     return true;
                 }
