@@ -25,13 +25,7 @@ namespace DownloadPlayerWindows {
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FrmPlayerWebBrowser));
-            this.sqliteCommandBuilder1 = new Mono.Data.Sqlite.SqliteCommandBuilder();
             this.SuspendLayout();
-            // 
-            // sqliteCommandBuilder1
-            // 
-            this.sqliteCommandBuilder1.DataAdapter = null;
-            this.sqliteCommandBuilder1.QuoteSuffix = "]";
             // 
             // FrmPlayerWebBrowser
             // 

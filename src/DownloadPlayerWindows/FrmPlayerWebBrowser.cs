@@ -1,6 +1,5 @@
 using System;
 using EO.WebBrowser;
-using Mono.Data.Sqlite;
 using System.Windows.Forms;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
@@ -11,7 +10,6 @@ namespace DownloadPlayerWindows
     {
         private readonly WebView _webView1;
         private readonly string _baseUrl;
-        private SqliteCommandBuilder sqliteCommandBuilder1;
 
         public FrmPlayerWebBrowser()
         {
