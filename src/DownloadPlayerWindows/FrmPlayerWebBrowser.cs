@@ -15,7 +15,7 @@ namespace DownloadPlayerWindows
         {
             
             InitializeComponent();
-            _baseUrl = System.IO.Path.Combine("http://"+DownloadPlayer.GeneralSettings.HttpIp+":"+DownloadPlayer.GeneralSettings.HttpPort);
+            _baseUrl = "http://"+DownloadPlayer.GeneralSettings.HttpIp+":"+DownloadPlayer.GeneralSettings.HttpPort;
             _webView1 = new WebView();
             // The WebView is hosted in the window of this PictureBox, so the box must be added
             // before its Handle is used.
