@@ -8,7 +8,7 @@ namespace DownloadPlayerWindows
 {
     public partial class FrmPlayerWebBrowser : Form
     {
-        private readonly WebView _webView1;
+        private readonly WebView _webView;
         private readonly string _baseUrl;
 
         public FrmPlayerWebBrowser()
@@ -16,12 +16,12 @@ namespace DownloadPlayerWindows
             
             InitializeComponent();
             _baseUrl = "http://"+DownloadPlayer.GeneralSettings.HttpIp+":"+DownloadPlayer.GeneralSettings.HttpPort;
-            _webView1 = new WebView();
+            _webView = new WebView();
             // The WebView is hosted in the window of this PictureBox, so the box must be added
             // before its Handle is used.
             var box = new PictureBox(){Dock = DockStyle.Fill};
             Controls.Add(box);
-             _webView1.Create(box.Handle);
+             _webView.Create(box.Handle);
             Cursor.Show();
             // Exceptions from the EO runtime are only logged, at verbose level.
             EO.Base.Runtime.Exception += Runtime_Exception; //Handle error
@@ -30,7 +30,7 @@ namespace DownloadPlayerWindows
 
         private void FrmPlayerWebBrowser_Load(object sender, EventArgs e)
         {
-            _webView1.Url = _baseUrl;
+            _webView.Url = _baseUrl;
         }
 
         private void Runtime_Exception(object sender, EO.Base.ExceptionEventArgs e)
@@ -43,7 +43,7 @@ namespace DownloadPlayerWindows
         /// </summary>
         private void FrmPlayerWebBrowser_FormClosing(object sender, FormClosingEventArgs e)
         {
-            _webView1.Dispose();
+            _webView.Dispose();
             DownloadPlayer.ModeShutdownApp = true;
             Application.Exit();
         }
