@@ -182,15 +182,14 @@ namespace DownloadPlayerWindows
         {
             try
             {
-                var mobileInfo = string.Empty;
+                var wifiInfo = string.Empty;
                 // Is a wifi module installed
                 if (File.Exists("/usr/bin/check_wifi"))
                 {
-                    var mobileData = NetworkDevice.GetWifiStats();
-                    mobileInfo = mobileData.Details;
+                    wifiInfo = NetworkDevice.GetWifiStats().Details;
                 }
 
-                return mobileInfo + "\n" + NetworkDevice.GetWifiNetworkMacAddressMessage();
+                return wifiInfo + "\n" + NetworkDevice.GetWifiNetworkMacAddressMessage();
             }
             catch (Exception exception) 
             {
