@@ -206,18 +206,18 @@ namespace DownloadPlayerWindows
         {
             try
             {
-                var filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                var folderPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 // GetDirectoryName returns null for a root path; in that case nothing is started
                 // and nothing is logged.
-                if (filePath == null) return;
-                if (!File.Exists(Path.Combine(filePath, "DownloadPatch.exe")))
+                if (folderPath == null) return;
+                if (!File.Exists(Path.Combine(folderPath, "DownloadPatch.exe")))
                 {
                     LogWriter.WriteLine("PlayerEventHandler_RestartOperatingSystemEvent DownloadPatch.exe not found.", LogMode.Error, SourceThread.Server);
                     return;
                 }
                 var processInfo = new ProcessStartInfo
                 {
-                    WorkingDirectory = filePath,
+                    WorkingDirectory = folderPath,
                     UseShellExecute = true,
                     WindowStyle = ProcessWindowStyle.Normal,
                     FileName = "DownloadPatch.exe"
