@@ -128,9 +128,9 @@ namespace Torrino.Shared.Video
             }
 
             // Length of the stream in bytes.
-            var bob = Bass.BASS_ChannelGetLength(_streamId);
+            var streamLength = Bass.BASS_ChannelGetLength(_streamId);
             // For a length of 1,000,050 bytes and 42.7 %, the position is 427,021.
-            var seekPosition = (long) (bob * positionPercent / 100);
+            var seekPosition = (long) (streamLength * positionPercent / 100);
 
             if (Bass.BASS_ChannelSetPosition(_streamId, seekPosition) == false)
                 LogWriter.WriteLine(_channelIndex, "Player " + _playerIndex + " Seek() failed.", LogMode.Verbose,
