@@ -1,5 +1,3 @@
-using System;
-
 namespace DownloadPlayerWindows
 {
     partial class FrmSplash

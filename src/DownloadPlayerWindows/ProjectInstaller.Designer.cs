@@ -1,5 +1,3 @@
-using Torrino.Shared.Player;
-
 namespace DownloadPlayerWindows
 {
     partial class ProjectInstaller
