@@ -8,7 +8,6 @@ using Torrino.Shared.Configuration;
 using Torrino.Shared.Device;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
 using Torrino.Shared.Server;
 using Torrino.Shared.Web;
 

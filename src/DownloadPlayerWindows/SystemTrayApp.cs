@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
-using Torrino.Shared.Tasks;
 using EO.WebBrowser;
 
 namespace DownloadPlayerWindows

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Torrino.Shared.Discover;
 using Torrino.Shared.Downloader;
 using Torrino.Shared.Player;
 

@@ -1,4 +1,3 @@
-using System.Resources;
 using System.Runtime.Serialization;
 
 namespace Torrino.Shared.Downloader

@@ -1,6 +1,3 @@
-using System;
-using Torrino.Shared.Models.Common;
-
 namespace Torrino.Shared.Models.Ui
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
 
 namespace Torrino.Shared.Web.Interfaces
