@@ -235,7 +235,7 @@ namespace Torrino.Shared.Video
 
             // A tick is 100 ns, so dividing by 10,000,000 gives whole seconds since 0001-01-01 in
             // local time. EndTimeInSeconds has to use the same scale.
-            var clocktime = DateTime.Now.Ticks / 10000000;
+            var clocktime = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
             if (clocktime < NowPlaying.EndTimeInSeconds - NowPlaying.CrossFade)
                 return false;
 
