@@ -1,6 +1,5 @@
 using System;
 using EO.WebBrowser;
-using Mono.Data.Sqlite;
 using System.Windows.Forms;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
@@ -9,21 +8,20 @@ namespace DownloadPlayerWindows
 {
     public partial class FrmPlayerWebBrowser : Form
     {
-        private readonly WebView _webView1;
+        private readonly WebView _webView;
         private readonly string _baseUrl;
-        private SqliteCommandBuilder sqliteCommandBuilder1;
 
         public FrmPlayerWebBrowser()
         {
             
             InitializeComponent();
-            _baseUrl = System.IO.Path.Combine("http://"+DownloadPlayer.GeneralSettings.HttpIp+":"+DownloadPlayer.GeneralSettings.HttpPort);
-            _webView1 = new WebView();
+            _baseUrl = "http://"+DownloadPlayer.GeneralSettings.HttpIp+":"+DownloadPlayer.GeneralSettings.HttpPort;
+            _webView = new WebView();
             // The WebView is hosted in the window of this PictureBox, so the box must be added
             // before its Handle is used.
             var box = new PictureBox(){Dock = DockStyle.Fill};
             Controls.Add(box);
-             _webView1.Create(box.Handle);
+             _webView.Create(box.Handle);
             Cursor.Show();
             // Exceptions from the EO runtime are only logged, at verbose level.
             EO.Base.Runtime.Exception += Runtime_Exception; //Handle error
@@ -32,7 +30,7 @@ namespace DownloadPlayerWindows
 
         private void FrmPlayerWebBrowser_Load(object sender, EventArgs e)
         {
-            _webView1.Url = _baseUrl;
+            _webView.Url = _baseUrl;
         }
 
         private void Runtime_Exception(object sender, EO.Base.ExceptionEventArgs e)
@@ -45,7 +43,7 @@ namespace DownloadPlayerWindows
         /// </summary>
         private void FrmPlayerWebBrowser_FormClosing(object sender, FormClosingEventArgs e)
         {
-            _webView1.Dispose();
+            _webView.Dispose();
             DownloadPlayer.ModeShutdownApp = true;
             Application.Exit();
         }

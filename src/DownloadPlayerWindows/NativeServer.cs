@@ -8,7 +8,6 @@ using Torrino.Shared.Configuration;
 using Torrino.Shared.Device;
 using Torrino.Shared.Logging;
 using Torrino.Shared.Player;
-using Torrino.Shared.Player.App;
 using Torrino.Shared.Server;
 using Torrino.Shared.Web;
 
@@ -182,15 +181,14 @@ namespace DownloadPlayerWindows
         {
             try
             {
-                var mobileInfo = string.Empty;
+                var wifiInfo = string.Empty;
                 // Is a wifi module installed
                 if (File.Exists("/usr/bin/check_wifi"))
                 {
-                    var mobileData = NetworkDevice.GetWifiStats();
-                    mobileInfo = mobileData.Details;
+                    wifiInfo = NetworkDevice.GetWifiStats().Details;
                 }
 
-                return mobileInfo + "\n" + NetworkDevice.GetWifiNetworkMacAddressMessage();
+                return wifiInfo + "\n" + NetworkDevice.GetWifiNetworkMacAddressMessage();
             }
             catch (Exception exception) 
             {
@@ -207,18 +205,18 @@ namespace DownloadPlayerWindows
         {
             try
             {
-                var filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                var folderPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 // GetDirectoryName returns null for a root path; in that case nothing is started
                 // and nothing is logged.
-                if (filePath == null) return;
-                if (!File.Exists(Path.Combine(filePath, "DownloadPatch.exe")))
+                if (folderPath == null) return;
+                if (!File.Exists(Path.Combine(folderPath, "DownloadPatch.exe")))
                 {
                     LogWriter.WriteLine("PlayerEventHandler_RestartOperatingSystemEvent DownloadPatch.exe not found.", LogMode.Error, SourceThread.Server);
                     return;
                 }
                 var processInfo = new ProcessStartInfo
                 {
-                    WorkingDirectory = filePath,
+                    WorkingDirectory = folderPath,
                     UseShellExecute = true,
                     WindowStyle = ProcessWindowStyle.Normal,
                     FileName = "DownloadPatch.exe"

@@ -128,9 +128,9 @@ namespace Torrino.Shared.Video
             }
 
             // Length of the stream in bytes.
-            var bob = Bass.BASS_ChannelGetLength(_streamId);
+            var streamLength = Bass.BASS_ChannelGetLength(_streamId);
             // For a length of 1,000,050 bytes and 42.7 %, the position is 427,021.
-            var seekPosition = (long) (bob * positionPercent / 100);
+            var seekPosition = (long) (streamLength * positionPercent / 100);
 
             if (Bass.BASS_ChannelSetPosition(_streamId, seekPosition) == false)
                 LogWriter.WriteLine(_channelIndex, "Player " + _playerIndex + " Seek() failed.", LogMode.Verbose,
@@ -235,7 +235,7 @@ namespace Torrino.Shared.Video
 
             // A tick is 100 ns, so dividing by 10,000,000 gives whole seconds since 0001-01-01 in
             // local time. EndTimeInSeconds has to use the same scale.
-            var clocktime = DateTime.Now.Ticks / 10000000;
+            var clocktime = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
             if (clocktime < NowPlaying.EndTimeInSeconds - NowPlaying.CrossFade)
                 return false;
 
