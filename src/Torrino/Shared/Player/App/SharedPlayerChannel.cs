@@ -3,12 +3,9 @@ namespace Torrino.Shared.Player.App
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using System.Configuration;
-    using System.Diagnostics;
     using System.Globalization;
     using System.IO;
     using System.Threading;
-    using System.Windows.Forms;
     using Shared.Configuration;
     using Shared.Database;
     using Shared.Device;
