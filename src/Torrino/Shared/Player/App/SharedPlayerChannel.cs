@@ -2377,8 +2377,8 @@ namespace Torrino.Shared.Player.App
                 // DateTime ticks are 100 ns, so dividing by 10,000,000 gives whole seconds since
                 // 0001-01-01 local time. These are not seconds of the day. Example: a 200 s item
                 // started at tick T/1e7 = S ends at S + 200.
-                playRequest.StartTimeInSeconds = DateTime.Now.Ticks / 10000000;
-                playRequest.EndTimeInSeconds = (DateTime.Now.Ticks / 10000000) + playRequest.DurationInSeconds;
+                playRequest.StartTimeInSeconds = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
+                playRequest.EndTimeInSeconds = (DateTime.Now.Ticks / TimeSpan.TicksPerSecond) + playRequest.DurationInSeconds;
 
                 playRequest.DateTimePlayed = DateTime.Now;
                 playRequest.PlayTime24Hrs = DateTime.Now.ToString("HH:mm:ss");
