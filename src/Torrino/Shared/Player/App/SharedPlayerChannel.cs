@@ -2261,7 +2261,7 @@ namespace Torrino.Shared.Player.App
                                             _visualsTimeTablePrimary.CheckIfTimeSlotChanged(Settings, Database, false);
 
                                             var nextVisual = _visualsTimeTablePrimary.PrepareNextPlayItem(Settings, DownloadPlayer.GeneralSettings, PlayingNowParent.DurationInSeconds);
-                                            Play(nextVisual, 0, PlaylistSource.VisualPrimary);
+                                            Play(nextVisual, CrossfadeZero, PlaylistSource.VisualPrimary);
                                         }
                                 }
                             }
@@ -4263,7 +4263,7 @@ namespace Torrino.Shared.Player.App
                         channel.Settings, channel.Database, ref channel.PlayBack, DownloadPlayer.GeneralSettings, ProfileResumeType.Day, "00:00:00", false);
 
                     var nextItem = channel.MusicTimeTable.PlayList.RequestNextTrack(channel.Settings.Index, DownloadPlayer.GeneralSettings.EncryptionEnabled);
-                    channel.Play(nextItem, 0, PlaylistSource.Music);
+                    channel.Play(nextItem, CrossfadeZero, PlaylistSource.Music);
                     channel.Interrupts.InterruptPlaying = true;
 
                     // Playlist changed event request
