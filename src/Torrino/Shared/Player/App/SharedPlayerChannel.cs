@@ -2861,8 +2861,8 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    var sourcePosition = Convert.ToInt32(command.GetParameter(0, -1));
-                    var targetPosition = Convert.ToInt32(command.GetParameter(1, -1));
+                    var sourcePosition = command.GetParameter(0, -1);
+                    var targetPosition = command.GetParameter(1, -1);
 
                     if (sourcePosition < 0 || targetPosition < 0)
                     {
@@ -2900,7 +2900,7 @@ namespace Torrino.Shared.Player.App
                     try
                     {
                         // When Publisher is set to no time slots, the object is passed directly to the player.
-                        nextPlay = (ProfileItem)command.GetParameter(0, new ProfileItem());
+                        nextPlay = command.GetParameter(0, new ProfileItem());
                     }
                     catch
                     {
@@ -3187,7 +3187,7 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    var index = Convert.ToInt32(command.GetParameter(0, -1));
+                    var index = command.GetParameter(0, -1);
 
                     if (index == -1)
                     {
@@ -3288,7 +3288,7 @@ namespace Torrino.Shared.Player.App
                         return false;
                     }
 
-                    var touch = (TouchEvents)command.GetParameter(0, TouchEvents.Nop);
+                    var touch = command.GetParameter(0, TouchEvents.Nop);
 
                     if (touch == TouchEvents.Nop)
                         return false;
@@ -3319,7 +3319,7 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    var filename = Convert.ToString(command.GetParameter(0, string.Empty));
+                    var filename = command.GetParameter(0, string.Empty);
 
                     var result = channel.Interrupts.Find(filename);
 
@@ -3753,8 +3753,8 @@ namespace Torrino.Shared.Player.App
                 try
                 {
                     var filename = command.GetParameter(0, string.Empty);
-                    var enabled = Convert.ToBoolean(command.GetParameter(1, true));
-                    var favorite = Convert.ToBoolean(command.GetParameter(2, false));
+                    var enabled = command.GetParameter(1, true);
+                    var favorite = command.GetParameter(2, false);
 
                     if (string.IsNullOrEmpty(filename))
                     {
