@@ -3065,14 +3065,14 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    var playItem = channelCommand.GetParameter(0, true);
+                    var playNext = channelCommand.GetParameter(0, true);
 
                     // Clearing the override lets the forced slot check (true) reload the scheduled
                     // playlist.
                     channel.MusicTimeTable.OverrideProfile = ProfileOverrideType.Profile;
                     channel.MusicTimeTable.CheckIfTimeSlotChanged(channel.Settings, channel.Database, true, DownloadPlayer.GeneralSettings, ref channel.PlayBack);
 
-                    if (playItem)
+                    if (playNext)
                     {
                         var item = channel.MusicTimeTable.PlayList.RequestNextTrack(channel.Settings.Index, DownloadPlayer.GeneralSettings.EncryptionEnabled);
                         channel.Play(item, CrossfadeInterrupt, PlaylistSource.Music);
