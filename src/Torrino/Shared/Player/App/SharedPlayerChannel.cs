@@ -4352,7 +4352,7 @@ namespace Torrino.Shared.Player.App
                 {
                     // Parameter 0 is the URL, carried in ExtraData. FileExits is false, so no disk
                     // check is made. 7200 s = 2 hours.
-                    var file = (string)command.Params[0];
+                    var url = (string)command.Params[0];
 
                     var result = new PlayItem
                     {
@@ -4366,7 +4366,7 @@ namespace Torrino.Shared.Player.App
                         Duration = "02:00:00",
                         DurationInSeconds = 7200,
                         DurationInMs = 7200000,
-                        ExtraData = file,
+                        ExtraData = url,
                         BaseMediaType = 7,
                         MediaType = PlayItemType.Web,
                         ServerPath = "NotRequired",
