@@ -3120,10 +3120,10 @@ namespace Torrino.Shared.Player.App
                     // The play item points at the file written here. FileName "stream.isl" and
                     // ServerPath "temp" must match this path.
                     var tempDir = Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, "temp");
-                    var instartFile = Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, "temp", "stream.isl");
+                    var streamFile = Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, "temp", "stream.isl");
 
                     FileSystem.CreateDirectory(tempDir, false);
-                    FileSystem.Touch(instartFile, stream);
+                    FileSystem.Touch(streamFile, stream);
 
                     // CheckTimedTasks fires when DateTime.Now.Hour >= NextHour, or at hour 0 for 24.
                     channel.NextHour = DateTime.Now.Hour + 1;
@@ -4307,10 +4307,10 @@ namespace Torrino.Shared.Player.App
                     }
 
                     var tempDir = Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, "temp");
-                    var instartFile = Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, "temp", "stream.isl");
+                    var streamFile = Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, "temp", "stream.isl");
 
                     FileSystem.CreateDirectory(tempDir, false);
-                    FileSystem.Touch(instartFile, stream);
+                    FileSystem.Touch(streamFile, stream);
 
                     channel.NextHour = DateTime.Now.Hour;
                     channel.StreamOnHour = true;
