@@ -2833,12 +2833,12 @@ namespace Torrino.Shared.Player.App
                 // An unknown command returns false without logging.
                 if (CommandTable.ContainsKey(action.Command) == false) return false;
 
-                var type = CommandTable[action.Command] ?? string.Empty;
+                var typeName = CommandTable[action.Command] ?? string.Empty;
 
                 // Type.GetType with a full name resolves types in this assembly. Nested handlers
                 // have names like "Namespace.SharedPlayerChannel+PlayNextTrack". A handler that
                 // throws is logged under zone 0.
-                var command = (ICommand)Activator.CreateInstance(Type.GetType(type.ToString()));
+                var command = (ICommand)Activator.CreateInstance(Type.GetType(typeName.ToString()));
                 command.Run(channel, action);
 
                 return true;
