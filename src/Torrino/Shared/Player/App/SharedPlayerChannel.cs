@@ -2955,15 +2955,15 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    var next = command.GetParameter(0, string.Empty);
+                    var playlistName = command.GetParameter(0, string.Empty);
 
-                    if (string.IsNullOrEmpty(next))
+                    if (string.IsNullOrEmpty(playlistName))
                     {
                         channel.LogMessage("LoadUserPlayllist, request playlist is empty.", LogMode.Warning, SourceThread.Player);
                         return false;
                     }
 
-                    var nextPlay = channel.PlaylistHandler.SelectUserPlaylistByName(next);
+                    var nextPlay = channel.PlaylistHandler.SelectUserPlaylistByName(playlistName);
                     var playNext = command.GetParameter(1, true);
                     var reShuffleWhenComplete = command.GetParameter(2, true);
 
