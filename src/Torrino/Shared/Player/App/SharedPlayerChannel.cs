@@ -3,12 +3,9 @@ namespace Torrino.Shared.Player.App
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using System.Configuration;
-    using System.Diagnostics;
     using System.Globalization;
     using System.IO;
     using System.Threading;
-    using System.Windows.Forms;
     using Shared.Configuration;
     using Shared.Database;
     using Shared.Device;
@@ -2263,7 +2260,7 @@ namespace Torrino.Shared.Player.App
                                             _visualsTimeTablePrimary.CheckIfTimeSlotChanged(Settings, Database, false);
 
                                             var nextVisual = _visualsTimeTablePrimary.PrepareNextPlayItem(Settings, DownloadPlayer.GeneralSettings, PlayingNowParent.DurationInSeconds);
-                                            Play(nextVisual, 0, PlaylistSource.VisualPrimary);
+                                            Play(nextVisual, CrossfadeZero, PlaylistSource.VisualPrimary);
                                         }
                                 }
                             }
@@ -2379,8 +2376,8 @@ namespace Torrino.Shared.Player.App
                 // DateTime ticks are 100 ns, so dividing by 10,000,000 gives whole seconds since
                 // 0001-01-01 local time. These are not seconds of the day. Example: a 200 s item
                 // started at tick T/1e7 = S ends at S + 200.
-                playRequest.StartTimeInSeconds = DateTime.Now.Ticks / 10000000;
-                playRequest.EndTimeInSeconds = (DateTime.Now.Ticks / 10000000) + playRequest.DurationInSeconds;
+                playRequest.StartTimeInSeconds = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
+                playRequest.EndTimeInSeconds = (DateTime.Now.Ticks / TimeSpan.TicksPerSecond) + playRequest.DurationInSeconds;
 
                 playRequest.DateTimePlayed = DateTime.Now;
                 playRequest.PlayTime24Hrs = DateTime.Now.ToString("HH:mm:ss");
@@ -2835,12 +2832,12 @@ namespace Torrino.Shared.Player.App
                 // An unknown command returns false without logging.
                 if (CommandTable.ContainsKey(action.Command) == false) return false;
 
-                var type = CommandTable[action.Command] ?? string.Empty;
+                var typeName = CommandTable[action.Command] ?? string.Empty;
 
                 // Type.GetType with a full name resolves types in this assembly. Nested handlers
                 // have names like "Namespace.SharedPlayerChannel+PlayNextTrack". A handler that
                 // throws is logged under zone 0.
-                var command = (ICommand)Activator.CreateInstance(Type.GetType(type.ToString()));
+                var command = (ICommand)Activator.CreateInstance(Type.GetType(typeName.ToString()));
                 command.Run(channel, action);
 
                 return true;
@@ -2863,8 +2860,8 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    var sourcePosition = Convert.ToInt32(command.GetParameter(0, -1));
-                    var targetPosition = Convert.ToInt32(command.GetParameter(1, -1));
+                    var sourcePosition = command.GetParameter(0, -1);
+                    var targetPosition = command.GetParameter(1, -1);
 
                     if (sourcePosition < 0 || targetPosition < 0)
                     {
@@ -2902,7 +2899,7 @@ namespace Torrino.Shared.Player.App
                     try
                     {
                         // When Publisher is set to no time slots, the object is passed directly to the player.
-                        nextPlay = (ProfileItem)command.GetParameter(0, new ProfileItem());
+                        nextPlay = command.GetParameter(0, new ProfileItem());
                     }
                     catch
                     {
@@ -2957,15 +2954,15 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    var next = command.GetParameter(0, string.Empty);
+                    var playlistName = command.GetParameter(0, string.Empty);
 
-                    if (string.IsNullOrEmpty(next))
+                    if (string.IsNullOrEmpty(playlistName))
                     {
                         channel.LogMessage("LoadUserPlayllist, request playlist is empty.", LogMode.Warning, SourceThread.Player);
                         return false;
                     }
 
-                    var nextPlay = channel.PlaylistHandler.SelectUserPlaylistByName(next);
+                    var nextPlay = channel.PlaylistHandler.SelectUserPlaylistByName(playlistName);
                     var playNext = command.GetParameter(1, true);
                     var reShuffleWhenComplete = command.GetParameter(2, true);
 
@@ -3067,14 +3064,14 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    var playItem = channelCommand.GetParameter(0, true);
+                    var playNext = channelCommand.GetParameter(0, true);
 
                     // Clearing the override lets the forced slot check (true) reload the scheduled
                     // playlist.
                     channel.MusicTimeTable.OverrideProfile = ProfileOverrideType.Profile;
                     channel.MusicTimeTable.CheckIfTimeSlotChanged(channel.Settings, channel.Database, true, DownloadPlayer.GeneralSettings, ref channel.PlayBack);
 
-                    if (playItem)
+                    if (playNext)
                     {
                         var item = channel.MusicTimeTable.PlayList.RequestNextTrack(channel.Settings.Index, DownloadPlayer.GeneralSettings.EncryptionEnabled);
                         channel.Play(item, CrossfadeInterrupt, PlaylistSource.Music);
@@ -3122,10 +3119,10 @@ namespace Torrino.Shared.Player.App
                     // The play item points at the file written here. FileName "stream.isl" and
                     // ServerPath "temp" must match this path.
                     var tempDir = Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, "temp");
-                    var instartFile = Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, "temp", "stream.isl");
+                    var streamFile = Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, "temp", "stream.isl");
 
                     FileSystem.CreateDirectory(tempDir, false);
-                    FileSystem.Touch(instartFile, stream);
+                    FileSystem.Touch(streamFile, stream);
 
                     // CheckTimedTasks fires when DateTime.Now.Hour >= NextHour, or at hour 0 for 24.
                     channel.NextHour = DateTime.Now.Hour + 1;
@@ -3189,7 +3186,7 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    var index = Convert.ToInt32(command.GetParameter(0, -1));
+                    var index = command.GetParameter(0, -1);
 
                     if (index == -1)
                     {
@@ -3290,7 +3287,7 @@ namespace Torrino.Shared.Player.App
                         return false;
                     }
 
-                    var touch = (TouchEvents)command.GetParameter(0, TouchEvents.Nop);
+                    var touch = command.GetParameter(0, TouchEvents.Nop);
 
                     if (touch == TouchEvents.Nop)
                         return false;
@@ -3321,7 +3318,7 @@ namespace Torrino.Shared.Player.App
             {
                 try
                 {
-                    var filename = Convert.ToString(command.GetParameter(0, string.Empty));
+                    var filename = command.GetParameter(0, string.Empty);
 
                     var result = channel.Interrupts.Find(filename);
 
@@ -3755,8 +3752,8 @@ namespace Torrino.Shared.Player.App
                 try
                 {
                     var filename = command.GetParameter(0, string.Empty);
-                    var enabled = Convert.ToBoolean(command.GetParameter(1, true));
-                    var favorite = Convert.ToBoolean(command.GetParameter(2, false));
+                    var enabled = command.GetParameter(1, true);
+                    var favorite = command.GetParameter(2, false);
 
                     if (string.IsNullOrEmpty(filename))
                     {
@@ -4265,7 +4262,7 @@ namespace Torrino.Shared.Player.App
                         channel.Settings, channel.Database, ref channel.PlayBack, DownloadPlayer.GeneralSettings, ProfileResumeType.Day, "00:00:00", false);
 
                     var nextItem = channel.MusicTimeTable.PlayList.RequestNextTrack(channel.Settings.Index, DownloadPlayer.GeneralSettings.EncryptionEnabled);
-                    channel.Play(nextItem, 0, PlaylistSource.Music);
+                    channel.Play(nextItem, CrossfadeZero, PlaylistSource.Music);
                     channel.Interrupts.InterruptPlaying = true;
 
                     // Playlist changed event request
@@ -4309,10 +4306,10 @@ namespace Torrino.Shared.Player.App
                     }
 
                     var tempDir = Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, "temp");
-                    var instartFile = Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, "temp", "stream.isl");
+                    var streamFile = Path.Combine(DownloadPlayer.GeneralSettings.MediaPath, "temp", "stream.isl");
 
                     FileSystem.CreateDirectory(tempDir, false);
-                    FileSystem.Touch(instartFile, stream);
+                    FileSystem.Touch(streamFile, stream);
 
                     channel.NextHour = DateTime.Now.Hour;
                     channel.StreamOnHour = true;
@@ -4354,7 +4351,7 @@ namespace Torrino.Shared.Player.App
                 {
                     // Parameter 0 is the URL, carried in ExtraData. FileExits is false, so no disk
                     // check is made. 7200 s = 2 hours.
-                    var file = (string)command.Params[0];
+                    var url = (string)command.Params[0];
 
                     var result = new PlayItem
                     {
@@ -4368,7 +4365,7 @@ namespace Torrino.Shared.Player.App
                         Duration = "02:00:00",
                         DurationInSeconds = 7200,
                         DurationInMs = 7200000,
-                        ExtraData = file,
+                        ExtraData = url,
                         BaseMediaType = 7,
                         MediaType = PlayItemType.Web,
                         ServerPath = "NotRequired",
