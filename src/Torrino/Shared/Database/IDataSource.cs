@@ -20,7 +20,7 @@ namespace Torrino.Shared.Database
         /// <summary>
         /// Loads the schedule of one profile type for a given date.
         /// </summary>
-        List<ProfileItem> LoadTimeTable(ProfileType id, DateTime date);
+        List<ProfileItem> LoadTimeTable(ProfileType profileType, DateTime date);
         List<TrackInfo> LoadDownloads();
         List<TrackInfo> LoadEventTracks();
         List<InterruptItem> LoadInterrupts();

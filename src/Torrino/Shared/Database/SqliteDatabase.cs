@@ -47,7 +47,7 @@ namespace Torrino.Shared.Database
         /// The profiles of a type that start on the date's day, by start time. Every Events profile is
         /// listed, with or without a timetable row.
         /// </summary>
-        public List<ProfileItem> LoadTimeTable(ProfileType id, DateTime date)
+        public List<ProfileItem> LoadTimeTable(ProfileType profileType, DateTime date)
         {
             return Query("SELECT p.profile_id, p.name, p.shuffle, p.play_order, p.bpm_order, t.start_time " +
                          "FROM profiles p LEFT JOIN timetable t ON t.profile_id = p.profile_id AND (t.day IS NULL OR t.day = @p1) " +
@@ -55,7 +55,7 @@ namespace Torrino.Shared.Database
                 r => new ProfileItem
                 {
                     ProfileId = Convert.ToInt32(r["profile_id"]),
-                    ProfileTypeId = id,
+                    ProfileTypeId = profileType,
                     PlaylistName = Convert.ToString(r["name"]),
                     Shuffle = Convert.ToInt32(r["shuffle"]) != 0,
                     PlayOrder = Convert.ToString(r["play_order"]),
@@ -63,7 +63,7 @@ namespace Torrino.Shared.Database
                     StartDate = date.Date,
                     StartTime = date.Date + (r["start_time"] is string start ? TimeSpan.Parse(start) : TimeSpan.Zero)
                 },
-                id.ToString(), (int)date.DayOfWeek);
+                profileType.ToString(), (int)date.DayOfWeek);
         }
 
         public List<TrackInfo> LoadDownloads()

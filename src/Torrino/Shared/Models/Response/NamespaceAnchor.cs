@@ -1,6 +1,0 @@
-namespace Torrino.Shared.Models.Response
-{
-    public static class NamespaceAnchor
-    {
-    }
-}

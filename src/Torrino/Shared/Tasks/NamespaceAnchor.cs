@@ -1,6 +1,0 @@
-namespace Torrino.Shared.Tasks
-{
-    public static class NamespaceAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace Torrino.Shared.Threads
-{
-    public static class NamespaceAnchor
-    {
-    }
-}
