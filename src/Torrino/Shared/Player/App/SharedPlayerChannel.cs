@@ -14,11 +14,9 @@ namespace Torrino.Shared.Player.App
     using Shared.EventArg;
     using Shared.Logging;
     using Shared.Models.Common;
-    using Shared.Models.Response;
     using Shared.Models.Ui;
     using Shared.Player.Command;
     using Shared.Server;
-    using Shared.Threads;
     using Shared.Utilities;
     using Shared.Video;
     using Shared.Web;
